@@ -1,0 +1,29 @@
+using UnityEngine;
+
+/// <summary>
+/// Shows exactly one of two heads: the pumpkin head when the setting is on, otherwise the robot
+/// head.
+/// </summary>
+public class PlayerOutfit : MonoBehaviour
+{
+	[SerializeField]
+	private GameObject RobotHead;
+	[SerializeField]
+	private GameObject PumkinHead;
+
+	private void Start()
+	{
+		OnRefreshOutfit();
+	}
+
+	public void OnRefreshOutfit()
+	{
+		bool flag = false;
+		if (SettingsController.Instance)
+		{
+			flag = SettingsController.Instance.IsPumpkinEnabled();
+		}
+		RobotHead.SetActive(!flag);
+		PumkinHead.SetActive(flag);
+	}
+}
