@@ -6,7 +6,6 @@ using System;
 using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;
 using System.Security.Cryptography;
-using Date.Data;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Rewired;

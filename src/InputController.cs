@@ -5,8 +5,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Rewired;
-using Rewired.UI.ControlMapper;
-using Rewired.Integration.UnityUI;
 
 /// <summary>
 /// Wraps Rewired player 0. It tracks which keyboard or joystick is selected, runs button rebinding,
