@@ -33,7 +33,7 @@ namespace UnityEngine
         int startFrame = -1;
 
         // True from Play until Stop, or until the clip (or a one-shot) has run its length; a loop keeps playing.
-        public bool isPlaying => clipOn || oneShotLeft > 0f;
+        public bool isPlaying => (clipOn || oneShotLeft > 0f) && live.Contains(this);
 
         public void Play() => PlayDelayed(0f);
         public void PlayDelayed(float delay)

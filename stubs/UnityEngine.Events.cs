@@ -12,8 +12,7 @@ namespace UnityEngine.Events
     [Serializable]
     public abstract class UnityEventBase
     {
-        // Listeners added from code are not copied with the object, as in the engine.
-        [NonSerialized] List<Delegate> calls;
+        List<Delegate> calls;
         List<Delegate> Calls => calls ??= new List<Delegate>();
         protected void Add(Delegate call) => Calls.Add(call);
         protected void Remove(Delegate call) => Calls.RemoveAll(c => c.Equals(call));

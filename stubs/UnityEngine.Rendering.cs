@@ -24,6 +24,7 @@ namespace UnityEngine
         readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();
         readonly Dictionary<string, Vector2> offsets = new Dictionary<string, Vector2>();
+        internal Object owner;
         public Shader shader;
         public int renderQueue = 2000;
 
@@ -49,7 +50,6 @@ namespace UnityEngine
     public class Renderer : Component
     {
         Material[] slots = new Material[0];
-        readonly HashSet<Material> own = new HashSet<Material>();
         public bool enabled { get; set; } = true;
         public Rendering.ShadowCastingMode shadowCastingMode = Rendering.ShadowCastingMode.On;
 
@@ -66,10 +66,8 @@ namespace UnityEngine
         void SetFirst(Material m) { if (slots.Length == 0) slots = new Material[1]; slots[0] = m; }
         void Instance(int i)
         {
-            if (i >= slots.Length || slots[i] == null || own.Contains(slots[i])) return;
-            var copy = new Material(slots[i]);
-            copy.name = slots[i].name + " (Instance)";
-            own.Add(slots[i] = copy);
+            if (i >= slots.Length || slots[i] == null || slots[i].owner == this) return;
+            slots[i] = new Material(slots[i]) { name = slots[i].name + " (Instance)", owner = this };
         }
     }
 
@@ -95,22 +93,24 @@ namespace UnityEngine
 
     public class Mesh : Object
     {
+        internal MeshFilter owner;
         public Vector3[] vertices = new Vector3[0];
         public void GetVertices(List<Vector3> result) { result.Clear(); result.AddRange(vertices); }
     }
 
     public class MeshFilter : Component
     {
-        bool own;
-        public Mesh sharedMesh { get; set; }
+        public Mesh sharedMesh;
+        // Reading mesh gives this filter its own copy, made once, as the engine does.
         public Mesh mesh
         {
             get
             {
-                if (!own) { sharedMesh = new Mesh { name = sharedMesh != null ? sharedMesh.name + " Instance" : "", vertices = sharedMesh != null ? (Vector3[])sharedMesh.vertices.Clone() : new Vector3[0] }; own = true; }
+                if (sharedMesh == null || sharedMesh.owner != this)
+                    sharedMesh = new Mesh { name = sharedMesh != null ? sharedMesh.name + " Instance" : "", vertices = sharedMesh != null ? (Vector3[])sharedMesh.vertices.Clone() : new Vector3[0], owner = this };
                 return sharedMesh;
             }
-            set { sharedMesh = value; own = false; }
+            set => sharedMesh = value;
         }
     }
 
@@ -139,7 +139,9 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        bool awake, playing, paused;
+        static readonly HashSet<ParticleSystem> awake = new HashSet<ParticleSystem>();
+        static void ResetState() => awake.Clear();
+        bool playing, paused;
         float time;
         public readonly MainModule main = new MainModule();
         public readonly EmissionModule emission = new EmissionModule();
@@ -154,16 +156,16 @@ namespace UnityEngine
 
         public void Play(bool withChildren = true)
         {
-            foreach (var p in Systems(withChildren)) { if (!p.playing) p.time = 0f; p.awake = p.playing = true; p.paused = false; }
+            foreach (var p in Systems(withChildren)) { if (!p.playing) p.time = 0f; awake.Add(p); p.playing = true; p.paused = false; }
         }
         public void Stop(bool withChildren = true)
         {
-            foreach (var p in Systems(withChildren)) { p.awake = true; p.playing = p.paused = false; }
+            foreach (var p in Systems(withChildren)) { awake.Add(p); p.playing = p.paused = false; }
         }
         // Fast-forwards by t seconds and leaves the system paused, as the engine does.
         public void Simulate(float t, bool withChildren = true, bool restart = true)
         {
-            foreach (var p in Systems(withChildren)) { if (restart) p.time = 0f; p.awake = p.playing = p.paused = true; p.Advance(t); }
+            foreach (var p in Systems(withChildren)) { if (restart) p.time = 0f; awake.Add(p); p.playing = p.paused = true; p.Advance(t); }
         }
 
         IEnumerable<ParticleSystem> Systems(bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this };
@@ -178,7 +180,7 @@ namespace UnityEngine
         {
             foreach (var p in Object.FindObjectsOfType<ParticleSystem>())
             {
-                if (!p.awake) { p.awake = true; if (p.main.playOnAwake) { p.playing = true; p.time = 0f; } }
+                if (awake.Add(p)) { p.playing = p.main.playOnAwake; p.paused = false; p.time = 0f; }
                 else if (p.isPlaying) p.Advance(Time.deltaTime);
             }
         }
@@ -203,6 +205,7 @@ namespace UnityEngine
         }
 
         // The engine's modules are structs that write through to their system; classes do the same here.
+        [System.Serializable]
         public class MainModule
         {
             public float duration = 5f;
@@ -212,8 +215,8 @@ namespace UnityEngine
             public int maxParticles = 1000;
             public ParticleSystemSimulationSpace simulationSpace = ParticleSystemSimulationSpace.Local;
         }
-        public class EmissionModule { public MinMaxCurve rateOverTime = 10f; }
-        public class ShapeModule { public float radius = 1f, length = 5f, sphericalDirectionAmount; }
-        public class CollisionModule { public LayerMask collidesWith = -1; }
+        [System.Serializable] public class EmissionModule { public MinMaxCurve rateOverTime = 10f; }
+        [System.Serializable] public class ShapeModule { public float radius = 1f, length = 5f, sphericalDirectionAmount; }
+        [System.Serializable] public class CollisionModule { public LayerMask collidesWith = -1; }
     }
 }
