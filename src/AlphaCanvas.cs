@@ -90,6 +90,7 @@ public class AlphaCanvas:MonoBehaviour
 
     public static void OnManageWishlistButton(bool value)
     {
+        if (Instance != null) { Instance.OnWishlistButton(value); }
     }
 
     private void OnWishlistButton(bool visible)
