@@ -22,11 +22,9 @@ namespace UnityEngine
         public float dynamicFriction = 0.6f, staticFriction = 0.6f, bounciness;
     }
 
-    /// <summary>A body without a simulation: forces change velocity, each fixed step moves it by velocity.</summary>
+    /// <summary>A body without a simulation: forces change its velocity; nothing moves it but the game.</summary>
     public class Rigidbody : Component
     {
-        static Rigidbody() { Engine.FixedStepped += Step; }
-
         public Vector3 velocity { get => v; set { v = value; sleeping = false; } }
         public Vector3 angularVelocity { get => w; set { w = value; sleeping = false; } }
         Vector3 v, w;
@@ -67,7 +65,7 @@ namespace UnityEngine
         public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force)
         {
             AddForce(force, mode);
-            AddTorque(Physics.Cross(position - (transform.position + centerOfMass), force), mode);
+            AddTorque(Vector3.Cross(position - (transform.position + centerOfMass), force), mode);
         }
         /// <summary>Pushes away from the centre (lowered by upwardsModifier), fading linearly to zero at the radius; radius 0 is full force everywhere.</summary>
         public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier = 0f, ForceMode mode = ForceMode.Force)
@@ -78,30 +76,6 @@ namespace UnityEngine
             d.y += upwardsModifier;
             float scale = explosionRadius > 0f ? 1f - dist / explosionRadius : 1f;
             AddForce(d.normalized * (explosionForce * scale), mode);
-        }
-
-        static void Step()
-        {
-            float dt = Time.fixedDeltaTime;
-            foreach (Rigidbody rb in Object.FindObjectsOfType<Rigidbody>())
-            {
-                if (rb.isKinematic) continue;
-                if (rb.useGravity) rb.v += Physics.gravity * dt;
-                rb.v *= Math.Max(0f, 1f - rb.drag * dt);
-                rb.w *= Math.Max(0f, 1f - rb.angularDrag * dt);
-                RigidbodyConstraints c = rb.constraints;
-                if ((c & RigidbodyConstraints.FreezePositionX) != 0) rb.v.x = 0f;
-                if ((c & RigidbodyConstraints.FreezePositionY) != 0) rb.v.y = 0f;
-                if ((c & RigidbodyConstraints.FreezePositionZ) != 0) rb.v.z = 0f;
-                if ((c & RigidbodyConstraints.FreezeRotationX) != 0) rb.w.x = 0f;
-                if ((c & RigidbodyConstraints.FreezeRotationY) != 0) rb.w.y = 0f;
-                if ((c & RigidbodyConstraints.FreezeRotationZ) != 0) rb.w.z = 0f;
-                if (rb.v.sqrMagnitude == 0f && rb.w.sqrMagnitude == 0f) { rb.sleeping = true; continue; }
-                rb.sleeping = false;
-                rb.transform.position += rb.v * dt;
-                float angle = rb.w.magnitude * dt;
-                if (angle > 0f) rb.transform.rotation = Physics.Mul(Physics.AxisAngle(rb.w / rb.w.magnitude, angle), rb.transform.rotation);
-            }
         }
     }
 
@@ -183,7 +157,7 @@ namespace UnityEngine
     {
         bool rested;
         Quaternion rest;
-        Quaternion Relative => Physics.Mul(Quaternion.Inverse(connectedBody != null ? connectedBody.transform.rotation : Quaternion.identity), transform.rotation);
+        Quaternion Relative => Quaternion.Inverse(connectedBody != null ? connectedBody.transform.rotation : Quaternion.identity) * transform.rotation;
 
         /// <summary>Degrees turned about axis since the first read (the rest pose), between -180 and 180.</summary>
         public float angle
@@ -191,7 +165,7 @@ namespace UnityEngine
             get
             {
                 if (!rested) { rest = Relative; rested = true; }
-                Quaternion d = Physics.Mul(Quaternion.Inverse(rest), Relative);
+                Quaternion d = Quaternion.Inverse(rest) * Relative;
                 Vector3 a = axis.normalized;
                 float twist = 2f * (float)Math.Atan2(d.x * a.x + d.y * a.y + d.z * a.z, d.w) * 57.29578f;
                 return twist > 180f ? twist - 360f : twist < -180f ? twist + 360f : twist;
@@ -285,7 +259,7 @@ namespace UnityEngine
         static Vector3 Turned(Vector3 h, Quaternion q)
         {
             if (q.x == 0f && q.y == 0f && q.z == 0f) return h;
-            Vector3 x = Rotate(q, new Vector3(h.x, 0f, 0f)), y = Rotate(q, new Vector3(0f, h.y, 0f)), z = Rotate(q, new Vector3(0f, 0f, h.z));
+            Vector3 x = q * new Vector3(h.x, 0f, 0f), y = q * new Vector3(0f, h.y, 0f), z = q * new Vector3(0f, 0f, h.z);
             return new Vector3(Math.Abs(x.x) + Math.Abs(y.x) + Math.Abs(z.x), Math.Abs(x.y) + Math.Abs(y.y) + Math.Abs(z.y), Math.Abs(x.z) + Math.Abs(y.z) + Math.Abs(z.z));
         }
 
@@ -363,23 +337,6 @@ namespace UnityEngine
         public static RaycastHit[] BoxCastAll(Vector3 center, Vector3 halfExtents, Vector3 direction, Quaternion orientation = default, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
             return CastAll(center, direction, maxDistance, Turned(halfExtents, orientation), true, layerMask, queryTriggerInteraction).ToArray();
-        }
-
-        // Quaternion helpers written from the components.
-        internal static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
-        internal static Quaternion Mul(Quaternion a, Quaternion b) => new Quaternion(
-            a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y, a.w * b.y - a.x * b.z + a.y * b.w + a.z * b.x,
-            a.w * b.z + a.x * b.y - a.y * b.x + a.z * b.w, a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
-        internal static Quaternion AxisAngle(Vector3 unitAxis, float radians)
-        {
-            float s = (float)Math.Sin(radians * 0.5f);
-            return new Quaternion(unitAxis.x * s, unitAxis.y * s, unitAxis.z * s, (float)Math.Cos(radians * 0.5f));
-        }
-        internal static Vector3 Rotate(Quaternion q, Vector3 v)
-        {
-            Vector3 u = new Vector3(q.x, q.y, q.z);
-            Vector3 t = Cross(u, v) * 2f;
-            return v + t * q.w + Cross(u, t);
         }
     }
 }
