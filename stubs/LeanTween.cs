@@ -101,7 +101,8 @@ public class LeanTween
         {
             if (t.dead) continue;
             if ((object)t.owner != null && t.owner == null) { Remove(t); continue; }
-            t.Advance(t.unscaled ? Time.unscaledDeltaTime : Time.deltaTime);
+            try { t.Advance(t.unscaled ? Time.unscaledDeltaTime : Time.deltaTime); }
+            catch (Exception e) { Remove(t); Engine.LogException(e); }
         }
     }
 
@@ -160,7 +161,7 @@ public class LeanTween
 
     public static LTDescr move(RectTransform rectTrans, Vector3 to, float time)
     {
-        return Add(rectTrans, GO(rectTrans), time, () => { var from = rectTrans.anchoredPosition; return r => rectTrans.anchoredPosition = new Vector2(L(from.x, to.x, r), L(from.y, to.y, r)); });
+        return Add(rectTrans, GO(rectTrans), time, () => { var from = rectTrans.anchoredPosition3D; return r => rectTrans.anchoredPosition3D = L(from, to, r); });
     }
 
     public static LTDescr moveY(GameObject gameObject, float to, float time)
@@ -170,7 +171,7 @@ public class LeanTween
 
     public static LTDescr moveY(RectTransform rectTrans, float to, float time)
     {
-        return Add(rectTrans, GO(rectTrans), time, () => { float from = rectTrans.anchoredPosition.y; return r => { var p = rectTrans.anchoredPosition; p.y = L(from, to, r); rectTrans.anchoredPosition = p; }; });
+        return Add(rectTrans, GO(rectTrans), time, () => { float from = rectTrans.anchoredPosition3D.y; return r => rectTrans.anchoredPosition3D = Set(rectTrans.anchoredPosition3D, 1, L(from, to, r)); });
     }
 
     public static LTDescr moveLocal(GameObject gameObject, Vector3 to, float time)
