@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
-public enum LeanTweenType { notUsed, linear, easeInQuad, easeOutQuad, easeInOutQuad, easeInSine, easeOutSine, easeInOutSine, easeInCirc, easeInBack, easeOutBack, easeOutBounce }
+public enum LeanTweenType { linear, easeInQuad, easeOutQuad, easeInOutQuad, easeInSine, easeOutSine, easeInOutSine, easeInCirc, easeInBack, easeOutBack, easeOutBounce }
 
 public class LTBezierPath
 {
@@ -45,7 +45,7 @@ public class LTDescr
     public LTDescr setDelay(float delay) { this.delay = delay; return this; }
     public LTDescr setEase(LeanTweenType ease) { this.ease = ease; return this; }
     public LTDescr setIgnoreTimeScale(bool useUnScaledTime) { unscaled = useUnScaledTime; return this; }
-    public LTDescr setLoopPingPong() { return setLoopPingPong(-1); }
+    public LTDescr setLoopPingPong() => setLoopPingPong(-1);
     public LTDescr setLoopPingPong(int loops) { pingPong = true; legs = loops > 0 ? loops * 2 : -1; return this; }
     public LTDescr setOnComplete(Action onComplete) { this.onComplete = onComplete; return this; }
     public LTDescr setOnComplete(Action<object> onComplete) { onCompleteObj = onComplete; return this; }
@@ -115,15 +115,15 @@ public class LeanTween
         return t;
     }
 
-    static LTDescr Add(GameObject go, float time, Func<Action<float>> init) { return Add(go, go, time, init); }
+    static LTDescr Add(GameObject go, float time, Func<Action<float>> init) => Add(go, go, time, init);
 
-    static float L(float a, float b, float t) { return a + (b - a) * t; }
-    static Vector3 L(Vector3 a, Vector3 b, float t) { return new Vector3(L(a.x, b.x, t), L(a.y, b.y, t), L(a.z, b.z, t)); }
-    static Color L(Color a, Color b, float t) { return new Color(L(a.r, b.r, t), L(a.g, b.g, t), L(a.b, b.b, t), L(a.a, b.a, t)); }
-    static float Get(Vector3 v, int i) { return i == 0 ? v.x : i == 1 ? v.y : v.z; }
+    static float L(float a, float b, float t) => a + (b - a) * t;
+    static Vector3 L(Vector3 a, Vector3 b, float t) => new Vector3(L(a.x, b.x, t), L(a.y, b.y, t), L(a.z, b.z, t));
+    static Color L(Color a, Color b, float t) => new Color(L(a.r, b.r, t), L(a.g, b.g, t), L(a.b, b.b, t), L(a.a, b.a, t));
+    static float Get(Vector3 v, int i) => i == 0 ? v.x : i == 1 ? v.y : v.z;
     static Vector3 Set(Vector3 v, int i, float f) { if (i == 0) v.x = f; else if (i == 1) v.y = f; else v.z = f; return v; }
     static float Closest(float from, float to) { float d = (to - from) % 360f; if (d > 180f) d -= 360f; else if (d < -180f) d += 360f; return from + d; }
-    static Vector3 Closest(Vector3 from, Vector3 to) { return new Vector3(Closest(from.x, to.x), Closest(from.y, to.y), Closest(from.z, to.z)); }
+    static Vector3 Closest(Vector3 from, Vector3 to) => new Vector3(Closest(from.x, to.x), Closest(from.y, to.y), Closest(from.z, to.z));
 
     internal static float Ease(LeanTweenType e, float t)
     {
@@ -149,39 +149,27 @@ public class LeanTween
     }
 
     // Moves
-    public static LTDescr move(GameObject gameObject, Vector3 to, float time)
-    {
-        return Add(gameObject, time, () => { var tr = gameObject.transform; var from = tr.position; return r => tr.position = L(from, to, r); });
-    }
+    public static LTDescr move(GameObject gameObject, Vector3 to, float time) =>
+        Add(gameObject, time, () => { var tr = gameObject.transform; var from = tr.position; return r => tr.position = L(from, to, r); });
 
-    public static LTDescr move(GameObject gameObject, LTBezierPath to, float time)
-    {
-        return Add(gameObject, time, () => { var tr = gameObject.transform; return r => tr.position = to.Point(r); });
-    }
+    public static LTDescr move(GameObject gameObject, LTBezierPath to, float time) =>
+        Add(gameObject, time, () => { var tr = gameObject.transform; return r => tr.position = to.Point(r); });
 
-    public static LTDescr move(RectTransform rectTrans, Vector3 to, float time)
-    {
-        return Add(rectTrans, GO(rectTrans), time, () => { var from = rectTrans.anchoredPosition3D; return r => rectTrans.anchoredPosition3D = L(from, to, r); });
-    }
+    public static LTDescr move(RectTransform rectTrans, Vector3 to, float time) =>
+        Add(rectTrans, GO(rectTrans), time, () => { var from = rectTrans.anchoredPosition3D; return r => rectTrans.anchoredPosition3D = L(from, to, r); });
 
-    public static LTDescr moveY(GameObject gameObject, float to, float time)
-    {
-        return Add(gameObject, time, () => { var tr = gameObject.transform; float from = tr.position.y; return r => { var p = tr.position; p.y = L(from, to, r); tr.position = p; }; });
-    }
+    public static LTDescr moveY(GameObject gameObject, float to, float time) =>
+        Add(gameObject, time, () => { var tr = gameObject.transform; float from = tr.position.y; return r => { var p = tr.position; p.y = L(from, to, r); tr.position = p; }; });
 
-    public static LTDescr moveY(RectTransform rectTrans, float to, float time)
-    {
-        return Add(rectTrans, GO(rectTrans), time, () => { float from = rectTrans.anchoredPosition3D.y; return r => rectTrans.anchoredPosition3D = Set(rectTrans.anchoredPosition3D, 1, L(from, to, r)); });
-    }
+    public static LTDescr moveY(RectTransform rectTrans, float to, float time) =>
+        Add(rectTrans, GO(rectTrans), time, () => { float from = rectTrans.anchoredPosition3D.y; return r => rectTrans.anchoredPosition3D = Set(rectTrans.anchoredPosition3D, 1, L(from, to, r)); });
 
-    public static LTDescr moveLocal(GameObject gameObject, Vector3 to, float time)
-    {
-        return Add(gameObject, time, () => { var tr = gameObject.transform; var from = tr.localPosition; return r => tr.localPosition = L(from, to, r); });
-    }
+    public static LTDescr moveLocal(GameObject gameObject, Vector3 to, float time) =>
+        Add(gameObject, time, () => { var tr = gameObject.transform; var from = tr.localPosition; return r => tr.localPosition = L(from, to, r); });
 
-    public static LTDescr moveLocalX(GameObject gameObject, float to, float time) { return MoveLocalAxis(gameObject, 0, to, time); }
-    public static LTDescr moveLocalY(GameObject gameObject, float to, float time) { return MoveLocalAxis(gameObject, 1, to, time); }
-    public static LTDescr moveLocalZ(GameObject gameObject, float to, float time) { return MoveLocalAxis(gameObject, 2, to, time); }
+    public static LTDescr moveLocalX(GameObject gameObject, float to, float time) => MoveLocalAxis(gameObject, 0, to, time);
+    public static LTDescr moveLocalY(GameObject gameObject, float to, float time) => MoveLocalAxis(gameObject, 1, to, time);
+    public static LTDescr moveLocalZ(GameObject gameObject, float to, float time) => MoveLocalAxis(gameObject, 2, to, time);
 
     static LTDescr MoveLocalAxis(GameObject go, int axis, float to, float time)
     {
@@ -193,18 +181,14 @@ public class LeanTween
     }
 
     // Scales
-    public static LTDescr scale(GameObject gameObject, Vector3 to, float time)
-    {
-        return Add(gameObject, time, () => { var tr = gameObject.transform; var from = tr.localScale; return r => tr.localScale = L(from, to, r); });
-    }
+    public static LTDescr scale(GameObject gameObject, Vector3 to, float time) =>
+        Add(gameObject, time, () => { var tr = gameObject.transform; var from = tr.localScale; return r => tr.localScale = L(from, to, r); });
 
-    public static LTDescr scale(RectTransform rectTrans, Vector3 to, float time)
-    {
-        return Add(rectTrans, GO(rectTrans), time, () => { var from = rectTrans.localScale; return r => rectTrans.localScale = L(from, to, r); });
-    }
+    public static LTDescr scale(RectTransform rectTrans, Vector3 to, float time) =>
+        Add(rectTrans, GO(rectTrans), time, () => { var from = rectTrans.localScale; return r => rectTrans.localScale = L(from, to, r); });
 
-    public static LTDescr scaleX(GameObject gameObject, float to, float time) { return ScaleAxis(gameObject, 0, to, time); }
-    public static LTDescr scaleY(GameObject gameObject, float to, float time) { return ScaleAxis(gameObject, 1, to, time); }
+    public static LTDescr scaleX(GameObject gameObject, float to, float time) => ScaleAxis(gameObject, 0, to, time);
+    public static LTDescr scaleY(GameObject gameObject, float to, float time) => ScaleAxis(gameObject, 1, to, time);
 
     static LTDescr ScaleAxis(GameObject go, int axis, float to, float time)
     {
@@ -216,19 +200,15 @@ public class LeanTween
     }
 
     // Rotations (Euler angles take the shorter way round on each axis)
-    public static LTDescr rotate(GameObject gameObject, Vector3 to, float time)
-    {
-        return Add(gameObject, time, () => { var tr = gameObject.transform; var from = tr.eulerAngles; var end = Closest(from, to); return r => tr.eulerAngles = L(from, end, r); });
-    }
+    public static LTDescr rotate(GameObject gameObject, Vector3 to, float time) =>
+        Add(gameObject, time, () => { var tr = gameObject.transform; var from = tr.eulerAngles; var end = Closest(from, to); return r => tr.eulerAngles = L(from, end, r); });
 
-    public static LTDescr rotateLocal(GameObject gameObject, Vector3 to, float time)
-    {
-        return Add(gameObject, time, () => { var tr = gameObject.transform; var from = tr.localEulerAngles; var end = Closest(from, to); return r => tr.localEulerAngles = L(from, end, r); });
-    }
+    public static LTDescr rotateLocal(GameObject gameObject, Vector3 to, float time) =>
+        Add(gameObject, time, () => { var tr = gameObject.transform; var from = tr.localEulerAngles; var end = Closest(from, to); return r => tr.localEulerAngles = L(from, end, r); });
 
-    public static LTDescr rotateX(GameObject gameObject, float to, float time) { return RotateAxis(gameObject, 0, to, time); }
-    public static LTDescr rotateY(GameObject gameObject, float to, float time) { return RotateAxis(gameObject, 1, to, time); }
-    public static LTDescr rotateZ(GameObject gameObject, float to, float time) { return RotateAxis(gameObject, 2, to, time); }
+    public static LTDescr rotateX(GameObject gameObject, float to, float time) => RotateAxis(gameObject, 0, to, time);
+    public static LTDescr rotateY(GameObject gameObject, float to, float time) => RotateAxis(gameObject, 1, to, time);
+    public static LTDescr rotateZ(GameObject gameObject, float to, float time) => RotateAxis(gameObject, 2, to, time);
 
     static LTDescr RotateAxis(GameObject go, int axis, float to, float time)
     {
@@ -268,15 +248,11 @@ public class LeanTween
         });
     }
 
-    public static LTDescr alpha(RectTransform rectTrans, float to, float time)
-    {
-        return Add(rectTrans, GO(rectTrans), time, () => FadeGraphics(rectTrans.GetComponentsInChildren<Graphic>(), to));
-    }
+    public static LTDescr alpha(RectTransform rectTrans, float to, float time) =>
+        Add(rectTrans, GO(rectTrans), time, () => FadeGraphics(rectTrans.GetComponentsInChildren<Graphic>(), to));
 
-    public static LTDescr alphaCanvas(CanvasGroup canvasGroup, float to, float time)
-    {
-        return Add(canvasGroup, GO(canvasGroup), time, () => { float from = canvasGroup.alpha; return r => canvasGroup.alpha = L(from, to, r); });
-    }
+    public static LTDescr alphaCanvas(CanvasGroup canvasGroup, float to, float time) =>
+        Add(canvasGroup, GO(canvasGroup), time, () => { float from = canvasGroup.alpha; return r => canvasGroup.alpha = L(from, to, r); });
 
     public static LTDescr color(GameObject gameObject, Color to, float time)
     {
@@ -297,29 +273,23 @@ public class LeanTween
         return r => { foreach (var g in gs) if (g != null) { var c = g.color; c.a = L(from, to, r); g.color = c; } };
     }
 
-    static Color GetColor(Renderer r) { return r is SpriteRenderer sr ? sr.color : r.material.color; }
+    static Color GetColor(Renderer r) => r is SpriteRenderer sr ? sr.color : r.material.color;
     static void SetColor(Renderer r, Color c) { if (r is SpriteRenderer sr) sr.color = c; else r.material.color = c; }
-    static GameObject GO(Component c) { return (object)c == null ? null : c.gameObject; }
+    static GameObject GO(Component c) => (object)c == null ? null : c.gameObject;
 
     // Value callbacks
-    public static LTDescr value(GameObject gameObject, Action<float> callOnUpdate, float from, float to, float time)
-    {
-        return Add(gameObject, time, () => r => callOnUpdate(L(from, to, r)));
-    }
+    public static LTDescr value(GameObject gameObject, Action<float> callOnUpdate, float from, float to, float time) =>
+        Add(gameObject, time, () => r => callOnUpdate(L(from, to, r)));
 
-    public static LTDescr value(GameObject gameObject, Action<Vector3> callOnUpdate, Vector3 from, Vector3 to, float time)
-    {
-        return Add(gameObject, time, () => r => callOnUpdate(L(from, to, r)));
-    }
+    public static LTDescr value(GameObject gameObject, Action<Vector3> callOnUpdate, Vector3 from, Vector3 to, float time) =>
+        Add(gameObject, time, () => r => callOnUpdate(L(from, to, r)));
 
-    public static LTDescr value(GameObject gameObject, Action<Color> callOnUpdate, Color from, Color to, float time)
-    {
-        return Add(gameObject, time, () => r => callOnUpdate(L(from, to, r)));
-    }
+    public static LTDescr value(GameObject gameObject, Action<Color> callOnUpdate, Color from, Color to, float time) =>
+        Add(gameObject, time, () => r => callOnUpdate(L(from, to, r)));
 
     // Delayed calls: a tween that does nothing for its time, then completes
-    public static LTDescr delayedCall(float delayTime, Action callback) { return Add(null, null, delayTime, null).setOnComplete(callback); }
-    public static LTDescr delayedCall(GameObject gameObject, float delayTime, Action callback) { return Add(gameObject, delayTime, null).setOnComplete(callback); }
+    public static LTDescr delayedCall(float delayTime, Action callback) => Add(null, null, delayTime, null).setOnComplete(callback);
+    public static LTDescr delayedCall(GameObject gameObject, float delayTime, Action callback) => Add(gameObject, delayTime, null).setOnComplete(callback);
 
     // Queries and cancelling
     public static bool isTweening(GameObject gameObject)
