@@ -335,6 +335,7 @@ namespace UnityEngine
         public static void LogError(object message) => Engine.Log("Error: " + (message?.ToString() ?? "Null"));
         public static void DrawRay(Vector3 start, Vector3 dir) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f, bool depthTest = true) { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f, bool depthTest = true) { }
     }
 
     public struct Resolution
