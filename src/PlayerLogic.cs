@@ -770,8 +770,101 @@ public class PlayerLogic : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Lets the item go beside the player in the hierarchy, its bodies dynamic again. Over 0.3 s
+    /// of hold throws it as the arc preview shows, else it drops. The delivery zones registered
+    /// through CheckTargetSpotOnDrop start their check.
+    /// </summary>
     void OnReleaseObject(float throwPower = 0f)
     {
+        if (objectInHands == null)
+        {
+            return;
+        }
+
+        LeanTween.cancel(objectInHands);
+        if (pickedPlacementCheck != null)
+        {
+            pickedPlacementCheck.OnCancelAll();
+        }
+
+        OnIgnorePickCollisions(false);
+        objectInHands.layer = collectedLayer;
+        objectInHands.transform.SetParent(transform.parent);
+
+        foreach (multipleRB picked in pickedObjectRBList)
+        {
+            if (picked.attachedObj == null) continue;
+            Rigidbody body = picked.attachedObj.GetComponent<Rigidbody>();
+            body.isKinematic = false;
+            body.collisionDetectionMode = picked.cMode;
+            body.velocity = Vector3.zero;
+            body.angularVelocity = Vector3.zero;
+        }
+
+        Rigidbody itemBody = objectInHands.GetComponentInChildren<Rigidbody>();
+        if (throwPower > 0.3f && itemBody != null)
+        {
+            throwPower = Mathf.Clamp(throwPower, 0f, 2f);
+            TaskController.Instance.OnCompletedTask(TaskType.THROW_ITEM, throwPower);
+
+            // The same forces as OnUpdateTrajectory, with collectedMass as its maxRBMass.
+            Vector3 force = bodyRotate.forward * (throwPower * 18f);
+            if (objectInHands.name.Contains("PickableChair"))
+            {
+                force = bodyRotate.forward * (throwPower * 2f);
+                force.y = throwPower * 6f;
+            }
+            else if (objectInHands.name.Contains("little_remote"))
+            {
+                force = bodyRotate.forward * (throwPower * 16f);
+                force.y = throwPower * 24f;
+            }
+            else if (collectedMass < 1.5f)
+            {
+                force = bodyRotate.forward * (throwPower * 8f);
+                force.y = throwPower * 10f;
+            }
+            else
+            {
+                force.y = throwPower * 24f;
+            }
+            itemBody.AddForce(force, ForceMode.Impulse);
+        }
+
+        pickHandler.OnDropObject();
+        Level_Base.Instance.OnObjectThrowAway(objectInHands);
+        foreach (TargetSpotControler target in checkTargetsOnDrop)
+        {
+            target.OnStartCheck();
+        }
+
+        objectInHands = null;
+        pickedObjectRBList.Clear();
+        OnPlayRobotSound(RobotAudioType.ObjectDrop);
+    }
+
+    /// <summary>
+    /// Items named like an entry of possiblItemCollisionsOnPick (same text before '_') stop
+    /// colliding with the player's highlight colliders while held; no-care tags keep colliding.
+    /// </summary>
+    private void OnIgnorePickCollisions(bool ignore)
+    {
+        if (!possiblItemCollisionsOnPick.Exists(itemName => canIgnoreCollisionOnPick(objectInHands.name, itemName)))
+        {
+            return;
+        }
+
+        foreach (Collider itemCollider in objectInHands.GetComponentsInChildren<Collider>())
+        {
+            foreach (Collider playerCollider in new Collider[] { C_Highlight_1, C_Highlight_2 })
+            {
+                if (playerCollider != null && canIngnoreCollisionOnPickByTag(itemCollider.tag, playerCollider.tag))
+                {
+                    Physics.IgnoreCollision(itemCollider, playerCollider, ignore);
+                }
+            }
+        }
     }
 
     void OnPlayRobotSound(RobotAudioType type)
@@ -779,8 +872,51 @@ public class PlayerLogic : MonoBehaviour
         AudioRandom.PlayOneShot(GetAudioClipByType(type));
     }
 
+    /// <summary>
+    /// Parents the item to the hold point and eases it there in 0.2 s, then runs the placement
+    /// check. Its bodies turn kinematic while held, their stats kept in pickedObjectRBList for the
+    /// arc and the release, and it takes layer 14 like PlayerMovement's held items. An item with no
+    /// body is not picked. A delivery zone holding it cancels its pending check.
+    /// </summary>
     void OnPickObject()
     {
+        Rigidbody[] bodies = objectInHands.GetComponentsInChildren<Rigidbody>();
+        if (bodies.Length == 0)
+        {
+            pickHandler.OnDropObject();
+            objectInHands = null;
+            return;
+        }
+
+        pickedObjectRBList.Clear();
+        collectedMass = 0f;
+        foreach (Rigidbody body in bodies)
+        {
+            multipleRB picked = new multipleRB();
+            picked.attachedObj = body.gameObject;
+            picked.rbMass = body.mass;
+            picked.rbDrag = body.drag;
+            picked.rbAngle = body.angularDrag;
+            picked.cMode = body.collisionDetectionMode;
+            pickedObjectRBList.Add(picked);
+
+            collectedMass = Mathf.Max(collectedMass, body.mass);
+            body.collisionDetectionMode = CollisionDetectionMode.ContinuousSpeculative;
+            body.isKinematic = true;
+        }
+
+        collectedLayer = objectInHands.layer;
+        objectInHands.layer = 14;
+        OnIgnorePickCollisions(true);
+
+        objectInHands.transform.SetParent(objectHolder);
+        LeanTween.moveLocal(objectInHands, Vector3.zero, 0.2f).setEase(LeanTweenType.easeOutSine).setOnComplete(OnPickedUpItem);
+
+        foreach (TargetSpotControler target in checkTargetsOnDrop)
+        {
+            target.DidPickUpTarget(objectInHands);
+        }
+        OnPlayRobotSound(RobotAudioType.ObjectPick);
     }
 
 

@@ -1044,7 +1044,7 @@ public class PlayerMovement : MonoBehaviour
             {
 
                 trajectoryForce = objectHolderFocus.forward * (throww * 2f);
-                trajectoryForce.y = throww * 3;
+                trajectoryForce.y = throww * 6;
 
             }
             else if (objectInHands.name.Contains("little_remote"))
