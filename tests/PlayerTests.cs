@@ -1,5 +1,5 @@
 // Tests of the player (issue 6): PlayerMovement's walk, jump, pick, carry, throw and activation,
-// PlayerLogic's pick and drop, and the rules they rest on. The physics stand-in moves bodies but
+// PlayerLogic's pick and drop, and the rules they rest on. The physics stand-in moves no body and
 // sends no trigger messages, so the reach is told of an item with OnTriggerEnter.
 using System;
 using System.Collections.Generic;
@@ -124,7 +124,7 @@ public class PlayerTests : IDisposable
         Engine.Run(3);
         Assert.True(body.velocity.y > 50f, "the jump impulse lifts the body: " + body.velocity);
 
-        // Back on the floor with Space still held: no second jump.
+        // Still on the floor with Space held: no second jump.
         body.velocity = Vector3.zero;
         player.transform.position = new Vector3(0f, 0.1f, 0f);
         Engine.Run(5);
@@ -291,10 +291,14 @@ public class PlayerTests : IDisposable
     public void AHardLandingReportsFallDown()
     {
         Level();
+        // The physics stand-in moves no body, so the fall is placed by hand: airborne, then back on
+        // the floor at 15 m/s downward.
         player.transform.position = new Vector3(0f, 3f, 0f);
         Engine.Run(3);
+        Assert.False(player.isOnGround);
         body.velocity = new Vector3(0f, -15f, 0f);
-        Engine.Run(20);
+        player.transform.position = new Vector3(0f, 0.1f, 0f);
+        Engine.Run(3);
         Assert.Contains(log, l => l.Contains("[FALL_DOWN]"));
     }
 
@@ -302,8 +306,6 @@ public class PlayerTests : IDisposable
     public void HoldingSideMoveMarksItLearned()
     {
         Level();
-        GameProgress.Instance.userKnowHowToSideMove = 0;
-        player.Set("checkShiftHold", true);
         Hold(KeyCode.LeftShift, 60);
         Assert.Equal(0, GameProgress.Instance.userKnowHowToSideMove);
         Engine.Run(75);
