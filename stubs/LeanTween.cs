@@ -49,6 +49,7 @@ public class LTDescr
     public LTDescr setLoopPingPong(int loops) { pingPong = true; legs = loops > 0 ? loops * 2 : -1; return this; }
     public LTDescr setOnComplete(Action onComplete) { this.onComplete = onComplete; return this; }
     public LTDescr setOnComplete(Action<object> onComplete) { onCompleteObj = onComplete; return this; }
+    public LTDescr setOnComplete(Action<object> onComplete, object onCompleteParam) { onCompleteObj = onComplete; this.onCompleteParam = onCompleteParam; return this; }
     public LTDescr setOnCompleteParam(object onCompleteParam) { this.onCompleteParam = onCompleteParam; return this; }
     public LTDescr setOnCompleteOnRepeat(bool isOn) { completeOnRepeat = isOn; return this; }
 

@@ -372,6 +372,13 @@ namespace UnityEngine
 
     public enum ShadowResolution { Low, Medium, High, VeryHigh }
 
+    public static class RenderSettings
+    {
+        public static Color ambientLight { get; set; } = new Color(0.2f, 0.2f, 0.2f, 1f);
+        public static float ambientIntensity { get; set; } = 1f;
+        static void ResetState() { ambientLight = new Color(0.2f, 0.2f, 0.2f, 1f); ambientIntensity = 1f; }
+    }
+
     public static class QualitySettings
     {
         public static int antiAliasing { get; set; } = 2;
