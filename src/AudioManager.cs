@@ -139,6 +139,7 @@ public class AudioManager : MonoBehaviour
 	public void OnStopMusic()
 	{
 		fadeMusicOut = true;
+		wantedMusicType = MusicType.None;
 	}
 
     /// <summary>
@@ -192,7 +193,7 @@ public class AudioManager : MonoBehaviour
                 // MusicType.None means stop without starting a follow-up track.
                 if (wantedMusicType != MusicType.None)
                 {
-                    OnPlayMusic(wantedMusicType);
+                    OnPlayMusic(wantedMusicType, musicVolume);
                 }
             }
         }
