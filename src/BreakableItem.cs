@@ -16,7 +16,7 @@ public class ItemBreakData
 public class BreakableItem : MonoBehaviour
 {
     [Space(5f)]
-    [SerializeField] private List<GlassBreakData> listOfDamageItems = new List<GlassBreakData>();
+    [SerializeField] private List<ItemBreakData> listOfDamageItems = new List<ItemBreakData>();
 
     [SerializeField] private Collider bodyCollider = null;
     [SerializeField] private Rigidbody bodyRB = null;

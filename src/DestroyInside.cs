@@ -3,16 +3,16 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 
+/// <summary>
+/// Concrete subclass so the generic event can be serialized and edited in the Inspector.
+/// </summary>
+[Serializable]
+public class GameObjectEvent : UnityEvent<GameObject>
+{
+}
+
 public class DestroyInside : MonoBehaviour
 {
-	/// <summary>
-	/// Concrete subclass so the generic event can be serialized and edited in the Inspector.
-	/// </summary>
-	[Serializable]
-	public class GameObjectEvent : UnityEvent<GameObject>
-	{
-	}
-
 	private List<GameObject> objInside = new List<GameObject>();
 
 	public GameObject dontDestroy;

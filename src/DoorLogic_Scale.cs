@@ -2,11 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// CLOSED is 0, so a default DoorState field means closed.
-/// </summary>
-public enum DoorState { CLOSED = 0, OPEN = 1 }
-
-/// <summary>
 /// Opens by scaling each holder to scaleVec and closes by scaling it back to one, both over 0.3 s.
 /// </summary>
 public class DoorLogic_Scale : MonoBehaviour

@@ -37,7 +37,7 @@ public class GameAI : MonoBehaviour
 	private MeshRenderer lcdMesh;
 	[Header("Zone")]
 	[SerializeField]
-	private GameAI_TrustZone trustZone;
+	private TrustZone trustZone;
 
 	///<summary>Is <c>Robot</c> available on scene</summary>
 	[ReadOnly]
@@ -83,12 +83,12 @@ public class GameAI : MonoBehaviour
 	{
 		get { return _follow_obj; }
 		// Assigning here recomputes the state. A busy robot stays WORK; otherwise a target means
-		// GO_BACK and null means IDLE.
+		// FOLLOW and null means IDLE.
 		set
 		{
 			if (value != null)
 			{
-				currentState = isRobotBussy ? RobotState.WORK : RobotState.GO_BACK;
+				currentState = isRobotBussy ? RobotState.WORK : RobotState.FOLLOW;
 				// Resyncs the agent's simulated position to the body so the new path starts where
 				// the robot actually stands.
 				navMeshAgent.nextPosition = this.transform.position;

@@ -39,6 +39,11 @@ public class GameProgress : MonoBehaviour
     public int userKnowHowToThrow;
     public int userKnowHowToSideMove;
 
+    public RobotHome robotHomeRef;
+    [SerializeField]
+    private GameObject gameInfo;
+    public GameObject OnGetGameInfo { get { return gameInfo; } }
+
     private void Awake()
     {
         // Only the first instance survives scene loads. A later copy removes only this component,
@@ -385,6 +390,14 @@ public class GameProgress : MonoBehaviour
         }
 
         return listOfLevels[zoneID + levelID].isRobotSaved;
+    }
+
+    /// <summary>
+    /// True once any robot has been saved.
+    /// </summary>
+    public bool didSaveRobot()
+    {
+        return listOfLevels.Exists(level => level.isRobotSaved);
     }
 
     public void OnSaveRobot(int zoneID, int levelID)

@@ -565,6 +565,19 @@ public class MenuController : MonoBehaviour
     [HideInInspector]
     public int currentZoneIndex;
 
+    [Space(5)]
+    [Header("Sky Settings")]
+    [SerializeField]
+    private List<SkySettings> listOfSkySettings = new List<SkySettings>();
+
+    /// <summary>
+    /// The sky of the current zone and level, or null when none is set.
+    /// </summary>
+    public SkySettings OnGetCurrentSkySettings()
+    {
+        return listOfSkySettings.Find(sky => sky.zoneID == currentZoneIndex && sky.levelID == currentLevelIndex);
+    }
+
     public void OnLoadLevel(int zoneID, int levelID)
     {
         // The guard is cleared only in OnSceneLoaded, so any extra load requests while a load is

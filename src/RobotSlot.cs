@@ -209,7 +209,7 @@ public class RobotSlot : MonoBehaviour
             // Idle or moving robots show their card only within 10 units of the player. In any
             // other state the card always stays shown. The setter is called only on a change
             // because each call restarts the tween.
-            if ( assignedRobot.currentState == RobotState.IDLE || assignedRobot.currentState == RobotState.MOVING) {
+            if ( assignedRobot.currentState == RobotState.IDLE || assignedRobot.currentState == RobotState.FOLLOW) {
                 if (Vector3.Distance(assignedRobot.transform.position, playerReference.position) < 10f) {
                     if (!isCardVisible) isCardVisible = true;
                 }

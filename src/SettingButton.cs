@@ -21,7 +21,7 @@ public class SettingButton : MonoBehaviour, IPointerClickHandler, IPointerEnterH
 
         if(GameSettings.Instance != null) { 
 
-            if(GameSettings.Instance.currentCategory == SettingCategory.Keyboard) {
+            if(GameSettings.Instance.currentCategory == SettingCategory.Controls) {
                 GameSettings.Instance.OnChangeControlValue(mainIndex, subIndex);
             } else if (GameSettings.Instance.currentCategory == SettingCategory.Sound) {
                 GameSettings.Instance.OnChangeSoundValue(mainIndex, subIndex);
@@ -73,7 +73,7 @@ public class SettingButton : MonoBehaviour, IPointerClickHandler, IPointerEnterH
                 GameSettings.Instance.OnActivateCurrentCategory();
             }
 
-            if (GameSettings.Instance.currentCategory == SettingCategory.Keyboard) {
+            if (GameSettings.Instance.currentCategory == SettingCategory.Controls) {
                 GameSettings.Instance.OnSelectControl(mainIndex, subIndex);
             } else if (GameSettings.Instance.currentCategory == SettingCategory.Sound) {
                 GameSettings.Instance.OnSelectSound(mainIndex, subIndex);
