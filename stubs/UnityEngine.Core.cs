@@ -112,8 +112,8 @@ namespace UnityEngine
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (var t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
                     if (t != null && GetComponent(t) == null) AddComponent(t);
-            if (type == typeof(RectTransform) && !(tr is RectTransform)) { ReplaceTransform(new RectTransform()); return tr; }
-            if (type == typeof(Transform)) return tr;
+            if (type == typeof(RectTransform) && !(tr is RectTransform)) ReplaceTransform(new RectTransform());
+            if (typeof(Transform).IsAssignableFrom(type)) return tr;
             var c = (Component)Activator.CreateInstance(type, true);
             Attach(c);
             if (activeInHierarchy) Engine.Activate(c);
