@@ -1,0 +1,300 @@
+// The level's popups (issue 10): pause (J06), level failed (J08) and keypad (J09), by keys and by pointer.
+using System.Collections.Generic;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>A level as the game holds it: the kept managers with MenuController's popups, one frame run in GamePlay.</summary>
+static class LevelScene
+{
+    public static MenuController menu;
+
+    /// <summary>A UI object kept under MenuController, as its popups are.</summary>
+    static GameObject UI(string name) { var go = MenuScene.UI(name); go.transform.SetParent(menu.transform, false); return go; }
+    static T UI<T>() where T : Component => UI(typeof(T).Name).AddComponent<T>();
+
+    static SimpleButton Button(List<SimpleButton> list, int main, int sub = 0)
+    {
+        var b = UI<SimpleButton>();
+        b.mainIndex = main; b.subIndex = sub; b.onOver = new InputButton(); b.onClick = new InputButton();
+        list.Add(b);
+        return b;
+    }
+
+    public static void Start()
+    {
+        SceneKit.Fresh();
+        SceneManager.SetStartScene("level_Z0L0");
+        MenuScene.Managers();
+        menu = MenuController.Instance;
+        foreach (string f in new[] { "PausePopup", "LevelFailed", "LevelKeypad", "panelSound", "panelControls", "assignPanel" }) { var popup = UI(f); popup.SetActive(false); menu.Set(f, popup); }
+        menu.headerControllerType = UI<TextMeshProUGUI>();
+        menu.keypadTextHolder = UI<TextMeshProUGUI>();
+        menu.selectedButton = Color.yellow;
+        for (int i = 0; i < 5; i++)
+        {
+            var pause = Button(menu.pauseButtons, i);
+            pause.onOver.AddListener((m, s) => menu.OnSelectPauseButton(m));
+            pause.onClick.AddListener((m, s) => menu.OnActivatePauseButton(m));
+        }
+        for (int i = 0; i < 2; i++)
+        {
+            var over = Button(menu.gameOverButtons, i);
+            over.onOver.AddListener((m, s) => menu.OnSelectGameOverButton(m));
+            over.onClick.AddListener((m, s) => menu.OnActivateGameOverButton(m));
+        }
+        for (int r = 0; r < 4; r++)
+            for (int c = 0; c < 3; c++)
+            {
+                var key = Button(menu.gameKeypadButtons, r, c);
+                key.onOver.AddListener(menu.OnSelectKeypadButton);
+                key.onClick.AddListener(menu.OnActivateKeypadFromKey);
+            }
+        for (int r = 0; r < 3; r++)
+            for (int c = 1; c < 3; c++)
+            {
+                var cell = UI<SettingButton>();
+                cell.mainIndex = r; cell.subIndex = c; cell.overrideCategory = "sound";
+                menu.soundParts.Add(new GameSettings.SoundZones { mainIndex = r, subIndex = c, textField = UI<TextMeshProUGUI>(), selectImage = cell.selectImage = cell.gameObject.AddComponent<Image>() });
+            }
+        foreach (var (row, sub, func) in new[] { (0, 1, KeyFunction.Null), (0, 2, KeyFunction.Null), (1, 1, KeyFunction.Jump), (2, 1, KeyFunction.Null) })
+        {
+            var cell = UI<SettingButton>();
+            menu.controlParts.Add(new GameSettings.ControlZones { mainIndex = row, subIndex = sub, func = func, selectImage = cell.selectImage = cell.gameObject.AddComponent<Image>() });
+        }
+        SceneKit.Make<GameCamera>().Activate();
+        GameLogic.IsInputEnabled = true;
+        menu.currentMenuStep = menuStep.GamePlay;
+        Engine.Step();
+    }
+
+    public static void Tap(KeyCode key) { SceneKit.Tap(key); Engine.RunSeconds(0.3f); }
+    /// <summary>Pointer events as the event system sends them to the handlers on the object.</summary>
+    public static void Click(Component button) { foreach (var h in button.GetComponents<IPointerClickHandler>()) h.OnPointerClick(new PointerEventData(null)); }
+    public static void Hover(Component button) { foreach (var h in button.GetComponents<IPointerEnterHandler>()) h.OnPointerEnter(new PointerEventData(null)); }
+}
+
+public class PopupTests
+{
+    [Fact]
+    public void StopBackPausesTheLevelAndResumesIt()
+    {
+        LevelScene.Start();
+        MenuController menu = LevelScene.menu;
+
+        LevelScene.Tap(KeyCode.Escape);
+        Assert.Equal(menuStep.GamePause, menu.currentMenuStep);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.False(GameLogic.IsMoveInputEnabled);
+        Assert.Equal(Vector3.one, menu.PausePopup.transform.localScale);
+        Assert.True(menu.pauseButtons[2].colorFadeIn);
+
+        LevelScene.Tap(KeyCode.Escape);
+        Assert.Equal(menuStep.GamePlay, menu.currentMenuStep);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.True(GameLogic.IsMoveInputEnabled);
+        Assert.False(menu.PausePopup.activeSelf);
+        Assert.False(menu.PopupBackground.activeSelf);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void PausePanelsOpenAndChangeByKeysAndPointer()
+    {
+        LevelScene.Start();
+        MenuController menu = LevelScene.menu;
+        LevelScene.Tap(KeyCode.Escape);
+
+        // Moving over a pause button previews its panel: up from resume is controls, up again is sound.
+        LevelScene.Tap(KeyCode.UpArrow);
+        Assert.True(menu.panelControls.activeSelf);
+        LevelScene.Tap(KeyCode.UpArrow);
+        Assert.True(menu.panelSound.activeSelf);
+        Assert.False(menu.panelControls.activeSelf);
+
+        // Right enters the sound rows on the master row's decrease cell; accept lowers the volume one step.
+        LevelScene.Tap(KeyCode.RightArrow);
+        Assert.Equal(Color.yellow, menu.soundParts[0].selectImage.color);
+        float master = SettingsController.Instance.OnGetSoundVolume(SoundVolumeType.Master);
+        LevelScene.Tap(KeyCode.Return);
+        float lowered = SettingsController.Instance.OnGetSoundVolume(SoundVolumeType.Master);
+        Assert.True(lowered < master);
+        Assert.Equal(lowered + "%", menu.soundParts[0].textField.text);
+
+        // The pointer on the increase cell raises it back.
+        LevelScene.Hover(menu.soundParts[1].selectImage);
+        LevelScene.Click(menu.soundParts[1].selectImage);
+        Assert.Equal(master, SettingsController.Instance.OnGetSoundVolume(SoundVolumeType.Master));
+
+        // Left from the decrease cell leaves the rows: down moves the pause buttons again.
+        LevelScene.Tap(KeyCode.LeftArrow);
+        LevelScene.Tap(KeyCode.LeftArrow);
+        LevelScene.Tap(KeyCode.DownArrow);
+        Assert.True(menu.panelControls.activeSelf);
+        Assert.True(menu.pauseButtons[1].colorFadeIn);
+
+        // The pointer on resume closes the menu.
+        LevelScene.Hover(menu.pauseButtons[2]);
+        Assert.False(menu.panelControls.activeSelf);
+        LevelScene.Click(menu.pauseButtons[2]);
+        Engine.RunSeconds(0.3f);
+        Assert.Equal(menuStep.GamePlay, menu.currentMenuStep);
+        Assert.False(menu.PausePopup.activeSelf);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void PauseRestartsTheLevelByKeysAndReturnsToTheMainMenuByPointer()
+    {
+        LevelScene.Start();
+        MenuController menu = LevelScene.menu;
+        LevelScene.Tap(KeyCode.Escape);
+        LevelScene.Tap(KeyCode.DownArrow);
+        LevelScene.Tap(KeyCode.Return);
+        Engine.RunSeconds(1f);
+        Assert.True(GameCamera.Instance == null);
+        Assert.Equal("level_Z0L0", SceneManager.GetActiveScene().name);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal(menuStep.GamePlay, menu.currentMenuStep);
+        Assert.False(menu.LoadingScreen.activeSelf);
+
+        LevelScene.Tap(KeyCode.Escape);
+        LevelScene.Click(menu.pauseButtons[4]);
+        Engine.RunSeconds(1f);
+        Assert.Equal("mainMenu", SceneManager.GetActiveScene().name);
+        Assert.Equal(menuStep.MainMenu, menu.currentMenuStep);
+        Assert.False(menu.PausePopup.activeSelf);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ThePlayerInAGoalZoneFailsTheLevelAndTheKeysRestartIt()
+    {
+        LevelScene.Start();
+        MenuController menu = LevelScene.menu;
+        var zone = SceneKit.Make<TrigerTouch>();
+        zone.AudioImpact = zone.gameObject.AddComponent<AudioSource>();
+        zone.Activate();
+        var box = new GameObject("Box").AddComponent<BoxCollider>();
+        var player = new GameObject("Player") { tag = "Player" }.AddComponent<CapsuleCollider>();
+        Engine.Step();
+
+        // Only the player fails the level.
+        zone.gameObject.SendMessage("OnTriggerEnter", box);
+        Assert.False(menu.LevelFailed.activeSelf);
+        zone.gameObject.SendMessage("OnTriggerEnter", player);
+        Engine.RunSeconds(0.3f);
+        Assert.Equal(menuStep.GameOver, menu.currentMenuStep);
+        Assert.Equal(Vector3.one, menu.LevelFailed.transform.localScale);
+
+        // Down and up move between exit and restart; accept on restart loads the level again.
+        LevelScene.Tap(KeyCode.DownArrow);
+        Assert.True(menu.gameOverButtons[1].fadeIn);
+        LevelScene.Tap(KeyCode.UpArrow);
+        Assert.True(menu.gameOverButtons[0].fadeIn);
+        Assert.False(menu.gameOverButtons[1].fadeIn);
+        LevelScene.Tap(KeyCode.Return);
+        Engine.RunSeconds(1f);
+        Assert.True(GameCamera.Instance == null);
+        Assert.Equal("level_Z0L0", SceneManager.GetActiveScene().name);
+        Assert.Equal(menuStep.GamePlay, menu.currentMenuStep);
+        Assert.False(menu.LevelFailed.activeSelf);
+
+        // A second failure opens the popup again; the pointer on exit goes to the main menu.
+        menu.OnShowLevelFailed();
+        Engine.RunSeconds(0.3f);
+        Assert.True(menu.LevelFailed.activeSelf);
+        LevelScene.Click(menu.gameOverButtons[1]);
+        Engine.RunSeconds(1f);
+        Assert.Equal("mainMenu", SceneManager.GetActiveScene().name);
+        Assert.False(menu.LevelFailed.activeSelf);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    static Keypad Keypad(bool custom)
+    {
+        var pad = SceneKit.Make<Keypad>();
+        pad.Set("maxSymbols", 4).Set("customCodeAssign", custom);
+        pad.onCallback = new UnityEngine.Events.UnityEvent();
+        pad.keyPress = pad.keyWrong = pad.keyCorrect = new AudioClip("key", 0.1f);
+        // The grid's buttons in list order: 1-9, then backspace, 0 and an unused key.
+        for (int i = 0; i < 11; i++) pad.keyData.Add(new Keypad.KeypadValue { index = i, str = i < 9 ? (i + 1).ToString() : i == 9 ? "-" : "0" });
+        return pad.Activate();
+    }
+
+    [Fact]
+    public void TheRightCodeByPointerOpensTheKeypadsCallbackAndCloses()
+    {
+        LevelScene.Start();
+        MenuController menu = LevelScene.menu;
+        Keypad pad = Keypad(true);
+        pad.OnAssignCustomCode(new List<int> { 3, 0, 7, 1 });
+        int calls = 0;
+        pad.onCallback.AddListener(() => calls++);
+        Engine.Step();
+
+        pad.OnOpenKeypad();
+        Engine.RunSeconds(0.3f);
+        Assert.Equal(menuStep.GameKeypad, menu.currentMenuStep);
+        Assert.False(GameLogic.IsInputEnabled);
+        Assert.True(menu.gameKeypadButtons[4].fadeIn);
+
+        foreach (int key in new[] { 2, 10, 6, 0 }) LevelScene.Click(menu.gameKeypadButtons[key]);
+        Assert.Equal("3 0 7 1", menu.keypadTextHolder.text);
+        Assert.Equal(0, calls);
+        Engine.RunSeconds(0.5f);
+        Assert.Equal(1, calls);
+        Assert.Equal(menuStep.GamePlay, menu.currentMenuStep);
+        Assert.True(GameLogic.IsInputEnabled);
+        Engine.RunSeconds(0.3f);
+        Assert.False(menu.LevelKeypad.activeSelf);
+
+        // Once solved the keypad does not open again.
+        pad.OnOpenKeypad();
+        Assert.Equal(menuStep.GamePlay, menu.currentMenuStep);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void KeypadKeysTypeEraseClearAWrongCodeAndCancel()
+    {
+        LevelScene.Start();
+        MenuController menu = LevelScene.menu;
+        Keypad pad = Keypad(false);
+        string code = pad.Get<string>("combination");
+        Assert.Matches("^[0-9] [0-9] [0-9] [0-9]$", code);
+        Engine.Step();
+        pad.OnOpenKeypad();
+        Engine.RunSeconds(0.3f);
+
+        // Accept types the selected key (5); right wraps from the last column to the first (4).
+        LevelScene.Tap(KeyCode.Return);
+        LevelScene.Tap(KeyCode.RightArrow);
+        LevelScene.Tap(KeyCode.RightArrow);
+        LevelScene.Tap(KeyCode.Return);
+        Assert.Equal("5 4 - -", menu.keypadTextHolder.text);
+        // Down twice reaches the bottom row; left to its first column, backspace.
+        LevelScene.Tap(KeyCode.DownArrow);
+        LevelScene.Tap(KeyCode.DownArrow);
+        LevelScene.Tap(KeyCode.Return);
+        Assert.Equal("5 - - -", menu.keypadTextHolder.text);
+
+        // A full wrong code blinks and clears.
+        string wrong = code == "5 1 1 1" ? "5 2 2 2" : "5 1 1 1";
+        foreach (char digit in wrong.Substring(2).Replace(" ", "")) LevelScene.Click(menu.gameKeypadButtons[digit - '1']);
+        Assert.Equal(wrong, menu.keypadTextHolder.text);
+        Engine.RunSeconds(0.5f);
+        Assert.Equal("- - - -", menu.keypadTextHolder.text);
+        Assert.Equal(menuStep.GameKeypad, menu.currentMenuStep);
+
+        // Cancel closes it; it opens again while unsolved.
+        LevelScene.Tap(KeyCode.Space);
+        Assert.Equal(menuStep.GamePlay, menu.currentMenuStep);
+        Assert.True(GameLogic.IsInputEnabled);
+        Assert.False(menu.LevelKeypad.activeSelf);
+        Assert.Empty(Engine.Exceptions);
+    }
+}
