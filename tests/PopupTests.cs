@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>A level as the game holds it: the kept managers with MenuController's popups, one frame run in GamePlay.</summary>
-static class LevelScene
+static class PopupLevel
 {
     public static MenuController menu;
 
@@ -32,6 +32,7 @@ static class LevelScene
         menu = MenuController.Instance;
         foreach (string f in new[] { "PausePopup", "LevelFailed", "LevelKeypad", "panelSound", "panelControls", "assignPanel" }) { var popup = UI(f); popup.SetActive(false); menu.Set(f, popup); }
         menu.headerControllerType = UI<TextMeshProUGUI>();
+        menu.assignButtonName = UI<TextMeshProUGUI>();
         menu.keypadTextHolder = UI<TextMeshProUGUI>();
         menu.selectedButton = Color.yellow;
         for (int i = 0; i < 5; i++)
@@ -82,17 +83,17 @@ public class PopupTests
     [Fact]
     public void StopBackPausesTheLevelAndResumesIt()
     {
-        LevelScene.Start();
-        MenuController menu = LevelScene.menu;
+        PopupLevel.Start();
+        MenuController menu = PopupLevel.menu;
 
-        LevelScene.Tap(KeyCode.Escape);
+        PopupLevel.Tap(KeyCode.Escape);
         Assert.Equal(menuStep.GamePause, menu.currentMenuStep);
         Assert.Equal(0f, Time.timeScale);
         Assert.False(GameLogic.IsMoveInputEnabled);
         Assert.Equal(Vector3.one, menu.PausePopup.transform.localScale);
         Assert.True(menu.pauseButtons[2].colorFadeIn);
 
-        LevelScene.Tap(KeyCode.Escape);
+        PopupLevel.Tap(KeyCode.Escape);
         Assert.Equal(menuStep.GamePlay, menu.currentMenuStep);
         Assert.Equal(1f, Time.timeScale);
         Assert.True(GameLogic.IsMoveInputEnabled);
@@ -104,42 +105,42 @@ public class PopupTests
     [Fact]
     public void PausePanelsOpenAndChangeByKeysAndPointer()
     {
-        LevelScene.Start();
-        MenuController menu = LevelScene.menu;
-        LevelScene.Tap(KeyCode.Escape);
+        PopupLevel.Start();
+        MenuController menu = PopupLevel.menu;
+        PopupLevel.Tap(KeyCode.Escape);
 
         // Moving over a pause button previews its panel: up from resume is controls, up again is sound.
-        LevelScene.Tap(KeyCode.UpArrow);
+        PopupLevel.Tap(KeyCode.UpArrow);
         Assert.True(menu.panelControls.activeSelf);
-        LevelScene.Tap(KeyCode.UpArrow);
+        PopupLevel.Tap(KeyCode.UpArrow);
         Assert.True(menu.panelSound.activeSelf);
         Assert.False(menu.panelControls.activeSelf);
 
         // Right enters the sound rows on the master row's decrease cell; accept lowers the volume one step.
-        LevelScene.Tap(KeyCode.RightArrow);
+        PopupLevel.Tap(KeyCode.RightArrow);
         Assert.Equal(Color.yellow, menu.soundParts[0].selectImage.color);
         float master = SettingsController.Instance.OnGetSoundVolume(SoundVolumeType.Master);
-        LevelScene.Tap(KeyCode.Return);
+        PopupLevel.Tap(KeyCode.Return);
         float lowered = SettingsController.Instance.OnGetSoundVolume(SoundVolumeType.Master);
         Assert.True(lowered < master);
         Assert.Equal(lowered + "%", menu.soundParts[0].textField.text);
 
         // The pointer on the increase cell raises it back.
-        LevelScene.Hover(menu.soundParts[1].selectImage);
-        LevelScene.Click(menu.soundParts[1].selectImage);
+        PopupLevel.Hover(menu.soundParts[1].selectImage);
+        PopupLevel.Click(menu.soundParts[1].selectImage);
         Assert.Equal(master, SettingsController.Instance.OnGetSoundVolume(SoundVolumeType.Master));
 
         // Left from the decrease cell leaves the rows: down moves the pause buttons again.
-        LevelScene.Tap(KeyCode.LeftArrow);
-        LevelScene.Tap(KeyCode.LeftArrow);
-        LevelScene.Tap(KeyCode.DownArrow);
+        PopupLevel.Tap(KeyCode.LeftArrow);
+        PopupLevel.Tap(KeyCode.LeftArrow);
+        PopupLevel.Tap(KeyCode.DownArrow);
         Assert.True(menu.panelControls.activeSelf);
         Assert.True(menu.pauseButtons[1].colorFadeIn);
 
         // The pointer on resume closes the menu.
-        LevelScene.Hover(menu.pauseButtons[2]);
+        PopupLevel.Hover(menu.pauseButtons[2]);
         Assert.False(menu.panelControls.activeSelf);
-        LevelScene.Click(menu.pauseButtons[2]);
+        PopupLevel.Click(menu.pauseButtons[2]);
         Engine.RunSeconds(0.3f);
         Assert.Equal(menuStep.GamePlay, menu.currentMenuStep);
         Assert.False(menu.PausePopup.activeSelf);
@@ -149,11 +150,11 @@ public class PopupTests
     [Fact]
     public void PauseRestartsTheLevelByKeysAndReturnsToTheMainMenuByPointer()
     {
-        LevelScene.Start();
-        MenuController menu = LevelScene.menu;
-        LevelScene.Tap(KeyCode.Escape);
-        LevelScene.Tap(KeyCode.DownArrow);
-        LevelScene.Tap(KeyCode.Return);
+        PopupLevel.Start();
+        MenuController menu = PopupLevel.menu;
+        PopupLevel.Tap(KeyCode.Escape);
+        PopupLevel.Tap(KeyCode.DownArrow);
+        PopupLevel.Tap(KeyCode.Return);
         Engine.RunSeconds(1f);
         Assert.True(GameCamera.Instance == null);
         Assert.Equal("level_Z0L0", SceneManager.GetActiveScene().name);
@@ -161,8 +162,8 @@ public class PopupTests
         Assert.Equal(menuStep.GamePlay, menu.currentMenuStep);
         Assert.False(menu.LoadingScreen.activeSelf);
 
-        LevelScene.Tap(KeyCode.Escape);
-        LevelScene.Click(menu.pauseButtons[4]);
+        PopupLevel.Tap(KeyCode.Escape);
+        PopupLevel.Click(menu.pauseButtons[4]);
         Engine.RunSeconds(1f);
         Assert.Equal("mainMenu", SceneManager.GetActiveScene().name);
         Assert.Equal(menuStep.MainMenu, menu.currentMenuStep);
@@ -173,8 +174,8 @@ public class PopupTests
     [Fact]
     public void ThePlayerInAGoalZoneFailsTheLevelAndTheKeysRestartIt()
     {
-        LevelScene.Start();
-        MenuController menu = LevelScene.menu;
+        PopupLevel.Start();
+        MenuController menu = PopupLevel.menu;
         var zone = SceneKit.Make<TrigerTouch>();
         zone.AudioImpact = zone.gameObject.AddComponent<AudioSource>();
         zone.Activate();
@@ -191,12 +192,12 @@ public class PopupTests
         Assert.Equal(Vector3.one, menu.LevelFailed.transform.localScale);
 
         // Down and up move between exit and restart; accept on restart loads the level again.
-        LevelScene.Tap(KeyCode.DownArrow);
+        PopupLevel.Tap(KeyCode.DownArrow);
         Assert.True(menu.gameOverButtons[1].fadeIn);
-        LevelScene.Tap(KeyCode.UpArrow);
+        PopupLevel.Tap(KeyCode.UpArrow);
         Assert.True(menu.gameOverButtons[0].fadeIn);
         Assert.False(menu.gameOverButtons[1].fadeIn);
-        LevelScene.Tap(KeyCode.Return);
+        PopupLevel.Tap(KeyCode.Return);
         Engine.RunSeconds(1f);
         Assert.True(GameCamera.Instance == null);
         Assert.Equal("level_Z0L0", SceneManager.GetActiveScene().name);
@@ -207,7 +208,7 @@ public class PopupTests
         menu.OnShowLevelFailed();
         Engine.RunSeconds(0.3f);
         Assert.True(menu.LevelFailed.activeSelf);
-        LevelScene.Click(menu.gameOverButtons[1]);
+        PopupLevel.Click(menu.gameOverButtons[1]);
         Engine.RunSeconds(1f);
         Assert.Equal("mainMenu", SceneManager.GetActiveScene().name);
         Assert.False(menu.LevelFailed.activeSelf);
@@ -228,8 +229,8 @@ public class PopupTests
     [Fact]
     public void TheRightCodeByPointerOpensTheKeypadsCallbackAndCloses()
     {
-        LevelScene.Start();
-        MenuController menu = LevelScene.menu;
+        PopupLevel.Start();
+        MenuController menu = PopupLevel.menu;
         Keypad pad = Keypad(true);
         pad.OnAssignCustomCode(new List<int> { 3, 0, 7, 1 });
         int calls = 0;
@@ -242,7 +243,7 @@ public class PopupTests
         Assert.False(GameLogic.IsInputEnabled);
         Assert.True(menu.gameKeypadButtons[4].fadeIn);
 
-        foreach (int key in new[] { 2, 10, 6, 0 }) LevelScene.Click(menu.gameKeypadButtons[key]);
+        foreach (int key in new[] { 2, 10, 6, 0 }) PopupLevel.Click(menu.gameKeypadButtons[key]);
         Assert.Equal("3 0 7 1", menu.keypadTextHolder.text);
         Assert.Equal(0, calls);
         Engine.RunSeconds(0.5f);
@@ -261,8 +262,8 @@ public class PopupTests
     [Fact]
     public void KeypadKeysTypeEraseClearAWrongCodeAndCancel()
     {
-        LevelScene.Start();
-        MenuController menu = LevelScene.menu;
+        PopupLevel.Start();
+        MenuController menu = PopupLevel.menu;
         Keypad pad = Keypad(false);
         string code = pad.Get<string>("combination");
         Assert.Matches("^[0-9] [0-9] [0-9] [0-9]$", code);
@@ -271,27 +272,27 @@ public class PopupTests
         Engine.RunSeconds(0.3f);
 
         // Accept types the selected key (5); right wraps from the last column to the first (4).
-        LevelScene.Tap(KeyCode.Return);
-        LevelScene.Tap(KeyCode.RightArrow);
-        LevelScene.Tap(KeyCode.RightArrow);
-        LevelScene.Tap(KeyCode.Return);
+        PopupLevel.Tap(KeyCode.Return);
+        PopupLevel.Tap(KeyCode.RightArrow);
+        PopupLevel.Tap(KeyCode.RightArrow);
+        PopupLevel.Tap(KeyCode.Return);
         Assert.Equal("5 4 - -", menu.keypadTextHolder.text);
         // Down twice reaches the bottom row; left to its first column, backspace.
-        LevelScene.Tap(KeyCode.DownArrow);
-        LevelScene.Tap(KeyCode.DownArrow);
-        LevelScene.Tap(KeyCode.Return);
+        PopupLevel.Tap(KeyCode.DownArrow);
+        PopupLevel.Tap(KeyCode.DownArrow);
+        PopupLevel.Tap(KeyCode.Return);
         Assert.Equal("5 - - -", menu.keypadTextHolder.text);
 
         // A full wrong code blinks and clears.
         string wrong = code == "5 1 1 1" ? "5 2 2 2" : "5 1 1 1";
-        foreach (char digit in wrong.Substring(2).Replace(" ", "")) LevelScene.Click(menu.gameKeypadButtons[digit - '1']);
+        foreach (char digit in wrong.Substring(2).Replace(" ", "")) PopupLevel.Click(menu.gameKeypadButtons[digit - '1']);
         Assert.Equal(wrong, menu.keypadTextHolder.text);
         Engine.RunSeconds(0.5f);
         Assert.Equal("- - - -", menu.keypadTextHolder.text);
         Assert.Equal(menuStep.GameKeypad, menu.currentMenuStep);
 
         // Cancel closes it; it opens again while unsolved.
-        LevelScene.Tap(KeyCode.Space);
+        PopupLevel.Tap(KeyCode.Space);
         Assert.Equal(menuStep.GamePlay, menu.currentMenuStep);
         Assert.True(GameLogic.IsInputEnabled);
         Assert.False(menu.LevelKeypad.activeSelf);
