@@ -47,6 +47,9 @@ static class PopupLevel
             over.onOver.AddListener((m, s) => menu.OnSelectGameOverButton(m));
             over.onClick.AddListener((m, s) => menu.OnActivateGameOverButton(m));
         }
+        var exit = Button(menu.gameCompletedButtons, 0);
+        exit.onOver.AddListener((m, s) => menu.OnSelectGameCompletedButton(m));
+        exit.onClick.AddListener((m, s) => menu.OnActivateGameCompletedButton(m));
         for (int r = 0; r < 4; r++)
             for (int c = 0; c < 3; c++)
             {
@@ -296,6 +299,28 @@ public class PopupTests
         Assert.Equal(menuStep.GamePlay, menu.currentMenuStep);
         Assert.True(GameLogic.IsInputEnabled);
         Assert.False(menu.LevelKeypad.activeSelf);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void TheCompletedPanelClosesToTheMainMenuByKeysAndByPointer()
+    {
+        PopupLevel.Start();
+        MenuController menu = PopupLevel.menu;
+        menu.OnShowLevelCompleted(10f, 0, 1);
+        Engine.RunSeconds(1.5f);
+        PopupLevel.Tap(KeyCode.Return);
+        Engine.RunSeconds(1f);
+        Assert.Equal("mainMenu", SceneManager.GetActiveScene().name);
+        Assert.False(menu.LevelCompleted.activeSelf);
+
+        menu.OnShowLevelCompleted(10f, 0, 1);
+        Engine.RunSeconds(1.5f);
+        PopupLevel.Hover(menu.gameCompletedButtons[0]);
+        Assert.True(menu.gameCompletedButtons[0].fadeIn);
+        PopupLevel.Click(menu.gameCompletedButtons[0]);
+        Assert.False(menu.LevelCompleted.activeSelf);
+        Assert.True(menu.LoadingScreen.activeSelf);
         Assert.Empty(Engine.Exceptions);
     }
 }
