@@ -2,6 +2,7 @@
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -16,12 +17,18 @@ static class PopupLevel
     static GameObject UI(string name) { var go = MenuScene.UI(name); go.transform.SetParent(menu.transform, false); return go; }
     static T UI<T>() where T : Component => UI(typeof(T).Name).AddComponent<T>();
 
-    static SimpleButton Button(List<SimpleButton> list, int main, int sub = 0)
+    /// <summary>A grid of buttons whose pointer events reach MenuController as the scene wires them.</summary>
+    static void Buttons(List<SimpleButton> list, int rows, int cols, UnityAction<int, int> over, UnityAction<int, int> click)
     {
-        var b = UI<SimpleButton>();
-        b.mainIndex = main; b.subIndex = sub; b.onOver = new InputButton(); b.onClick = new InputButton();
-        list.Add(b);
-        return b;
+        for (int r = 0; r < rows; r++)
+            for (int c = 0; c < cols; c++)
+            {
+                var b = UI<SimpleButton>();
+                b.mainIndex = r; b.subIndex = c; b.onOver = new InputButton(); b.onClick = new InputButton();
+                b.onOver.AddListener(over);
+                b.onClick.AddListener(click);
+                list.Add(b);
+            }
     }
 
     public static void Start()
@@ -35,28 +42,10 @@ static class PopupLevel
         menu.assignButtonName = UI<TextMeshProUGUI>();
         menu.keypadTextHolder = UI<TextMeshProUGUI>();
         menu.selectedButton = Color.yellow;
-        for (int i = 0; i < 5; i++)
-        {
-            var pause = Button(menu.pauseButtons, i);
-            pause.onOver.AddListener((m, s) => menu.OnSelectPauseButton(m));
-            pause.onClick.AddListener((m, s) => menu.OnActivatePauseButton(m));
-        }
-        for (int i = 0; i < 2; i++)
-        {
-            var over = Button(menu.gameOverButtons, i);
-            over.onOver.AddListener((m, s) => menu.OnSelectGameOverButton(m));
-            over.onClick.AddListener((m, s) => menu.OnActivateGameOverButton(m));
-        }
-        var exit = Button(menu.gameCompletedButtons, 0);
-        exit.onOver.AddListener((m, s) => menu.OnSelectGameCompletedButton(m));
-        exit.onClick.AddListener((m, s) => menu.OnActivateGameCompletedButton(m));
-        for (int r = 0; r < 4; r++)
-            for (int c = 0; c < 3; c++)
-            {
-                var key = Button(menu.gameKeypadButtons, r, c);
-                key.onOver.AddListener(menu.OnSelectKeypadButton);
-                key.onClick.AddListener(menu.OnActivateKeypadFromKey);
-            }
+        Buttons(menu.pauseButtons, 5, 1, (m, s) => menu.OnSelectPauseButton(m), (m, s) => menu.OnActivatePauseButton(m));
+        Buttons(menu.gameOverButtons, 2, 1, (m, s) => menu.OnSelectGameOverButton(m), (m, s) => menu.OnActivateGameOverButton(m));
+        Buttons(menu.gameCompletedButtons, 1, 1, (m, s) => menu.OnSelectGameCompletedButton(m), (m, s) => menu.OnActivateGameCompletedButton(m));
+        Buttons(menu.gameKeypadButtons, 4, 3, menu.OnSelectKeypadButton, menu.OnActivateKeypadFromKey);
         for (int r = 0; r < 3; r++)
             for (int c = 1; c < 3; c++)
             {
@@ -222,7 +211,7 @@ public class PopupTests
     {
         var pad = SceneKit.Make<Keypad>();
         pad.Set("maxSymbols", 4).Set("customCodeAssign", custom);
-        pad.onCallback = new UnityEngine.Events.UnityEvent();
+        pad.onCallback = new UnityEvent();
         pad.keyPress = pad.keyWrong = pad.keyCorrect = new AudioClip("key", 0.1f);
         // The grid's buttons in list order: 1-9, then backspace, 0 and an unused key.
         for (int i = 0; i < 11; i++) pad.keyData.Add(new Keypad.KeypadValue { index = i, str = i < 9 ? (i + 1).ToString() : i == 9 ? "-" : "0" });
@@ -280,7 +269,7 @@ public class PopupTests
         PopupLevel.Tap(KeyCode.RightArrow);
         PopupLevel.Tap(KeyCode.Return);
         Assert.Equal("5 4 - -", menu.keypadTextHolder.text);
-        // Down twice reaches the bottom row; left to its first column, backspace.
+        // Down twice reaches backspace, below 4.
         PopupLevel.Tap(KeyCode.DownArrow);
         PopupLevel.Tap(KeyCode.DownArrow);
         PopupLevel.Tap(KeyCode.Return);
@@ -299,6 +288,8 @@ public class PopupTests
         Assert.Equal(menuStep.GamePlay, menu.currentMenuStep);
         Assert.True(GameLogic.IsInputEnabled);
         Assert.False(menu.LevelKeypad.activeSelf);
+        pad.OnOpenKeypad();
+        Assert.Equal(menuStep.GameKeypad, menu.currentMenuStep);
         Assert.Empty(Engine.Exceptions);
     }
 
