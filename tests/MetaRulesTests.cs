@@ -47,6 +47,36 @@ public class MetaRulesTests
         Assert.Empty(Engine.Exceptions);
     }
 
+    /// <summary>The outfit MenuController holds; the pumpkin head object.</summary>
+    static GameObject Pumpkin()
+    {
+        var menu = SceneKit.Make<MenuController>().Activate();
+        var pumpkin = new GameObject("Pumpkin");
+        SceneKit.Make<PlayerOutfit>("Outfit", menu.transform).Set("RobotHead", new GameObject("Robot")).Set("PumkinHead", pumpkin).Activate();
+        Engine.Step();
+        return pumpkin;
+    }
+
+    [Fact]
+    public void ThePumpkinHeadShowsOnceAppliedAndAtTheNextStart()
+    {
+        SceneKit.Fresh();
+        string saves = Application.persistentDataPath;
+        SettingsController settings = Settings();
+        GameObject pumpkin = Pumpkin();
+        Assert.False(pumpkin.activeSelf);
+        Assert.Equal(LocalizationManager.OnGetValue("MAIN_ON"), settings.OnGetPumpkinStr(true));
+        Assert.False(pumpkin.activeSelf);
+        settings.OnChangeOther();
+        Assert.True(pumpkin.activeSelf);
+
+        Engine.Reset();
+        Application.persistentDataPath = saves;
+        Settings();
+        Assert.True(Pumpkin().activeSelf);
+        Assert.Empty(Engine.Exceptions);
+    }
+
     [Fact]
     public void ProgressKeepsTheBestCountItemsAndRobotsAcrossARestartAndResets()
     {
