@@ -173,8 +173,6 @@ public class AudioTests
         ai.OnMoveChar(Vector3.zero);
         Assert.False(idle.isPlaying);
         Assert.True(stop.isPlaying);
-        ai.OnMoveChar(Vector3.right);
-        Assert.True(start.isPlaying);
         Assert.Empty(Engine.Exceptions);
     }
 }

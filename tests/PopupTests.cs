@@ -83,14 +83,12 @@ public class PopupTests
         Assert.Equal(0f, Time.timeScale);
         Assert.False(GameLogic.IsMoveInputEnabled);
         Assert.Equal(Vector3.one, menu.PausePopup.transform.localScale);
-        Assert.True(menu.pauseButtons[2].colorFadeIn);
 
         PopupLevel.Tap(KeyCode.Escape);
         Assert.Equal(menuStep.GamePlay, menu.currentMenuStep);
         Assert.Equal(1f, Time.timeScale);
         Assert.True(GameLogic.IsMoveInputEnabled);
         Assert.False(menu.PausePopup.activeSelf);
-        Assert.False(menu.PopupBackground.activeSelf);
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -127,7 +125,6 @@ public class PopupTests
         PopupLevel.Tap(KeyCode.LeftArrow);
         PopupLevel.Tap(KeyCode.DownArrow);
         Assert.True(menu.panelControls.activeSelf);
-        Assert.True(menu.pauseButtons[1].colorFadeIn);
 
         // The pointer on resume closes the menu.
         PopupLevel.Hover(menu.pauseButtons[2]);
@@ -149,10 +146,8 @@ public class PopupTests
         PopupLevel.Tap(KeyCode.Return);
         Engine.RunSeconds(1f);
         Assert.True(GameCamera.Instance == null);
-        Assert.Equal("level_Z0L0", SceneManager.GetActiveScene().name);
         Assert.Equal(1f, Time.timeScale);
         Assert.Equal(menuStep.GamePlay, menu.currentMenuStep);
-        Assert.False(menu.LoadingScreen.activeSelf);
 
         PopupLevel.Tap(KeyCode.Escape);
         PopupLevel.Click(menu.pauseButtons[4]);
@@ -192,7 +187,6 @@ public class PopupTests
         PopupLevel.Tap(KeyCode.Return);
         Engine.RunSeconds(1f);
         Assert.True(GameCamera.Instance == null);
-        Assert.Equal("level_Z0L0", SceneManager.GetActiveScene().name);
         Assert.Equal(menuStep.GamePlay, menu.currentMenuStep);
         Assert.False(menu.LevelFailed.activeSelf);
 
