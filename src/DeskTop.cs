@@ -53,12 +53,13 @@ public class DeskTop : MonoBehaviour
 			}
 		}
 		totalWeight = num;
-		// A countdown is started only when none is running.
+		// A countdown is started only when none is running, and dropped only when the weight falls
+		// below the limit.
 		if (totalWeight >= maxWeightHold && randomBreakTime < 0f)
 		{
 			randomBreakTime = UnityEngine.Random.Range(0.4f, 1f);
 		}
-		else
+		else if (totalWeight < maxWeightHold)
 		{
 			randomBreakTime = -1f;
 		}

@@ -189,7 +189,7 @@ public class TargetSpotControler : MonoBehaviour
     public void DidPickUpTarget(GameObject obj)
     {
         // Picking up an object in the zone during the countdown sets it to -1, so the check ends
-        // without counting.
+        // without counting, and the counter stops waiting.
         if(currentTimeCountdown > 0)
         {
             foreach (var variable in activeObjectsInZone)
@@ -197,6 +197,10 @@ public class TargetSpotControler : MonoBehaviour
                 if (variable.gameObject == obj)
                 {
                     currentTimeCountdown = -1;
+                    if (targetCounter != null)
+                    {
+                        targetCounter.OnSetLoadingState(false);
+                    }
                     return;
                 }
             }
