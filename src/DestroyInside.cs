@@ -95,9 +95,11 @@ public class DestroyInside : MonoBehaviour
 
 	private void OnTriggerExit(Collider other)
 	{
-		if (objInside.Contains(other.gameObject))
+		// The object listed at enter: the rigidbody's, when it carries the Int_ tag.
+		GameObject leaving = (other.attachedRigidbody != null && other.attachedRigidbody.tag.Contains("Int_")) ? other.attachedRigidbody.gameObject : other.gameObject;
+		if (objInside.Contains(leaving))
 		{
-			objInside.Remove(other.gameObject);
+			objInside.Remove(leaving);
 		}
 		if (other.gameObject == dontDestroy)
 		{

@@ -245,4 +245,196 @@ public class PropTests : IDisposable
         Assert.Equal("1", counter.Get<TextMeshPro>("numberCounter").text);
         Assert.False(counter.Get<bool>("waitingForInfo"));
     }
+
+    // ---- J32 Triggers ----
+    DestroyInside Shredder(GameObject robot, Action robotLeft)
+    {
+        var light = Parts.On<Light>("FailLight");
+        light.enabled = false;
+        var shredder = SceneKit.Make<DestroyInside>();
+        shredder.dontDestroy = robot;
+        shredder.failParticle = Parts.On<ParticleSystem>("Fail");
+        shredder.failLight = light;
+        shredder.failSound = shredder.gameObject.AddComponent<AudioSource>();
+        shredder.onRemoveDontDestroyCallback = Parts.Event(robotLeft);
+        shredder.onRemoveDontDestroyCallbackObj = new GameObjectEvent();
+        return shredder.Activate();
+    }
+    static Collider Crate(string name)
+    {
+        var crate = Parts.Go(name);
+        crate.tag = "Int_box";
+        crate.AddComponent<Rigidbody>();
+        return Parts.Go("Mesh", default, crate.transform).AddComponent<BoxCollider>();
+    }
+
+    [Fact]
+    public void TheShredderDestroysWhatIsInside()
+    {
+        Parts.Tasks();
+        int robotLeft = 0;
+        var robot = Parts.Item("Robot", Vector3.zero, "Int_robot");
+        var shredder = Shredder(robot.gameObject, () => robotLeft++);
+        var crate = Crate("Crate");
+        var bolt = Parts.On<BoxCollider>("Bolt");
+        bolt.tag = "Int_bolt";
+        var reach = Parts.On<SphereCollider>("Reach");
+        reach.tag = "Player_Search";
+        foreach (Collider c in new[] { robot, crate, crate, bolt, reach }) shredder.SendMessage("OnTriggerEnter", c);
+
+        shredder.OnDestroyNotNeeded();
+        Assert.Contains(log, l => l.Contains("[BlowItemsAny] & amount[2]"));
+        Assert.True(shredder.failLight.enabled);
+        Engine.RunSeconds(0.5f);
+        Assert.False(shredder.failLight.enabled);
+        Assert.True(crate == null && bolt == null);
+        Assert.True(robot != null && reach != null);
+        shredder.SendMessage("OnTriggerExit", robot);
+        Assert.Equal(1, robotLeft);
+    }
+
+    [Fact]
+    public void AnItemThatLeftByItsChildColliderIsSpared()
+    {
+        var shredder = Shredder(Parts.Go("Robot"), () => { });
+        var crate = Crate("Crate");
+        shredder.SendMessage("OnTriggerEnter", crate);
+        shredder.SendMessage("OnTriggerExit", crate);
+        shredder.OnDestroyNotNeeded();
+        Engine.RunSeconds(0.5f);
+        Assert.True(crate != null);
+        Assert.False(shredder.failLight.enabled);
+    }
+
+    [Fact]
+    public void CTriggerFiltersTagsAndObjectsThenGoes()
+    {
+        var wanted = Parts.Item("Key", Vector3.zero, "Int_key");
+        var stranger = Parts.Item("Stranger", Vector3.zero, "Int_box");
+        var player = Parts.Item("Player", Vector3.zero, "Player");
+        var entered = new List<GameObject>();
+        var exits = 0;
+        var trigger = SceneKit.Make<CTrigger>();
+        trigger.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+        trigger.collideWithTags.Add("Int_key");
+        trigger.collideWithTags.Add("Player");
+        trigger.ignoreTags.Add("Player");
+        trigger.onCallback = new UnityEvent();
+        trigger.onCallbackObj = new GameObjectEvent();
+        trigger.onCallbackObj.AddListener(entered.Add);
+        trigger.Set("onCallbackExit", Parts.Event(() => exits++)).Set("onCallbackExitObj", new GameObjectEvent());
+        trigger.canDestroyOnTrigger = false;
+        trigger.Activate();
+        foreach (var c in new[] { player, stranger, wanted }) trigger.SendMessage("OnTriggerEnter", c);
+        Assert.Equal(new List<GameObject> { wanted.gameObject }, entered);
+        trigger.SendMessage("OnTriggerExit", stranger);
+        Assert.Equal(0, exits);
+        trigger.SendMessage("OnTriggerExit", player);
+        Assert.Equal(1, exits);
+
+        trigger.canDestroyOnTrigger = true;
+        trigger.SendMessage("OnTriggerEnter", wanted);
+        Assert.False(trigger.GetComponent<Collider>().enabled);
+        Engine.Step();
+        Assert.True(trigger == null);
+    }
+
+    [Fact]
+    public void CTriggerSpecIgnoresWhatWasInsideAtTheStart()
+    {
+        var resting = Crate("Resting");
+        var thrown = Crate("Thrown");
+        var other = Parts.Item("Ball", Vector3.zero, "Int_ball");
+        var seen = new List<GameObject>();
+        var enter = new GameObjectEvent();
+        enter.AddListener(seen.Add);
+        var spec = SceneKit.Make<CTriggerSpec>().Set("acceptOnlyTags", new List<string> { "Int_box" }).Set("onCallbackObj", enter)
+            .Set("onCallback", new UnityEvent()).Set("ignoreAwakeObjects", true).Activate();
+        spec.SendMessage("OnTriggerEnter", resting);
+        Engine.Run(2);
+        foreach (var c in new[] { resting, thrown, other }) spec.SendMessage("OnTriggerEnter", c);
+        Assert.Equal(new List<GameObject> { thrown.attachedRigidbody.gameObject }, seen);
+    }
+
+    [Fact]
+    public void CColliderNeedsAHardEnoughImpact()
+    {
+        var freed = Parts.Item("Shelf", Vector3.zero).attachedRigidbody;
+        freed.isKinematic = true;
+        int hits = 0;
+        var axis = new List<float>();
+        var col = SceneKit.Make<CCollider>();
+        col.onCallback = Parts.Event(() => hits++);
+        col.onCallbackFloat = new FloatObjectEvent();
+        col.onCallbackFloat.AddListener((go, v) => axis.Add(v));
+        col.impactForceReq = 4f;
+        col.ShowAdvanced = true;
+        col.features.kinematicObjects.Add(freed);
+        col.Activate();
+        var ball = Parts.Item("Ball", Vector3.up);
+        col.SendMessage("OnCollisionEnter", Hit(ball, new Vector3(1.9f, 0f, 0f)));
+        Assert.Equal(0, hits);
+        Assert.True(freed.isKinematic);
+        col.SendMessage("OnCollisionEnter", Hit(ball, new Vector3(0f, 2.1f, 0f)));
+        Assert.Equal(1, hits);
+        Assert.Equal(new List<float> { 0f }, axis);
+        Assert.False(freed.isKinematic);
+
+        // Without a threshold a player always counts, anything else needs some speed.
+        col.impactForceReq = 0f;
+        col.SendMessage("OnCollisionEnter", Hit(ball, new Vector3(0.2f, 0f, 0f)));
+        col.SendMessage("OnCollisionEnter", Hit(Parts.Item("Player", Vector3.up, "Player"), Vector3.zero));
+        Assert.Equal(2, hits);
+    }
+
+    [Fact]
+    public void RelaysPassWhatEntersAndLeaves()
+    {
+        var ball = Parts.Item("Ball", Vector3.zero);
+        var flags = new List<bool>();
+        var flag = SceneKit.Make<CFlag>();
+        flag.interactObjects.Add(ball.gameObject);
+        flag.callback = new CFlag.BoolEvent();
+        flag.callback.AddListener(flags.Add);
+        flag.Activate();
+        flag.SendMessage("OnTriggerEnter", Parts.On<BoxCollider>("Other"));
+        flag.SendMessage("OnTriggerEnter", ball);
+        flag.SendMessage("OnTriggerExit", ball);
+        Assert.Equal(new List<bool> { true, false }, flags);
+
+        var pull = SceneKit.Make<SafePullCheck>().Activate();
+        pull.SendMessage("OnTriggerEnter", ball);
+        Assert.True(pull.doesContainCollider(ball));
+        pull.SendMessage("OnTriggerExit", ball);
+        Assert.False(pull.doesContainCollider(ball));
+
+        CTriggerSimple from = null;
+        var simpleEvent = new ColliderEvent();
+        simpleEvent.AddListener((c, t) => from = t);
+        var simple = SceneKit.Make<CTriggerSimple>().Set("onCallbackObj", simpleEvent).Set("onCallbackExitObj", new ColliderEvent()).Activate();
+        simple.SendMessage("OnTriggerEnter", ball);
+        Assert.Same(simple, from);
+    }
+
+    [Fact]
+    public void CFadeFadesOutAndBackIn()
+    {
+        var wall = Parts.Mesh(Parts.Go("Wall"));
+        var fade = SceneKit.Make<CFade>();
+        fade.fadeObject = wall.gameObject;
+        fade.mat_alpha = 0.8f;
+        fade.mat_metallic = 0.5f;
+        fade.mat_smooth = 0.3f;
+        fade.Activate();
+        fade.OnFadeOut();
+        Engine.RunSeconds(0.4f);
+        Assert.InRange(wall.sharedMaterial.color.a, 0.35f, 0.45f);
+        Engine.RunSeconds(0.5f);
+        Assert.Equal(0f, wall.sharedMaterial.color.a);
+        Assert.Equal(0f, wall.sharedMaterial.GetFloat("_Metallic"));
+        fade.OnFadeIn();
+        Engine.RunSeconds(0.9f);
+        Assert.Equal(0.8f, wall.sharedMaterial.color.a);
+        Assert.Equal(0.3f, wall.sharedMaterial.GetFloat("_Glossiness"));
+    }
 }
