@@ -437,4 +437,112 @@ public class PropTests : IDisposable
         Assert.Equal(0.8f, wall.sharedMaterial.color.a);
         Assert.Equal(0.3f, wall.sharedMaterial.GetFloat("_Glossiness"));
     }
+
+    // ---- J33 Screens and props ----
+    [Fact]
+    public void TheTutorialScreenTypesItsLinesUntilAHardHit()
+    {
+        Parts.Localisation();
+        var player = Parts.Player();
+        var lcd = SceneKit.Make<DisplayLCD>();
+        var screen = Parts.Mesh(lcd.gameObject, 2).sharedMaterials[1];
+        lcd.LCDText = Parts.On<TextMeshPro>("Text");
+        lcd.Activate();
+        Engine.RunSeconds(3.2f);
+        Assert.Equal(LocalizationManager.OnGetValue("SCENE_1"), lcd.LCDText.text);
+        Assert.InRange(lcd.LCDText.maxVisibleCharacters, 1, 5);
+
+        // Three lines typed, then it waits for a jump inside its field.
+        Engine.RunSeconds(15f);
+        Assert.EndsWith(LocalizationManager.OnGetValue("SCENE_3"), lcd.LCDText.text);
+        player.Set("charJump", true);
+        Engine.Run(3);
+        Assert.EndsWith(LocalizationManager.OnGetValue("SCENE_3"), lcd.LCDText.text);
+        lcd.OnPlayerEnterField(true);
+        Engine.Run(3);
+        Assert.EndsWith(LocalizationManager.OnGetValue("SCENE_4"), lcd.LCDText.text);
+
+        var ball = Parts.Item("Ball", Vector3.up);
+        lcd.SendMessage("OnCollisionEnter", Hit(ball, new Vector3(10f, 0f, 0f)));
+        Engine.RunSeconds(0.5f);
+        Assert.NotEqual("", lcd.LCDText.text);
+        lcd.SendMessage("OnCollisionEnter", Hit(ball, new Vector3(14f, 0f, 0f)));
+        Engine.RunSeconds(0.7f);
+        Assert.Equal("", lcd.LCDText.text);
+        Assert.Equal(new Color(0f, 0f, 0f), screen.GetColor("_EmissionColor"));
+        Engine.RunSeconds(10f);
+        Assert.Equal("", lcd.LCDText.text);
+    }
+
+    [Fact]
+    public void AHeldButtonSlidesTheMachineWithinItsLimits()
+    {
+        var body = Parts.Go("Body");
+        var machine = SceneKit.Make<MovableMachine>().Set("moveBody", body.transform).Set("minX", -1f).Set("maxX", 1.5f)
+            .Set("meshRendererLeft", Parts.Mesh(Parts.Go("Left"))).Set("meshRendererRight", Parts.Mesh(Parts.Go("Right")))
+            .Set("meshRendererCenter", Parts.Mesh(Parts.Go("Center"))).Activate();
+        var button = SceneKit.Make<GameButton>();
+        button.onCallbackHold = new UnityEvent();
+        button.onCallbackHold.AddListener(machine.OnMoveX_Positive);
+        button.Activate();
+        Engine.Step();
+        for (int i = 0; i < 60; i++) { button.InteractHold(); Engine.Step(); }
+        button.StopInteract();
+        float held = body.transform.localPosition.x;
+        Assert.InRange(held, 0.1f, 1.4f);
+        Assert.Equal(new Vector2(0f, 0.5f), machine.Get<MeshRenderer>("meshRendererLeft").material.mainTextureOffset);
+        Engine.RunSeconds(1f);
+        Assert.True(body.transform.localPosition.x > held);
+        Assert.Equal(Vector2.zero, machine.Get<MeshRenderer>("meshRendererLeft").material.mainTextureOffset);
+        Engine.RunSeconds(10f);
+        Assert.Equal(1.5f, body.transform.localPosition.x);
+    }
+
+    [Fact]
+    public void ABrokenTapeHangsOnASpringAndRingsOnce()
+    {
+        var holder = SceneKit.Make<TapeHolder>();
+        var lines = Parts.Go("Lines");
+        Parts.Go("L1", default, lines.transform).AddComponent<LineRenderer>();
+        holder.Set("lineRenderHolder", lines.transform).Set("audioSource", holder.gameObject.AddComponent<AudioSource>())
+            .Set("listOfClips", new List<AudioClip> { new AudioClip("rip", 1f) }).Activate();
+        var back = SceneKit.Make<Tape>("Back");
+        back.gameObject.AddComponent<SpringJoint>();
+        back.Activate();
+        var anchor = Parts.Item("Anchor", new Vector3(0f, 2f, 0f)).transform;
+        var tape = SceneKit.Make<Tape>("Tape").Set("connectionBack", back).Set("tapeHolder", holder).Set("lineRenderer", Parts.Line("TapeLine"));
+        tape.transform.position = new Vector3(1f, 0f, 0f);
+        tape.lineRenderTarget = anchor;
+        tape.Activate().SendMessage("OnJointBreak", 100f);
+
+        var spring = tape.GetComponent<SpringJoint>();
+        Assert.Same(anchor.GetComponent<Rigidbody>(), spring.connectedBody);
+        Assert.Equal(0.5f, spring.maxDistance);
+        Assert.Equal(new Vector3(1f, 0f, 0f), back.lineRenderTarget.position);
+        Assert.Same(back.lineRenderTarget.GetComponent<Rigidbody>(), back.GetComponent<SpringJoint>().connectedBody);
+        Assert.Equal(3, lines.transform.GetChild(0).GetComponent<LineRenderer>().numCapVertices);
+        Assert.True(holder.Get<AudioSource>("audioSource").isPlaying);
+        Engine.Run(3);
+        Assert.Equal(new Vector3(0f, 2f, 0f), tape.Get<LineRenderer>("lineRenderer").GetPosition(1));
+    }
+
+    [Fact]
+    public void AMadKeyboardGoesBlackThenShowsItsMessage()
+    {
+        var kb = SceneKit.Make<PCKeyboard>();
+        var text = Parts.On<TextMeshProUGUI>("Text");
+        text.transform.SetParent(Parts.Go("Screen").transform);
+        kb.Set("keyboardMat", new Material((Shader)null)).Set("screenMat", new Material((Shader)null)).Set("screenText", text)
+            .Set("possibleImages", new List<Vector2> { new Vector2(0f, 0.1f), new Vector2(0f, 0.2f) })
+            .Set("lineImages", new List<Vector2> { new Vector2(0.5f, 0.1f), new Vector2(0.5f, 0.2f) }).Activate();
+        Engine.Step();
+        kb.madAction = true;
+        Engine.Run(2);
+        Assert.False(text.transform.parent.gameObject.activeSelf);
+        Assert.Equal(0.5f, kb.Get<Material>("keyboardMat").mainTextureOffset.x);
+        Engine.RunSeconds(4f);
+        Assert.False(kb.madAction);
+        Assert.Equal("Hello", text.text);
+        Assert.Equal(new Vector2(0f, 0.75f), kb.Get<Material>("screenMat").mainTextureOffset);
+    }
 }
