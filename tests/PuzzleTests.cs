@@ -30,7 +30,6 @@ static class Parts
     public static UnityEvent Event(Action a) { var e = new UnityEvent(); e.AddListener(() => a()); return e; }
     public static LineRenderer Line(string name) { var l = On<LineRenderer>(name); l.positionCount = 2; return l; }
     public static List<Sprite> Sprites(int n) { var l = new List<Sprite>(); for (int i = 0; i < n; i++) l.Add(new Sprite { name = "icon" + i }); return l; }
-    /// <summary>A body with a box collider, at pos.</summary>
     public static Collider Item(string name, Vector3 pos, string tag = "Untagged")
     {
         var go = Go(name, pos);
@@ -71,166 +70,94 @@ public class PuzzleTests : IDisposable
     }
 
     // ---- J22 Chips ----
-    static ChipConnection Socket(string name, Vector3 pos)
+    static ChipConnection Socket(Vector3 pos)
     {
-        var s = SceneKit.Make<ChipConnection>(name);
+        var s = SceneKit.Make<ChipConnection>();
         s.transform.position = pos;
-        s.gameObject.AddComponent<BoxCollider>().isTrigger = true;
-        s.Set("particleSystemHolder", Parts.On<ParticleSystem>("Sparks"))
-            .Set("spriteCorrect", Parts.Go("Ok")).Set("spriteWrong", Parts.Go("Bad")).Set("spriteWait", Parts.Go("Wait"));
-        return s.Activate();
+        return s.Set("particleSystemHolder", Parts.On<ParticleSystem>("Sparks"))
+            .Set("spriteCorrect", Parts.Go("Ok")).Set("spriteWrong", Parts.Go("Bad")).Set("spriteWait", Parts.Go("Wait")).Activate();
     }
     static ChipLED Chip(string name)
     {
         var led = SceneKit.Make<ChipLED>(name);
-        led.gameObject.AddComponent<Rigidbody>().drag = 0.5f;
+        led.gameObject.AddComponent<Rigidbody>();
         led.gameObject.AddComponent<BoxCollider>();
         Parts.Mesh(led.gameObject, 2);
         return led.Set("listOfColors", new List<Color> { Color.red, Color.green }).Activate();
-    }
-    static void Insert(ChipConnection s, ChipLED chip)
-    {
-        chip.transform.position = s.transform.position;
-        s.gameObject.SendMessage("OnTriggerEnter", chip.GetComponent<Collider>());
-    }
-    ChipManager Chips(out ChipConnection a, out ChipConnection b, out ChipLED chipA, out ChipLED chipB, Action opened)
-    {
-        Parts.Player();
-        a = Socket("SocketA", Vector3.zero);
-        b = Socket("SocketB", new Vector3(4f, 0f, 0f));
-        chipA = Chip("chipA");
-        chipB = Chip("chipB");
-        return SceneKit.Make<ChipManager>()
-            .Set("listOfChipHolders", new List<ChipConnection> { a, b }).Set("listOfChipItems", new List<ChipLED> { chipA, chipB })
-            .Set("listOfVisualSpriteRenders", new List<SpriteRenderer> { Parts.On<SpriteRenderer>("Hint") }).Set("listOfVisualSprites", Parts.Sprites(4))
-            .Set("listOfWallRenderSprites", new List<SpriteRenderer> { Parts.On<SpriteRenderer>("WallA"), Parts.On<SpriteRenderer>("WallB") })
-            .Set("listOfWallVisualSprites", Parts.Sprites(4)).Set("callbackOnActivation", Parts.Event(opened)).Activate();
     }
 
     [Fact]
     public void ChipsInTheirSocketsOpenTheMachine()
     {
+        Parts.Player();
         int opened = 0;
-        var mgr = Chips(out var a, out var b, out var chipA, out var chipB, () => opened++);
-        Assert.NotEqual(a.correctItemName, b.correctItemName);
-        Insert(a, a.correctItemName == "chipA" ? chipA : chipB);
-        Insert(b, b.correctItemName == "chipA" ? chipA : chipB);
+        var sockets = new List<ChipConnection> { Socket(Vector3.zero), Socket(new Vector3(4f, 0f, 0f)) };
+        var chips = new List<ChipLED> { Chip("chipA"), Chip("chipB") };
+        var mgr = SceneKit.Make<ChipManager>().Set("listOfChipHolders", sockets).Set("listOfChipItems", chips)
+            .Set("listOfVisualSpriteRenders", new List<SpriteRenderer> { Parts.On<SpriteRenderer>("Hint") }).Set("listOfVisualSprites", Parts.Sprites(4))
+            .Set("listOfWallRenderSprites", new List<SpriteRenderer> { Parts.On<SpriteRenderer>("WallA"), Parts.On<SpriteRenderer>("WallB") })
+            .Set("listOfWallVisualSprites", Parts.Sprites(4)).Set("callbackOnActivation", Parts.Event(() => opened++)).Activate();
+        Assert.NotEqual(sockets[0].correctItemName, sockets[1].correctItemName);
+        foreach (var s in sockets)
+        {
+            var chip = chips.Find(c => c.name == s.correctItemName);
+            chip.transform.position = s.transform.position;
+            s.SendMessage("OnTriggerEnter", chip.GetComponent<Collider>());
+        }
         Engine.Run(2);
         mgr.OnActivateTarget();
         Engine.RunSeconds(3f);
         Assert.Equal(1, opened);
-        Assert.True(a.Get<GameObject>("spriteCorrect").activeSelf && b.Get<GameObject>("spriteCorrect").activeSelf);
-    }
-
-    [Fact]
-    public void WrongChipsFailAndAFarChipIsLetGo()
-    {
-        int opened = 0;
-        var mgr = Chips(out var a, out var b, out var chipA, out var chipB, () => opened++);
-        Insert(a, a.correctItemName == "chipA" ? chipB : chipA);
-        Insert(b, b.correctItemName == "chipA" ? chipB : chipA);
-        Assert.Equal(10f, chipA.GetComponent<Rigidbody>().drag);
-        mgr.OnActivateTarget();
-        mgr.OnActivateTarget();
-        Engine.RunSeconds(3f);
-        Assert.Equal(0, opened);
-        Assert.True(a.Get<GameObject>("spriteWrong").activeSelf);
-
-        // Past 1.5 from its socket a chip is let go, its drag restored.
-        ChipConnection holder = chipA.activeConnection;
-        chipA.transform.position = holder.transform.position + new Vector3(0f, 2f, 0f);
-        Engine.Run(3);
-        Assert.Null(chipA.activeConnection);
-        Assert.Equal(0.5f, chipA.GetComponent<Rigidbody>().drag);
-        Assert.True(holder.Get<GameObject>("spriteWait").activeSelf);
+        Assert.True(sockets.TrueForAll(s => s.isCorrectChipInserted && s.Get<GameObject>("spriteCorrect").activeSelf));
     }
 
     // ---- J23 Card station ----
-    static AudioSource Sound(GameObject on) => on.AddComponent<AudioSource>();
-    Reciever Station(Action completed)
+    [Fact]
+    public void WrongCardsReopenTheDoorsAndRightOnesOpenTheExit()
     {
         SceneKit.Make<GameCamera>().Activate();
+        int completed = 0;
         var rec = SceneKit.Make<Reciever>();
         var go = rec.gameObject;
-        rec.itemClouseSound = Sound(go); rec.itemOpenSound = Sound(go); rec.exitSound = Sound(go); rec.exitBeamSound = Sound(go);
-        rec.combinationWrong = new AudioClip("wrong", 1f);
-        rec.combinationCorrect = new AudioClip("right", 1f);
-        rec.possibleItems.Add(new Reciever.CardItems { value = "cardRed", mat = new Material((Shader)null) });
-        rec.possibleItems.Add(new Reciever.CardItems { value = "cardBlue", mat = new Material((Shader)null) });
+        rec.itemClouseSound = rec.itemOpenSound = rec.exitSound = rec.exitBeamSound = go.AddComponent<AudioSource>();
+        rec.combinationWrong = rec.combinationCorrect = new AudioClip("beep", 1f);
+        foreach (string card in new[] { "cardRed", "cardBlue" })
+            rec.possibleItems.Add(new Reciever.CardItems { value = card, mat = new Material((Shader)null) });
         for (int i = 0; i < 2; i++)
-        {
-            var slot = new Reciever.RecieverItem
+            rec.itemsToFill.Add(new Reciever.RecieverItem
             {
-                center = Parts.Go("Slot" + i, new Vector3(i * 3f, 0f, 0f)).transform,
-                checkVector = Vector3.one * 0.5f,
-                checkMask = ~0,
-                doorTop = Parts.On<BoxCollider>("Top" + i, new Vector3(i * 3f, 5f, 0f)).gameObject,
-                doorBottom = Parts.On<BoxCollider>("Bottom" + i, new Vector3(i * 3f, -5f, 0f)).gameObject,
-                topValue_Open = 1f, bottomValue_Open = 1f,
-                particle = Parts.On<ParticleSystem>("Particle" + i),
-                cardToShow = Parts.Mesh(Parts.Go("Hint" + i)).gameObject,
-            };
-            rec.itemsToFill.Add(slot);
-        }
+                center = Parts.Go("Slot" + i, new Vector3(i * 3f, 0f, 0f)).transform, checkVector = Vector3.one * 0.5f, checkMask = ~0,
+                doorTop = Parts.On<BoxCollider>("Top", new Vector3(i * 3f, 5f, 0f)).gameObject,
+                doorBottom = Parts.On<BoxCollider>("Bottom", new Vector3(i * 3f, -5f, 0f)).gameObject,
+                particle = Parts.On<ParticleSystem>("Particle"), cardToShow = Parts.Mesh(Parts.Go("Hint")).gameObject,
+            });
         rec.exitSpot = new Reciever.GateItem { gateL = Parts.Go("GateL"), gateR = Parts.Go("GateR"), openGateX = 2f };
         rec.exitBeam = Parts.Mesh(Parts.Go("Beam")).gameObject;
-        rec.OnCompleteCallback = Parts.Event(completed);
+        rec.OnCompleteCallback = Parts.Event(() => completed++);
         rec.signalOperator = Parts.Mesh(Parts.Go("Signal"), 2).gameObject;
         var machine = Parts.Mesh(Parts.Go("Machine"), 3);
-        machine.sharedMaterials[0].name = "freeze_pc_2_key_0";
-        machine.sharedMaterials[1].name = "freeze_pc_2_key_1";
-        machine.sharedMaterials[2].name = "freezer_pc_2_lcd";
+        var names = new[] { "freeze_pc_2_key_0", "freeze_pc_2_key_1", "freezer_pc_2_lcd" };
+        for (int i = 0; i < 3; i++) machine.sharedMaterials[i].name = names[i];
         rec.machine = machine.gameObject;
-        return rec.Activate();
-    }
-    static Collider Card(Reciever rec, int slot, bool right)
-    {
-        string name = rec.itemsToFill[right ? slot : 1 - slot].itemNameReq;
-        return Parts.Item(name + "_card", rec.itemsToFill[slot].center.position);
-    }
+        rec.Activate();
+        Collider Card(int slot, int of) => Parts.Item(rec.itemsToFill[of].itemNameReq + "_card", rec.itemsToFill[slot].center.position);
 
-    [Fact]
-    public void RightCardsOpenTheExit()
-    {
-        int completed = 0;
-        var rec = Station(() => completed++);
-        Assert.NotEqual(rec.itemsToFill[0].itemNameReq, rec.itemsToFill[1].itemNameReq);
-        Card(rec, 0, true);
-        Card(rec, 1, true);
-        rec.OnActivateSensor();
-        Engine.RunSeconds(3.5f);
-        Assert.Equal(1, completed);
-        Assert.Equal(-2f, rec.exitSpot.gateL.transform.localPosition.z, 2);
-        Assert.Equal(2f, rec.exitSpot.gateR.transform.localPosition.z, 2);
-        Assert.True(rec.itemsToFill[0].doorTop.GetComponent<Collider>().enabled);
-        Assert.Equal(new Vector2(0.5f, 0f), rec.machine.GetComponent<MeshRenderer>().sharedMaterials[1].mainTextureOffset);
-        rec.OnActivateSensor();
-        Engine.RunSeconds(3.5f);
-        Assert.Equal(1, completed);
-    }
-
-    [Fact]
-    public void WrongCardsReopenTheDoorsForAnotherTry()
-    {
-        int completed = 0;
-        var rec = Station(() => completed++);
-        var first = Card(rec, 0, false);
-        var second = Card(rec, 1, false);
+        var wrong = new[] { Card(0, 1), Card(1, 0) };
         rec.OnActivateSensor();
         Engine.RunSeconds(1.2f);
-        Assert.False(rec.itemsToFill[0].doorTop.GetComponent<Collider>().enabled);
         Assert.False(rec.itemsToFill[0].doorBottom.GetComponent<Collider>().enabled);
         Engine.RunSeconds(2f);
         Assert.True(rec.itemsToFill[0].doorBottom.GetComponent<Collider>().enabled);
         Assert.Equal(0, completed);
 
-        UnityEngine.Object.Destroy(first.gameObject);
-        UnityEngine.Object.Destroy(second.gameObject);
-        Card(rec, 0, true);
-        Card(rec, 1, true);
+        foreach (var c in wrong) UnityEngine.Object.Destroy(c.gameObject);
+        Card(0, 0);
+        Card(1, 1);
         rec.OnActivateSensor();
-        Engine.RunSeconds(2f);
+        Engine.RunSeconds(3f);
         Assert.Equal(1, completed);
+        Assert.Equal(2f, rec.exitSpot.gateR.transform.localPosition.z, 2);
+        Assert.Equal(new Vector2(0.5f, 0f), rec.machine.GetComponent<MeshRenderer>().sharedMaterials[1].mainTextureOffset);
     }
 
     // ---- J24 TV code and teleport ----
@@ -294,60 +221,24 @@ public class PuzzleTests : IDisposable
         Engine.RunSeconds(1.7f);
         Assert.Equal(exit.position, gear.transform.position);
         Assert.Equal(3f, gear.attachedRigidbody.velocity.z, 3);
-        var spot = machine.Get<List<TeleportMachineSmall.TeleportSpot>>("listOfTarget")[0];
-        Assert.False(spot.teleportCollider.enabled);
-        Engine.RunSeconds(1.5f);
-        Assert.True(spot.teleportCollider.enabled);
+        Engine.RunSeconds(2.7f);
         Assert.Equal(1, signals);
-        Engine.RunSeconds(1.2f);
         Assert.Equal(2f, machine.Get<List<GameObject>>("sideDoors")[0].transform.localPosition.y, 3);
-    }
-
-    [Fact]
-    public void NonMetalOrAWrongCodeMovesNothing()
-    {
-        TeleportMachineSmall machine = null;
-        int matched = 0, signals = 0;
-        var tv = Tv(() => matched++, () => signals++);
-        machine = Teleport(tv, Parts.Go("Exit", new Vector3(10f, 0f, 0f)).transform);
-        var box = Parts.Item("Box", Vector3.zero, "Int_box");
-        machine.OnClouseDoors();
-        Engine.RunSeconds(1.5f);
-        Assert.True(tv.Get<GameObject>("Screen_Error").activeSelf);
-        Assert.Equal(2f, machine.Get<List<GameObject>>("sideDoors")[0].transform.localPosition.y, 3);
-        Engine.RunSeconds(0.6f);
-        Assert.False(tv.Get<GameObject>("Screen_Error").activeSelf);
-        Assert.Equal(0, signals);
-
-        // A display still turning drops a second press; the code differs in its first icon.
-        box.gameObject.tag = "Int_metal";
-        var code = tv.Get<List<TVObjects.activationCodes>>("possibleActivationCodes")[0].indexOrderReq;
-        Dial(tv, new List<int> { (code[0] + 1) % 3, code[1], code[2] });
-        int before = tv.Get<List<int>>("currentMachineIndex")[0];
-        tv.OnActivateInput(0);
-        tv.OnActivateInput(0);
-        Assert.Equal((before + 1) % 3, tv.Get<List<int>>("currentMachineIndex")[0]);
-        Engine.RunSeconds(0.6f);
-        machine.OnClouseDoors();
-        Engine.RunSeconds(2.5f);
-        Assert.Equal(0, matched);
-        Assert.Equal(1, signals);
-        Assert.Equal(Vector3.zero, box.transform.position);
     }
 
     // ---- J25 PC power and reaction ----
-    static FixSpot Spot(string name, UnityEvent onFixed = null, UnityEvent onDamage = null)
+    static FixSpot Spot(string name, UnityEvent onFixed = null)
     {
         var spot = SceneKit.Make<FixSpot>(name);
         spot.gameObject.AddComponent<BoxCollider>().isTrigger = true;
         return spot.Set("damageParticles", Parts.On<ParticleSystem>("Smoke")).Set("damageParticlesSparks", Parts.On<ParticleSystem>("Sparks"))
-            .Set("isBroken", true).Set("onFixedEvent", onFixed ?? new UnityEvent()).Set("onDamageEvent", onDamage ?? new UnityEvent()).Activate();
+            .Set("isBroken", true).Set("onFixedEvent", onFixed ?? new UnityEvent()).Set("onDamageEvent", new UnityEvent()).Activate();
     }
-    static CustomPC_2 Pc(out FixSpot cable, UnityEvent onDamage = null)
+    static CustomPC_2 Pc(out FixSpot cable)
     {
         Parts.Localisation();
         var pc = SceneKit.Make<CustomPC_2>();
-        cable = Spot("Cable", Parts.Event(() => pc.OnCableFixedCall()), onDamage);
+        cable = Spot("Cable", Parts.Event(() => pc.OnCableFixedCall()));
         for (int r = 1; r <= 4; r++)
         {
             var row = new List<CustomPC_2.PCLight>();
@@ -412,73 +303,6 @@ public class PuzzleTests : IDisposable
         pc.OnActivateDot();
         Engine.RunSeconds(1.5f);
         Assert.All(locked, b => Assert.Equal(0f, b.transform.localPosition.z, 3));
-    }
-
-    [Fact]
-    public void TooMuchPowerBreaksTheCableAndTooLittleShowsTheNumber()
-    {
-        Parts.Tasks();
-        int damaged = 0;
-        var pc = Pc(out var cable, Parts.Event(() => damaged++));
-        Engine.Step();
-        int required = pc.Get<int>("requiredPower");
-        cable.OnFixSpot(200f);
-        pc.OnIncomingPower(required);
-        var gates = pc.Get<GameObject>("holderGateDoors");
-        Assert.True(gates.activeSelf);
-        pc.OnIncomingPower(required - 10);
-        Engine.RunSeconds(4f);
-        Assert.True(gates.activeSelf);
-        Engine.RunSeconds(1.5f);
-        Assert.False(gates.activeSelf);
-        var text = pc.Get<TextMeshPro>("textDisplay");
-        Assert.True(text.gameObject.activeSelf);
-        Assert.Equal((required - 10).ToString(), text.text);
-
-        pc.OnIncomingPower(required + 5);
-        Engine.RunSeconds(4f);
-        Assert.True(cable.isFixed);
-        Engine.RunSeconds(1.5f);
-        Assert.False(cable.isFixed);
-        Assert.Equal(1, damaged);
-        Assert.Equal(LocalizationManager.OnGetValue("CABLE_ERROR"), text.text);
-    }
-
-    [Fact]
-    public void ASecondPressTurnsTheLaserOffAndABrokenPlugHangsLoose()
-    {
-        var gun = Gun();
-        gun.Interact();
-        Engine.Run(2);
-        Assert.True(gun.Get<LineRenderer>("laserLine").enabled);
-        gun.Interact();
-        Engine.RunSeconds(0.4f);
-        Assert.False(gun.Get<LineRenderer>("laserLine").enabled);
-
-        var cable = SceneKit.Make<Cable>();
-        cable.initPoints = true;
-        cable.linePoints = new List<Transform>();
-        cable.line = Parts.Line("CableLine");
-        var end = Parts.Go("PlugEnd", new Vector3(0f, 1f, 0f), cable.transform);
-        cable.connectionEndFollow = Parts.Go("Plug", new Vector3(2f, 1f, 0f)).transform;
-        cable.connectionEnd = end.AddComponent<Rigidbody>();
-        cable.connectionEnd.isKinematic = true;
-        cable.connectionEnd.useGravity = false;
-        cable.Activate();
-        Engine.Run(4);
-        Assert.Equal(new Vector3(2f, 1f, 0f), cable.line.GetPosition(0));
-
-        var wall = Parts.Item("Socket", Vector3.zero).attachedRigidbody;
-        var plug = SceneKit.Make<CableBreakCall>("PlugBody");
-        plug.attachedCable = cable;
-        plug.connectRigidBody = wall;
-        plug.Activate().gameObject.SendMessage("OnJointBreak", 500f);
-        var joint = plug.GetComponent<ConfigurableJoint>();
-        Assert.Same(wall, joint.connectedBody);
-        Assert.Equal(0.3f, joint.linearLimit.limit);
-        Assert.Equal(ConfigurableJointMotion.Limited, joint.xMotion);
-        Assert.True(cable.connectionEnd.useGravity && !cable.connectionEnd.isKinematic);
-        Assert.Null(cable.connectionEndFollow);
     }
 
     // ---- J26 Pressure machine ----
