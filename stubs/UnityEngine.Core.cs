@@ -115,6 +115,7 @@ namespace UnityEngine
             if (type == typeof(RectTransform) && !(tr is RectTransform)) ReplaceTransform(new RectTransform());
             if (typeof(Transform).IsAssignableFrom(type)) return tr;
             var c = (Component)Activator.CreateInstance(type, true);
+            if (c is MonoBehaviour) Engine.ApplyDefaults(c, 0);
             Attach(c);
             if (activeInHierarchy) Engine.Activate(c);
             return c;
@@ -694,6 +695,7 @@ namespace UnityEngine
 
         public static void Step(float dt = 1f / 60f)
         {
+            ProcessDestroyQueue();
             Time.unscaledDelta = dt;
             Time.delta = Math.Min(dt, Time.maximumDeltaTime) * Time.timeScale;
             Time.unscaledNow += dt;
@@ -954,6 +956,26 @@ namespace UnityEngine
             for (var t = src.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     if (Serialized(f) || t.Assembly == typeof(Engine).Assembly) f.SetValue(dst, CloneValue(f.GetValue(src), map));
+        }
+        /// <summary>The serializer's defaults: a serialized field of a serializable class, list or array is never null.</summary>
+        internal static void ApplyDefaults(object obj, int depth)
+        {
+            if (depth > 7) return;
+            for (var t = obj.GetType(); t != null && t.Assembly != typeof(Engine).Assembly; t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!Serialized(f) || f.GetValue(obj) != null) continue;
+                    var ft = f.FieldType;
+                    object value = null;
+                    if (ft.IsArray) value = Array.CreateInstance(ft.GetElementType(), 0);
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) value = Activator.CreateInstance(ft);
+                    else if (ft.IsClass && !ft.IsAbstract && ft != typeof(string) && ft.IsSerializable && !typeof(Object).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
+                    {
+                        value = Activator.CreateInstance(ft);
+                        ApplyDefaults(value, depth + 1);
+                    }
+                    if (value != null) f.SetValue(obj, value);
+                }
         }
         static bool Serialized(FieldInfo f)
             => !f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !typeof(Delegate).IsAssignableFrom(f.FieldType);
