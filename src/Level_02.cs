@@ -490,7 +490,7 @@ public class Level_02 : Level_Base {
             // the spread, while pane 6 gets no left spread. The recursion ends because each hop
             // halves the damage and hits under 2 are dropped: 20, 10, 5, 2.5, then 1.25 stops.
             if (index - 1 >= Mathf.Ceil(index / maxGlassX) * maxGlassX) { OnDoDamageToGlass(index - 1, damage * 0.5f); }
-            if (index + 1 <= (Mathf.Ceil(index / maxGlassX) + 1) * maxGlassX) { OnDoDamageToGlass(index + 1, damage * 0.5f); }
+            if (index + 1 < (Mathf.Ceil(index / maxGlassX) + 1) * maxGlassX) { OnDoDamageToGlass(index + 1, damage * 0.5f); }
             if (index - maxGlassX >= 0) { OnDoDamageToGlass(index - maxGlassX, damage * 0.5f); }
             if (index + maxGlassX < listOfGlassDamage.Count) { OnDoDamageToGlass(index + maxGlassX, damage * 0.5f); }
         }
