@@ -123,4 +123,98 @@ public class Level00Tests : IDisposable
         Assert.False(Done(TaskType.PASS_ITEMS_TROUGH, TaskObjectType.SpecialBall), "level 0 holds its tasks until the tab tutorial");
         Assert.DoesNotContain(log, l => l.Contains("Exception"));
     }
+    [Fact]
+    public void WithoutABallTheExitRefusesAndStaysBlockedWhileTheCupolaCycles()
+    {
+        Scene();
+        anim.skipIntro = true;
+        Engine.RunSeconds(2f);
+        GameObject ball = EnergyBall();
+        level.OnCheckForEnergy(new GameObject("Box"));
+        level.OnCheckForEnergy(ball);
+        level.OnRemovedEnergyBall(ball);
+
+        level.OnExitButtonPressed();
+        Engine.RunSeconds(1.2f);
+        Assert.Equal(90f, level.energyCupol.transform.localEulerAngles.x, 1);
+        level.OnCheckForEnergy(ball);
+        level.OnExitButtonPressed();
+        Engine.RunSeconds(1.4f);
+        Assert.Equal(20f, level.energyCupol.transform.localEulerAngles.x, 1);
+        Assert.Equal(0f, level.powerButton.transform.localPosition.y, 3);
+        Assert.Equal(Vector3.zero, level.LevelExitDoor.transform.localPosition);
+
+        level.OnExitButtonPressed();
+        Engine.RunSeconds(4f);
+        Assert.Equal(new Vector3(2f, 3f, 0f), level.LevelExitDoor.transform.localPosition);
+        Assert.DoesNotContain(log, l => l.Contains("Exception"));
+    }
+
+    [Fact]
+    public void TheCaptionsRunToTheEndAndTheAnimationsEndFreesThePlayer()
+    {
+        Scene();
+        var music = new AudioClip("intro", 60f);
+        AudioManager.instance.musicList.Add(new AudioManager.GlobalMusic { clip = music, type = MusicType.IntroZone1Level0 });
+        level.animIntro.enabled = false;
+        Engine.RunSeconds(10.6f);
+        Assert.Equal(LocalizationManager.OnGetValue("INTRO_TXT_3"), level.introTextField.text);
+        Assert.Equal(new Vector3(-13.978f, 4.673f, -1.602f), level.CameraSpaceHolder.localPosition);
+        Engine.RunSeconds(5f);
+        Assert.True(level.introTextCanvas == null);
+        Assert.True(level.animIntro.enabled);
+        Assert.Same(music, AudioManager.instance.Get<AudioSource>("musicSource").clip);
+        Assert.False(GameLogic.IsInputEnabled, "the intro animation has not ended");
+
+        // The intro animation's last event, as the Animator sends it; the shaft sound 5 hands the view over.
+        for (int i = 0; i < 6; i++) anim.startSoundsForShaft.Add(Sound());
+        GameCamera.Instance.GetComponent<Camera>().enabled = false;
+        anim.OnStartSound(5);
+        Assert.True(GameCamera.Instance.GetComponent<Camera>().enabled);
+        Assert.False(anim.introCamera.activeSelf);
+        anim.OnAnimationEnded();
+        Engine.RunSeconds(1.5f);
+        Assert.True(GameLogic.IsInputEnabled);
+        SceneKit.Tap(KeyCode.Space);
+        Assert.True(anim.introCamera != null && GameCamera.Instance.GetComponent<Camera>().enabled, "no skip after the end");
+        Assert.DoesNotContain(log, l => l.Contains("Exception"));
+    }
+
+    [Fact]
+    public void TheSecretDoorsOpenOnceAndDropTheirItemAndTheLightsSwitchOneFadeAtATime()
+    {
+        Scene();
+        var screenText = Child<TextMeshProUGUI>(new GameObject("Screen").transform, "Text");
+        level.SpecialComputer = SceneKit.Make<PCKeyboard>().Set("screenText", screenText)
+            .Set("screenMat", new Material((Shader)null)).Set("screenAnim", new GameObject().AddComponent<Animator>());
+        level.SpecialDoors = new GameObject("SecretDoors");
+        level.SpecialDoorButton = new GameObject("SecretButton").transform;
+        level.doorHitJam = Sound();
+        var item = new GameObject("Item").AddComponent<Rigidbody>();
+        item.isKinematic = true;
+        level.specialDoorDropItem = item;
+        anim.skipIntro = true;
+        Engine.RunSeconds(2f);
+
+        level.OnTrigerDoorOpen();
+        level.SpecialDoors.transform.localEulerAngles = new Vector3(0f, 5f, 0f);
+        level.OnTrigerDoorOpen();
+        Assert.Equal(new Vector2(0.5f, 0f), level.SpecialDoorMat.mainTextureOffset);
+        Assert.Equal("0%", screenText.text);
+        Engine.RunSeconds(3.6f);
+        Assert.Equal(20f, level.SpecialDoors.transform.localEulerAngles.y, 1);
+        Assert.True(item.isKinematic, "the item is still on its path");
+        Engine.RunSeconds(1f);
+        Assert.False(item.isKinematic);
+        Assert.Equal(new Vector3(9.69f, 0.25f, 5.18f), item.position);
+
+        level.OnSwitchLights();
+        level.OnSwitchLights();
+        Engine.RunSeconds(0.3f);
+        Assert.Equal(Color.red, level.RoomLight.color);
+        level.OnSwitchLights();
+        Engine.RunSeconds(0.3f);
+        Assert.Equal(Color.white, level.RoomLight.color);
+        Assert.DoesNotContain(log, l => l.Contains("Exception"));
+    }
 }
