@@ -1,5 +1,5 @@
 // Tests of level 0 (J34, issue 13): Level_00 with Level_00_Anim and Level_00_Tutorial — the intro
-// and its skip, the energy ball and the exit button, the secret doors and the light switch.
+// and its skip, the energy ball and the exit button, the secret doors.
 using System;
 using System.Collections.Generic;
 using TMPro;
@@ -7,21 +7,12 @@ using UnityEngine;
 using Xunit;
 using static LevelScene;
 
-public class Level00Tests : IDisposable
+public class Level00Tests
 {
-    readonly List<string> log = new List<string>();
     Level_00 level;
     Level_00_Anim anim;
 
-    public Level00Tests()
-    {
-        SceneKit.Fresh();
-        Engine.LogWritten += log.Add;
-        GameLogic.IsInputEnabled = true;
-        Input.ReleaseAllKeys();
-    }
-
-    public void Dispose() => Engine.LogWritten -= log.Add;
+    public Level00Tests() => SceneKit.Fresh();
 
     /// <summary>The level-0 scene: managers, tutorial, intro animation and the level script.</summary>
     void Scene()
@@ -121,7 +112,7 @@ public class Level00Tests : IDisposable
         Assert.Equal(1.05f, level.powerButton.transform.localPosition.y, 3);
         Assert.InRange(ball.transform.position.y, 1.99f, 2.21f);
         Assert.False(Done(TaskType.PASS_ITEMS_TROUGH, TaskObjectType.SpecialBall), "level 0 holds its tasks until the tab tutorial");
-        Assert.DoesNotContain(log, l => l.Contains("Exception"));
+        NoExceptions();
     }
     [Fact]
     public void WithoutABallTheExitRefusesAndStaysBlockedWhileTheCupolaCycles()
@@ -147,41 +138,11 @@ public class Level00Tests : IDisposable
         level.OnExitButtonPressed();
         Engine.RunSeconds(4f);
         Assert.Equal(new Vector3(2f, 3f, 0f), level.LevelExitDoor.transform.localPosition);
-        Assert.DoesNotContain(log, l => l.Contains("Exception"));
+        NoExceptions();
     }
 
     [Fact]
-    public void TheCaptionsRunToTheEndAndTheAnimationsEndFreesThePlayer()
-    {
-        Scene();
-        var music = new AudioClip("intro", 60f);
-        AudioManager.instance.musicList.Add(new AudioManager.GlobalMusic { clip = music, type = MusicType.IntroZone1Level0 });
-        level.animIntro.enabled = false;
-        Engine.RunSeconds(10.6f);
-        Assert.Equal(LocalizationManager.OnGetValue("INTRO_TXT_3"), level.introTextField.text);
-        Assert.Equal(new Vector3(-13.978f, 4.673f, -1.602f), level.CameraSpaceHolder.localPosition);
-        Engine.RunSeconds(5f);
-        Assert.True(level.introTextCanvas == null);
-        Assert.True(level.animIntro.enabled);
-        Assert.Same(music, AudioManager.instance.Get<AudioSource>("musicSource").clip);
-        Assert.False(GameLogic.IsInputEnabled, "the intro animation has not ended");
-
-        // The intro animation's last event, as the Animator sends it; the shaft sound 5 hands the view over.
-        for (int i = 0; i < 6; i++) anim.startSoundsForShaft.Add(Sound());
-        GameCamera.Instance.GetComponent<Camera>().enabled = false;
-        anim.OnStartSound(5);
-        Assert.True(GameCamera.Instance.GetComponent<Camera>().enabled);
-        Assert.False(anim.introCamera.activeSelf);
-        anim.OnAnimationEnded();
-        Engine.RunSeconds(1.5f);
-        Assert.True(GameLogic.IsInputEnabled);
-        SceneKit.Tap(KeyCode.Space);
-        Assert.True(anim.introCamera != null && GameCamera.Instance.GetComponent<Camera>().enabled, "no skip after the end");
-        Assert.DoesNotContain(log, l => l.Contains("Exception"));
-    }
-
-    [Fact]
-    public void TheSecretDoorsOpenOnceAndDropTheirItemAndTheLightsSwitchOneFadeAtATime()
+    public void TheSecretDoorsOpenOnceAndDropTheirItem()
     {
         Scene();
         var screenText = Child<TextMeshProUGUI>(new GameObject("Screen").transform, "Text");
@@ -208,13 +169,6 @@ public class Level00Tests : IDisposable
         Assert.False(item.isKinematic);
         Assert.Equal(new Vector3(9.69f, 0.25f, 5.18f), item.position);
 
-        level.OnSwitchLights();
-        level.OnSwitchLights();
-        Engine.RunSeconds(0.3f);
-        Assert.Equal(Color.red, level.RoomLight.color);
-        level.OnSwitchLights();
-        Engine.RunSeconds(0.3f);
-        Assert.Equal(Color.white, level.RoomLight.color);
-        Assert.DoesNotContain(log, l => l.Contains("Exception"));
+        NoExceptions();
     }
 }

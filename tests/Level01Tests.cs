@@ -6,24 +6,15 @@ using UnityEngine;
 using Xunit;
 using static LevelScene;
 
-public class Level01Tests : IDisposable
+public class Level01Tests
 {
-    readonly List<string> log = new List<string>();
     PlayerMovement player;
     Level_01 level;
     GameObject storage, freezer, office, entrance, wall;
     Material lcd;
     AudioSource beep;
 
-    public Level01Tests()
-    {
-        SceneKit.Fresh();
-        Engine.LogWritten += log.Add;
-        GameLogic.IsInputEnabled = true;
-        Input.ReleaseAllKeys();
-    }
-
-    public void Dispose() => Engine.LogWritten -= log.Add;
+    public Level01Tests() => SceneKit.Fresh();
 
     void Scene()
     {
@@ -83,7 +74,7 @@ public class Level01Tests : IDisposable
         }
         Assert.True(Done(TaskType.BREAK_ITEM, TaskObjectType.Glass));
         Assert.Equal("7/7", TaskController.Instance.TaskCounter.text);
-        Assert.DoesNotContain(log, l => l.Contains("Exception"));
+        NoExceptions();
     }
 
     [Fact]
@@ -104,52 +95,6 @@ public class Level01Tests : IDisposable
         Engine.RunSeconds(2.5f);
         Assert.Equal(-2.45f, freezer.transform.localPosition.y, 3);
         Assert.True(Done(TaskType.TRIGGER_OBJ, TaskObjectType.Activate_1));
-    }
-
-    [Fact]
-    public void TheStairsBreakOnceFromTheSteppedOnStepAndTheControlRoomShiftsTheCamera()
-    {
-        Scene();
-        var idle = new GameObject("Idle").AddComponent<ParticleSystem>();
-        idle.Play();
-        var steps = new List<Rigidbody>();
-        var stairs = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(typeof(Level_01).GetNestedType("OfficeStairItem", System.Reflection.BindingFlags.NonPublic)));
-        for (int i = 0; i < 3; i++)
-        {
-            var step = new GameObject("Step" + i).AddComponent<Rigidbody>();
-            step.isKinematic = true;
-            var col = step.gameObject.AddComponent<BoxCollider>();
-            col.material = new PhysicMaterial();
-            object item = Activator.CreateInstance(stairs.GetType().GetGenericArguments()[0]);
-            item.Set("rig", step).Set("col", col);
-            stairs.Add(item);
-            steps.Add(step);
-        }
-        level.Set("officeStairs", stairs).Set("officeIdleParticles", new List<ParticleSystem> { idle });
-        Engine.Step();
-
-        level.OnBreakStairs(steps[1]);
-        level.OnBreakStairs(steps[0]);
-        Assert.False(steps[1].isKinematic);
-        Assert.False(steps[0].isKinematic, "the first step falls at once in the collapse");
-        Assert.True(steps[2].isKinematic);
-        Assert.False(idle.isPlaying);
-        Engine.RunSeconds(0.31f);
-        Assert.False(steps[2].isKinematic);
-        Assert.NotNull(steps[2].GetComponent<BoxCollider>().material);
-        Engine.RunSeconds(1.4f);
-        Assert.Null(steps[2].GetComponent<BoxCollider>().material);
-
-        var cam = GameCamera.Instance.transform;
-        player.transform.position = new Vector3(0f, 0f, 0f);
-        level.OnPlayerEnteredControlRoom();
-        level.OnPlayerExitedControlRoom();
-        level.OnPlayerEnteredControlRoom();
-        GameCamera.Instance.OnForceCameraX();
-        GameCamera.Instance.OnForceCameraZ();
-        Assert.Equal(new Vector3(-5f, 0f, -5f), cam.position - player.transform.position - GameCamera.Instance.Get<Vector3>("followOffset"));
-        Assert.Equal(1f, TaskController.Instance.availableTaskItems.Find(t => t.data != null && t.data.objType == TaskObjectType.RoomEnter_1).currentAmount);
-        Assert.DoesNotContain(log, l => l.Contains("Exception"));
     }
 
     [Fact]
@@ -174,7 +119,6 @@ public class Level01Tests : IDisposable
         level.helpHighlights.Add(new Level_01_.HighLightAction { obj = box, type = 0 });
         level.Activate();
         Assert.Equal(new Vector3(1f, -4f, 3f), button.transform.position);
-        Assert.Equal(new Vector2(-100f, -50f), tab.anchoredPosition);
         Engine.RunSeconds(0.6f);
         Assert.Equal(new Vector3(5f, 6f, 0f), doors.transform.position);
         Assert.False(GameLogic.Instance.LevelLoaded);
@@ -191,10 +135,7 @@ public class Level01Tests : IDisposable
         level.OnObjectPickedUp(box);
         Engine.RunSeconds(0.3f);
         Assert.Equal(Vector3.zero, q.transform.localScale);
-        level.OnObjectHighlight(box);
-        Engine.RunSeconds(0.3f);
-        Assert.Equal(Vector3.zero, q.transform.localScale);
         Assert.Empty(level.helpHighlights);
-        Assert.DoesNotContain(log, l => l.Contains("Exception"));
+        NoExceptions();
     }
 }

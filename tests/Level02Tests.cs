@@ -6,23 +6,14 @@ using UnityEngine;
 using Xunit;
 using static LevelScene;
 
-public class Level02Tests : IDisposable
+public class Level02Tests
 {
-    readonly List<string> log = new List<string>();
     Level_02 level;
     GameAI robot;
     Rigidbody robotBody;
     GameObject door, floor, logo, glassLeft, ballThrow;
 
-    public Level02Tests()
-    {
-        SceneKit.Fresh();
-        Engine.LogWritten += log.Add;
-        GameLogic.IsInputEnabled = true;
-        Input.ReleaseAllKeys();
-    }
-
-    public void Dispose() => Engine.LogWritten -= log.Add;
+    public Level02Tests() => SceneKit.Fresh();
 
     static List<T> Many<T>(int n, Func<int, T> make) { var l = new List<T>(); for (int i = 0; i < n; i++) l.Add(make(i)); return l; }
 
@@ -119,7 +110,7 @@ public class Level02Tests : IDisposable
 
         level.OnPlayerReachedExit();
         Assert.True(Done(TaskType.TRIGGER_OBJ, TaskObjectType.Activate_1));
-        Assert.DoesNotContain(log, l => l.Contains("Exception"));
+        NoExceptions();
     }
 
     [Fact]

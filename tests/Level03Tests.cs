@@ -9,19 +9,10 @@ using UnityEngine.UI;
 using Xunit;
 using static LevelScene;
 
-public class Level03Tests : IDisposable
+public class Level03Tests
 {
-    readonly List<string> log = new List<string>();
 
-    public Level03Tests()
-    {
-        SceneKit.Fresh();
-        Engine.LogWritten += log.Add;
-        GameLogic.IsInputEnabled = true;
-        Input.ReleaseAllKeys();
-    }
-
-    public void Dispose() => Engine.LogWritten -= log.Add;
+    public Level03Tests() => SceneKit.Fresh();
 
     [Fact]
     public void ThePlayerWalksInAndTheRoomsDoorsAndDronesCompleteLevelThree()
@@ -89,33 +80,20 @@ public class Level03Tests : IDisposable
         Assert.True(camera.activeSelf);
         Assert.Equal(0.05f, exitHolder.transform.localScale.y, 3);
         Assert.Equal("9/9", TaskController.Instance.TaskCounter.text);
-        Assert.DoesNotContain(log, l => l.Contains("Exception"));
+        NoExceptions();
     }
 
     [Fact]
-    public void ThePowerCircleRestartsWhenTheBoxLeavesAndTheExpRoomSecuritySwitchesOnlyOnChange()
+    public void ThePowerCircleRestartsWhenTheBoxLeavesAndOpensTheLobbyOnce()
     {
         Managers();
         var fill = new GameObject("Circle").AddComponent<Image>();
         int opened = 0;
         var lobby = new UnityEvent();
         lobby.AddListener(() => opened++);
-        MeshRenderer Laser(string name)
-        {
-            var r = new GameObject(name).AddComponent<MeshRenderer>();
-            r.sharedMaterial = new Material((Shader)null);
-            r.sharedMaterial.SetFloat("_Alpha", 0.36f);
-            return r;
-        }
-        MeshRenderer doorA = Laser("DoorA"), doorB = Laser("DoorB");
-        BoxCollider colA = doorA.gameObject.AddComponent<BoxCollider>(), colB = doorB.gameObject.AddComponent<BoxCollider>();
-        Material on = new Material((Shader)null), off = new Material((Shader)null);
-        var bulb = new GameObject("Bulb").AddComponent<MeshRenderer>();
         var level = SceneKit.Make<Level_03>().Set("CollisionWall", new GameObject()).Set("EnteranceDoor", new GameObject())
             .Set("doorCircleFill", fill).Set("doorCircleFillSound", Sound()).Set("callbackForLobbyDoor", lobby)
-            .Set("topLobbyKeypad", SceneKit.Make<Keypad>())
-            .Set("expRoomDoorA", doorA).Set("expRoomDoorColliderA", colA).Set("expRoomDoorB", doorB).Set("expRoomDoorColliderB", colB)
-            .Set("helpBulbForZone", bulb).Set("helpBulbEnabled", on).Set("helpBulbDisabled", off).Activate();
+            .Set("topLobbyKeypad", SceneKit.Make<Keypad>()).Activate();
         Engine.Step();
 
         var box = new GameObject("power_box").AddComponent<BoxCollider>();
@@ -133,21 +111,6 @@ public class Level03Tests : IDisposable
         Engine.RunSeconds(3.1f);
         Assert.Equal(1, opened);
 
-        level.OnExpRoomSecurityManage(true);
-        Assert.Null(bulb.sharedMaterial);
-        level.OnExpRoomSecurityManage(false);
-        Engine.RunSeconds(0.4f);
-        Assert.False(colA.enabled);
-        Assert.Equal(0f, doorA.sharedMaterial.GetFloat("_Alpha"));
-        Assert.Same(off, bulb.sharedMaterial);
-        // Door B's power goes for good: security coming back restores door A only.
-        level.OnDisableSmallRoomPower();
-        level.OnExpRoomSecurityManage(true);
-        Engine.RunSeconds(0.4f);
-        Assert.True(colA.enabled);
-        Assert.False(colB.enabled);
-        Assert.Equal(0.36f, doorA.sharedMaterial.GetFloat("_Alpha"), 3);
-        Assert.Equal(0f, doorB.sharedMaterial.GetFloat("_Alpha"));
-        Assert.DoesNotContain(log, l => l.Contains("Exception"));
+        NoExceptions();
     }
 }

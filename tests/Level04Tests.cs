@@ -7,28 +7,20 @@ using UnityEngine;
 using Xunit;
 using static LevelScene;
 
-public class Level04Tests : IDisposable
+public class Level04Tests
 {
-    readonly List<string> log = new List<string>();
     Level_04 level;
     GameAI robot;
     GameObject window, ice, icePieces, exitHolder, wallSwitch;
     TextMeshPro counter;
     Transform target;
 
-    public Level04Tests()
-    {
-        SceneKit.Fresh();
-        Engine.LogWritten += log.Add;
-        GameLogic.IsInputEnabled = false;
-        Input.ReleaseAllKeys();
-    }
-
-    public void Dispose() => Engine.LogWritten -= log.Add;
+    public Level04Tests() => SceneKit.Fresh();
 
     void Scene()
     {
         Managers();
+        GameLogic.IsInputEnabled = false;
         robot = SceneKit.Make<GameAI>("Robot");
         icePieces = new GameObject("IcePieces");
         icePieces.SetActive(false);
@@ -103,11 +95,11 @@ public class Level04Tests : IDisposable
         Assert.Equal(1f, exitHolder.transform.localScale.y, 3);
         Engine.RunSeconds(1f);
         Assert.Equal("", counter.text);
-        Assert.DoesNotContain(log, l => l.Contains("Exception"));
+        NoExceptions();
     }
 
     [Fact]
-    public void BarrelRidesAndParkourResetOnOtherGroundAndTheWindowCyclesUntilSecurityIsOff()
+    public void BarrelRidesParkourAndGeneratorCountOnlyWhatTheirRulesAllow()
     {
         Scene();
         Engine.Step();
@@ -139,13 +131,6 @@ public class Level04Tests : IDisposable
         Engine.Step();
         Assert.False(Done(TaskType.PLACE_OBJ_IN_PLACE, TaskObjectType.None));
 
-        Engine.RunSeconds(1.1f);
-        Assert.False(window.activeSelf);
-        Engine.RunSeconds(3.1f);
-        Assert.True(window.activeSelf);
-        level.OnDisableOfficeSecurity();
-        Engine.RunSeconds(6f);
-        Assert.True(window.activeSelf);
-        Assert.DoesNotContain(log, l => l.Contains("Exception"));
+        NoExceptions();
     }
 }

@@ -6,12 +6,7 @@ using Xunit;
 
 public class Level05Tests
 {
-    public Level05Tests()
-    {
-        SceneKit.Fresh();
-        GameLogic.IsInputEnabled = true;
-        Input.ReleaseAllKeys();
-    }
+    public Level05Tests() => SceneKit.Fresh();
 
     [Fact]
     public void LevelFiveLocksAndRecordsItselfAndTheMiscLevelFreesInputAndDropsItsTVOnF()

@@ -7,6 +7,13 @@ using UnityEngine.UI;
 
 static class LevelScene
 {
+    static readonly List<string> log = new List<string>();
+
+    static LevelScene() { Engine.LogWritten += log.Add; }
+
+    /// <summary>No exception was logged since the scene was built.</summary>
+    public static void NoExceptions() => Xunit.Assert.DoesNotContain(log, l => l.Contains("Exception"));
+
     public static T Child<T>(Transform parent, string name) where T : Component
     {
         var go = new GameObject(name);
@@ -35,6 +42,9 @@ static class LevelScene
     /// </summary>
     public static PlayerMovement Managers()
     {
+        log.Clear();
+        GameLogic.IsInputEnabled = true;
+        Input.ReleaseAllKeys();
         Level_BaseTests.Menu(0, 9);
         Level_BaseTests.Progress(out _, out _);
         var font = new TMP_FontAsset();
