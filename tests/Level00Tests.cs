@@ -115,6 +115,34 @@ public class Level00Tests
         NoExceptions();
     }
     [Fact]
+    public void OnceTheTaskTabStepStartsTheBallAndTheExitButtonCompleteTheirTasks()
+    {
+        Scene();
+        anim.skipIntro = true;
+        Engine.RunSeconds(2f);
+        var tasks = TaskController.Instance;
+        tasks.TutorialTabHolder = new GameObject("TabTutorial");
+        tasks.TutorialTab = new GameObject("Tab");
+        tasks.TutorialTabHint = new GameObject("TabHint");
+        tasks.Set("TutorialTabButton", SceneKit.Make<TutorialActionButton>("TabButton"));
+        GameObject ball = EnergyBall();
+        level.OnCheckForEnergy(ball);
+        level.OnRemovedEnergyBall(ball);
+        Assert.Equal(0, DoneCount);
+
+        // The scene's trigger calls the tutorial's step 3 (ShowTask), which starts the tab hint.
+        Level_00_Tutorial.Instance.OnTriggerStep(3);
+        Engine.RunSeconds(0.6f);
+        Assert.False(tasks.disabledInteraction);
+        Assert.True(tasks.TutorialTabHolder.activeSelf);
+        level.OnCheckForEnergy(ball);
+        level.OnExitButtonPressed();
+        Assert.True(Done(TaskType.PASS_ITEMS_TROUGH, TaskObjectType.SpecialBall));
+        Assert.True(Done(TaskType.TRIGGER_OBJ, TaskObjectType.ExitButton));
+        NoExceptions();
+    }
+
+    [Fact]
     public void WithoutABallTheExitRefusesAndStaysBlockedWhileTheCupolaCycles()
     {
         Scene();
@@ -142,7 +170,37 @@ public class Level00Tests
     }
 
     [Fact]
-    public void TheSecretDoorsOpenOnceAndDropTheirItem()
+    public void TheCaptionsRunToTheEndAndTheAnimationsEndFreesThePlayer()
+    {
+        Scene();
+        var music = new AudioClip("intro", 60f);
+        AudioManager.instance.musicList.Add(new AudioManager.GlobalMusic { clip = music, type = MusicType.IntroZone1Level0 });
+        level.animIntro.enabled = false;
+        Engine.RunSeconds(10.6f);
+        Assert.Equal(LocalizationManager.OnGetValue("INTRO_TXT_3"), level.introTextField.text);
+        Assert.Equal(new Vector3(-13.978f, 4.673f, -1.602f), level.CameraSpaceHolder.localPosition);
+        Engine.RunSeconds(5f);
+        Assert.True(level.introTextCanvas == null);
+        Assert.True(level.animIntro.enabled);
+        Assert.Same(music, AudioManager.instance.Get<AudioSource>("musicSource").clip);
+        Assert.False(GameLogic.IsInputEnabled, "the intro animation has not ended");
+
+        // The intro animation's last event, as the Animator sends it; the shaft sound 5 hands the view over.
+        for (int i = 0; i < 6; i++) anim.startSoundsForShaft.Add(Sound());
+        GameCamera.Instance.GetComponent<Camera>().enabled = false;
+        anim.OnStartSound(5);
+        Assert.True(GameCamera.Instance.GetComponent<Camera>().enabled);
+        Assert.False(anim.introCamera.activeSelf);
+        anim.OnAnimationEnded();
+        Engine.RunSeconds(1.5f);
+        Assert.True(GameLogic.IsInputEnabled);
+        SceneKit.Tap(KeyCode.Space);
+        Assert.True(anim.introCamera != null && GameCamera.Instance.GetComponent<Camera>().enabled, "no skip after the end");
+        NoExceptions();
+    }
+
+    [Fact]
+    public void TheSecretDoorsOpenOnceAndDropTheirItemAndTheLightsSwitchOneFadeAtATime()
     {
         Scene();
         var screenText = Child<TextMeshProUGUI>(new GameObject("Screen").transform, "Text");
@@ -169,6 +227,13 @@ public class Level00Tests
         Assert.False(item.isKinematic);
         Assert.Equal(new Vector3(9.69f, 0.25f, 5.18f), item.position);
 
+        level.OnSwitchLights();
+        level.OnSwitchLights();
+        Engine.RunSeconds(0.3f);
+        Assert.Equal(Color.red, level.RoomLight.color);
+        level.OnSwitchLights();
+        Engine.RunSeconds(0.3f);
+        Assert.Equal(Color.white, level.RoomLight.color);
         NoExceptions();
     }
 }
