@@ -98,6 +98,52 @@ public class Level01Tests
     }
 
     [Fact]
+    public void TheStairsBreakOnceFromTheSteppedOnStepAndTheControlRoomShiftsTheCamera()
+    {
+        Scene();
+        var idle = new GameObject("Idle").AddComponent<ParticleSystem>();
+        idle.Play();
+        var steps = new List<Rigidbody>();
+        var stairs = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(typeof(Level_01).GetNestedType("OfficeStairItem", System.Reflection.BindingFlags.NonPublic)));
+        for (int i = 0; i < 3; i++)
+        {
+            var step = new GameObject("Step" + i).AddComponent<Rigidbody>();
+            step.isKinematic = true;
+            var col = step.gameObject.AddComponent<BoxCollider>();
+            col.material = new PhysicMaterial();
+            object item = Activator.CreateInstance(stairs.GetType().GetGenericArguments()[0]);
+            item.Set("rig", step).Set("col", col);
+            stairs.Add(item);
+            steps.Add(step);
+        }
+        level.Set("officeStairs", stairs).Set("officeIdleParticles", new List<ParticleSystem> { idle });
+        Engine.Step();
+
+        level.OnBreakStairs(steps[1]);
+        level.OnBreakStairs(steps[0]);
+        Assert.False(steps[1].isKinematic);
+        Assert.False(steps[0].isKinematic, "the first step falls at once in the collapse");
+        Assert.True(steps[2].isKinematic);
+        Assert.False(idle.isPlaying);
+        Engine.RunSeconds(0.31f);
+        Assert.False(steps[2].isKinematic);
+        Assert.NotNull(steps[2].GetComponent<BoxCollider>().material);
+        Engine.RunSeconds(1.4f);
+        Assert.Null(steps[2].GetComponent<BoxCollider>().material);
+
+        var cam = GameCamera.Instance.transform;
+        player.transform.position = new Vector3(0f, 0f, 0f);
+        level.OnPlayerEnteredControlRoom();
+        level.OnPlayerExitedControlRoom();
+        level.OnPlayerEnteredControlRoom();
+        GameCamera.Instance.OnForceCameraX();
+        GameCamera.Instance.OnForceCameraZ();
+        Assert.Equal(new Vector3(-5f, 0f, -5f), cam.position - player.transform.position - GameCamera.Instance.Get<Vector3>("followOffset"));
+        Assert.Equal(1f, TaskController.Instance.availableTaskItems.Find(t => t.data != null && t.data.objType == TaskObjectType.RoomEnter_1).currentAmount);
+        NoExceptions();
+    }
+
+    [Fact]
     public void TheOtherLevelOneBringsInItsButtonAndShowsAQHintUntilThePickUp()
     {
         Managers();
