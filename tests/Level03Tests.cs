@@ -84,16 +84,29 @@ public class Level03Tests
     }
 
     [Fact]
-    public void ThePowerCircleRestartsWhenTheBoxLeavesAndOpensTheLobbyOnce()
+    public void ThePowerCircleRestartsWhenTheBoxLeavesAndTheExpRoomSecuritySwitchesOnlyOnChange()
     {
         Managers();
         var fill = new GameObject("Circle").AddComponent<Image>();
         int opened = 0;
         var lobby = new UnityEvent();
         lobby.AddListener(() => opened++);
+        MeshRenderer Laser(string name)
+        {
+            var r = new GameObject(name).AddComponent<MeshRenderer>();
+            r.sharedMaterial = new Material((Shader)null);
+            r.sharedMaterial.SetFloat("_Alpha", 0.36f);
+            return r;
+        }
+        MeshRenderer doorA = Laser("DoorA"), doorB = Laser("DoorB");
+        BoxCollider colA = doorA.gameObject.AddComponent<BoxCollider>(), colB = doorB.gameObject.AddComponent<BoxCollider>();
+        Material on = new Material((Shader)null), off = new Material((Shader)null);
+        var bulb = new GameObject("Bulb").AddComponent<MeshRenderer>();
         var level = SceneKit.Make<Level_03>().Set("CollisionWall", new GameObject()).Set("EnteranceDoor", new GameObject())
             .Set("doorCircleFill", fill).Set("doorCircleFillSound", Sound()).Set("callbackForLobbyDoor", lobby)
-            .Set("topLobbyKeypad", SceneKit.Make<Keypad>()).Activate();
+            .Set("topLobbyKeypad", SceneKit.Make<Keypad>())
+            .Set("expRoomDoorA", doorA).Set("expRoomDoorColliderA", colA).Set("expRoomDoorB", doorB).Set("expRoomDoorColliderB", colB)
+            .Set("helpBulbForZone", bulb).Set("helpBulbEnabled", on).Set("helpBulbDisabled", off).Activate();
         Engine.Step();
 
         var box = new GameObject("power_box").AddComponent<BoxCollider>();
@@ -111,6 +124,21 @@ public class Level03Tests
         Engine.RunSeconds(3.1f);
         Assert.Equal(1, opened);
 
+        level.OnExpRoomSecurityManage(true);
+        Assert.Null(bulb.sharedMaterial);
+        level.OnExpRoomSecurityManage(false);
+        Engine.RunSeconds(0.4f);
+        Assert.False(colA.enabled);
+        Assert.Equal(0f, doorA.sharedMaterial.GetFloat("_Alpha"));
+        Assert.Same(off, bulb.sharedMaterial);
+        // Door B's power goes for good: security coming back restores door A only.
+        level.OnDisableSmallRoomPower();
+        level.OnExpRoomSecurityManage(true);
+        Engine.RunSeconds(0.4f);
+        Assert.True(colA.enabled);
+        Assert.False(colB.enabled);
+        Assert.Equal(0.36f, doorA.sharedMaterial.GetFloat("_Alpha"), 3);
+        Assert.Equal(0f, doorB.sharedMaterial.GetFloat("_Alpha"));
         NoExceptions();
     }
 }
