@@ -99,7 +99,7 @@ public class Level04Tests
     }
 
     [Fact]
-    public void BarrelRidesParkourAndGeneratorCountOnlyWhatTheirRulesAllow()
+    public void BarrelRidesParkourAndGeneratorCountOnlyWhatTheirRulesAllowAndTheWindowCyclesUntilSecurityIsOff()
     {
         Scene();
         Engine.Step();
@@ -131,6 +131,65 @@ public class Level04Tests
         Engine.Step();
         Assert.False(Done(TaskType.PLACE_OBJ_IN_PLACE, TaskObjectType.None));
 
+        Engine.RunSeconds(1.1f);
+        Assert.False(window.activeSelf);
+        Engine.RunSeconds(3.1f);
+        Assert.True(window.activeSelf);
+        level.OnDisableOfficeSecurity();
+        Engine.RunSeconds(6f);
+        Assert.True(window.activeSelf);
+        NoExceptions();
+    }
+
+    static Collider Item(string name)
+    {
+        var go = new GameObject(name);
+        go.AddComponent<Rigidbody>().useGravity = false;
+        return go.AddComponent<BoxCollider>();
+    }
+
+    [Fact]
+    public void TheConverterMakesItsItemOnlyWhileTheGeneratorHoldsPower()
+    {
+        Scene();
+        var made = new GameObject("Made").transform;
+        var prefab = Item("Robot").gameObject;
+        prefab.SetActive(false);
+        var center = new GameObject("Center").transform;
+        center.localScale = new Vector3(2f, 2f, 2f);
+        var converter = SceneKit.Make<ItemConverter>().Set("centerOfCheck", center).Set("itemCreateParent", made)
+            .Set("glassToManage", new GameObject("Glass")).Set("converterMask", (LayerMask)~0);
+        converter.listOfPossibleItems.Add(new ItemCreateData { prefab = prefab, requiredItems = { "head", "body" }, taskItem = "MainItem" });
+        converter.Activate();
+        level.Set("converterHub", converter);
+        Collider head = Item("head"), body = Item("body");
+        Engine.Step();
+
+        level.OnActivateConverter();
+        Engine.RunSeconds(0.5f);
+        Assert.True(head != null && body != null, "no power, no conversion");
+        var battery = new GameObject("Battery");
+        battery.transform.position = target.position;
+        level.OnGeneratorPlaceEnter(battery);
+        Engine.Step();
+        level.OnGeneratorPlaceExit(battery);
+        Engine.Step();
+        level.OnActivateConverter();
+        Engine.RunSeconds(2.1f);
+        Assert.True(head == null && body == null);
+        Assert.Equal(1, made.childCount);
+        Assert.True(Done(TaskType.TRIGGER_OBJ, TaskObjectType.Activate_1));
+        Assert.Equal("2/9", TaskController.Instance.TaskCounter.text);
+
+        // The battery moved off its slot while still inside the trigger takes the power away.
+        level.OnGeneratorPlaceEnter(battery);
+        battery.transform.position = target.position + Vector3.right;
+        Engine.Step();
+        Item("head");
+        Item("body");
+        level.OnActivateConverter();
+        Engine.RunSeconds(2.1f);
+        Assert.Equal(1, made.childCount);
         NoExceptions();
     }
 }
