@@ -92,6 +92,51 @@ public class PropTests : IDisposable
         Assert.False(desk.enabled);
     }
 
+    [Fact]
+    public void SticksAndDummiesComeLooseOnlyFromOutsideHits()
+    {
+        var shelf = Parts.Go("Shelf");
+        var group = Parts.Go("Group", default, shelf.transform);
+        var stick = SceneKit.Make<Stick>("Stick", group.transform);
+        stick.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+        stick.Activate();
+        var dummy = SceneKit.Make<DummyItem>("Dummy", group.transform);
+        dummy.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+        dummy.Activate();
+        var sibling = Parts.Go("Sibling", default, group.transform).AddComponent<BoxCollider>();
+        var ball = Parts.Item("Ball", Vector3.up);
+
+        stick.SendMessage("OnCollisionEnter", Hit(sibling, new Vector3(20f, 0f, 0f)));
+        stick.SendMessage("OnCollisionEnter", Hit(ball, new Vector3(10f, 0f, 0f)));
+        dummy.SendMessage("OnCollisionEnter", Hit(sibling, new Vector3(20f, 0f, 0f)));
+        Assert.True(stick.GetComponent<Rigidbody>().isKinematic && dummy.GetComponent<Rigidbody>().isKinematic);
+
+        stick.SendMessage("OnCollisionEnter", Hit(ball, new Vector3(11f, 0f, 0f)));
+        dummy.SendMessage("OnCollisionEnter", Hit(ball, new Vector3(0.5f, 0f, 0f)));
+        Assert.False(stick.GetComponent<Rigidbody>().isKinematic);
+        Assert.Same(shelf.transform, stick.transform.parent);
+        Assert.False(dummy.GetComponent<Rigidbody>().isKinematic);
+    }
+
+    [Fact]
+    public void ExplosionDamageDismantlesOnce()
+    {
+        int dismantled = 0;
+        var hp = SceneKit.Make<ExplosionHP>();
+        var parts = Parts.Go("Parts");
+        parts.SetActive(false);
+        hp.Set("attachedCollider", hp.gameObject.AddComponent<BoxCollider>()).Set("totalHP", 10f).Set("partHolder", parts)
+            .Set("audioSource", hp.gameObject.AddComponent<AudioSource>()).Set("callbackOnDismantle", Parts.Event(() => dismantled++)).Activate();
+        hp.OnRemoveHP(6f);
+        Assert.False(parts.activeSelf);
+        hp.OnRemoveHP(6f);
+        hp.OnRemoveHP(6f);
+        Assert.Equal(1, dismantled);
+        Assert.True(parts.activeSelf && !hp.GetComponent<Collider>().enabled);
+        Engine.RunSeconds(2.1f);
+        Assert.True(hp.GetComponent<AudioSource>() == null);
+    }
+
     // ---- J30 Doors ----
     [Fact]
     public void DoorsSlideOpenAndBackClosed()
@@ -105,13 +150,29 @@ public class PropTests : IDisposable
         Assert.False(audio.isPlaying);
         logic.OnSetDoorState_Open();
         Engine.RunSeconds(0.15f);
+        Assert.InRange(door.transform.position.y, 0.5f, 2.9f);
         Assert.Equal("open", audio.clip.name);
         logic.OnSetDoorState_Close();
         Engine.RunSeconds(0.35f);
         Assert.Equal(Vector3.zero, door.transform.position);
+        Assert.Equal("close", audio.clip.name);
         logic.OnSetDoorState(DoorState.OPEN);
         Engine.RunSeconds(0.35f);
         Assert.Equal(3f, door.transform.position.y, 3);
+    }
+
+    [Fact]
+    public void ScaleDoorsGrowOpenAndShrinkBackToOne()
+    {
+        var holder = Parts.Go("Holder");
+        var logic = SceneKit.Make<DoorLogic_Scale>()
+            .Set("listOfDoors", new List<DoorLogic_Scale.DoorScale> { new DoorLogic_Scale.DoorScale { holder = holder, scaleVec = new Vector3(1f, 0.1f, 1f) } }).Activate();
+        logic.OnSetDoorState_Open();
+        Engine.RunSeconds(0.35f);
+        Assert.Equal(0.1f, holder.transform.localScale.y, 3);
+        logic.OnSetDoorState_Close();
+        Engine.RunSeconds(0.35f);
+        Assert.Equal(Vector3.one, holder.transform.localScale);
     }
 
     // ---- J31 Delivery zones ----
@@ -245,6 +306,138 @@ public class PropTests : IDisposable
         Assert.False(shredder.failLight.enabled);
     }
 
+    [Fact]
+    public void CTriggerFiltersTagsAndObjectsThenGoes()
+    {
+        var wanted = Parts.Item("Key", Vector3.zero, "Int_key");
+        var stranger = Parts.Item("Stranger", Vector3.zero, "Int_box");
+        var player = Parts.Item("Player", Vector3.zero, "Player");
+        var entered = new List<GameObject>();
+        var exits = 0;
+        var trigger = SceneKit.Make<CTrigger>();
+        trigger.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+        trigger.collideWithTags.Add("Int_key");
+        trigger.collideWithTags.Add("Player");
+        trigger.ignoreTags.Add("Player");
+        trigger.onCallback = new UnityEvent();
+        trigger.onCallbackObj = new GameObjectEvent();
+        trigger.onCallbackObj.AddListener(entered.Add);
+        trigger.Set("onCallbackExit", Parts.Event(() => exits++)).Set("onCallbackExitObj", new GameObjectEvent());
+        trigger.canDestroyOnTrigger = false;
+        trigger.Activate();
+        foreach (var c in new[] { player, stranger, wanted }) trigger.SendMessage("OnTriggerEnter", c);
+        Assert.Equal(new List<GameObject> { wanted.gameObject }, entered);
+        trigger.SendMessage("OnTriggerExit", stranger);
+        Assert.Equal(0, exits);
+        trigger.SendMessage("OnTriggerExit", player);
+        Assert.Equal(1, exits);
+
+        trigger.canDestroyOnTrigger = true;
+        trigger.SendMessage("OnTriggerEnter", wanted);
+        Assert.False(trigger.GetComponent<Collider>().enabled);
+        Engine.Step();
+        Assert.True(trigger == null);
+    }
+
+    [Fact]
+    public void CTriggerSpecIgnoresWhatWasInsideAtTheStart()
+    {
+        var resting = Crate("Resting");
+        var thrown = Crate("Thrown");
+        var other = Parts.Item("Ball", Vector3.zero, "Int_ball");
+        var seen = new List<GameObject>();
+        var enter = new GameObjectEvent();
+        enter.AddListener(seen.Add);
+        var spec = SceneKit.Make<CTriggerSpec>().Set("acceptOnlyTags", new List<string> { "Int_box" }).Set("onCallbackObj", enter)
+            .Set("onCallback", new UnityEvent()).Set("ignoreAwakeObjects", true).Activate();
+        spec.SendMessage("OnTriggerEnter", resting);
+        Engine.Run(2);
+        foreach (var c in new[] { resting, thrown, other }) spec.SendMessage("OnTriggerEnter", c);
+        Assert.Equal(new List<GameObject> { thrown.attachedRigidbody.gameObject }, seen);
+    }
+
+    [Fact]
+    public void CColliderNeedsAHardEnoughImpact()
+    {
+        var freed = Parts.Item("Shelf", Vector3.zero).attachedRigidbody;
+        freed.isKinematic = true;
+        int hits = 0;
+        var axis = new List<float>();
+        var col = SceneKit.Make<CCollider>();
+        col.onCallback = Parts.Event(() => hits++);
+        col.onCallbackFloat = new FloatObjectEvent();
+        col.onCallbackFloat.AddListener((go, v) => axis.Add(v));
+        col.impactForceReq = 4f;
+        col.ShowAdvanced = true;
+        col.features.kinematicObjects.Add(freed);
+        col.Activate();
+        var ball = Parts.Item("Ball", Vector3.up);
+        col.SendMessage("OnCollisionEnter", Hit(ball, new Vector3(1.9f, 0f, 0f)));
+        Assert.Equal(0, hits);
+        Assert.True(freed.isKinematic);
+        col.SendMessage("OnCollisionEnter", Hit(ball, new Vector3(0f, 2.1f, 0f)));
+        Assert.Equal(1, hits);
+        Assert.Equal(new List<float> { 0f }, axis);
+        Assert.False(freed.isKinematic);
+
+        // Without a threshold a player always counts, anything else needs some speed.
+        col.impactForceReq = 0f;
+        col.SendMessage("OnCollisionEnter", Hit(ball, new Vector3(0.2f, 0f, 0f)));
+        col.SendMessage("OnCollisionEnter", Hit(Parts.Item("Player", Vector3.up, "Player"), Vector3.zero));
+        Assert.Equal(2, hits);
+    }
+
+    [Fact]
+    public void RelaysPassWhatEntersAndLeaves()
+    {
+        var ball = Parts.Item("Ball", Vector3.zero);
+        var flags = new List<bool>();
+        var flag = SceneKit.Make<CFlag>();
+        flag.interactObjects.Add(ball.gameObject);
+        flag.callback = new CFlag.BoolEvent();
+        flag.callback.AddListener(flags.Add);
+        flag.Activate();
+        flag.SendMessage("OnTriggerEnter", Parts.On<BoxCollider>("Other"));
+        flag.SendMessage("OnTriggerEnter", ball);
+        flag.SendMessage("OnTriggerExit", ball);
+        Assert.Equal(new List<bool> { true, false }, flags);
+
+        var pull = SceneKit.Make<SafePullCheck>().Activate();
+        pull.SendMessage("OnTriggerEnter", ball);
+        Assert.True(pull.doesContainCollider(ball));
+        pull.SendMessage("OnTriggerExit", ball);
+        Assert.False(pull.doesContainCollider(ball));
+
+        CTriggerSimple from = null;
+        var simpleEvent = new ColliderEvent();
+        simpleEvent.AddListener((c, t) => from = t);
+        var simple = SceneKit.Make<CTriggerSimple>().Set("onCallbackObj", simpleEvent).Set("onCallbackExitObj", new ColliderEvent()).Activate();
+        simple.SendMessage("OnTriggerEnter", ball);
+        Assert.Same(simple, from);
+    }
+
+    [Fact]
+    public void CFadeFadesOutAndBackIn()
+    {
+        var wall = Parts.Mesh(Parts.Go("Wall"));
+        var fade = SceneKit.Make<CFade>();
+        fade.fadeObject = wall.gameObject;
+        fade.mat_alpha = 0.8f;
+        fade.mat_metallic = 0.5f;
+        fade.mat_smooth = 0.3f;
+        fade.Activate();
+        fade.OnFadeOut();
+        Engine.RunSeconds(0.4f);
+        Assert.InRange(wall.sharedMaterial.color.a, 0.35f, 0.45f);
+        Engine.RunSeconds(0.5f);
+        Assert.Equal(0f, wall.sharedMaterial.color.a);
+        Assert.Equal(0f, wall.sharedMaterial.GetFloat("_Metallic"));
+        fade.OnFadeIn();
+        Engine.RunSeconds(0.9f);
+        Assert.Equal(0.8f, wall.sharedMaterial.color.a);
+        Assert.Equal(0.3f, wall.sharedMaterial.GetFloat("_Glossiness"));
+    }
+
     // ---- J33 Screens and props ----
     [Fact]
     public void TheTutorialScreenTypesItsLinesUntilAHardHit()
@@ -281,4 +474,75 @@ public class PropTests : IDisposable
         Assert.Equal("", lcd.LCDText.text);
     }
 
+    [Fact]
+    public void AHeldButtonSlidesTheMachineWithinItsLimits()
+    {
+        var body = Parts.Go("Body");
+        var machine = SceneKit.Make<MovableMachine>().Set("moveBody", body.transform).Set("minX", -1f).Set("maxX", 1.5f)
+            .Set("meshRendererLeft", Parts.Mesh(Parts.Go("Left"))).Set("meshRendererRight", Parts.Mesh(Parts.Go("Right")))
+            .Set("meshRendererCenter", Parts.Mesh(Parts.Go("Center"))).Activate();
+        var button = SceneKit.Make<GameButton>();
+        button.onCallbackHold = new UnityEvent();
+        button.onCallbackHold.AddListener(machine.OnMoveX_Positive);
+        button.Activate();
+        Engine.Step();
+        for (int i = 0; i < 60; i++) { button.InteractHold(); Engine.Step(); }
+        button.StopInteract();
+        float held = body.transform.localPosition.x;
+        Assert.InRange(held, 0.1f, 1.4f);
+        Assert.Equal(new Vector2(0f, 0.5f), machine.Get<MeshRenderer>("meshRendererLeft").material.mainTextureOffset);
+        Engine.RunSeconds(1f);
+        Assert.True(body.transform.localPosition.x > held);
+        Assert.Equal(Vector2.zero, machine.Get<MeshRenderer>("meshRendererLeft").material.mainTextureOffset);
+        Engine.RunSeconds(10f);
+        Assert.Equal(1.5f, body.transform.localPosition.x);
+    }
+
+    [Fact]
+    public void ABrokenTapeHangsOnASpringAndRingsOnce()
+    {
+        var holder = SceneKit.Make<TapeHolder>();
+        var lines = Parts.Go("Lines");
+        Parts.Go("L1", default, lines.transform).AddComponent<LineRenderer>();
+        holder.Set("lineRenderHolder", lines.transform).Set("audioSource", holder.gameObject.AddComponent<AudioSource>())
+            .Set("listOfClips", new List<AudioClip> { new AudioClip("rip", 1f) }).Activate();
+        var back = SceneKit.Make<Tape>("Back");
+        back.gameObject.AddComponent<SpringJoint>();
+        back.Activate();
+        var anchor = Parts.Item("Anchor", new Vector3(0f, 2f, 0f)).transform;
+        var tape = SceneKit.Make<Tape>("Tape").Set("connectionBack", back).Set("tapeHolder", holder).Set("lineRenderer", Parts.Line("TapeLine"));
+        tape.transform.position = new Vector3(1f, 0f, 0f);
+        tape.lineRenderTarget = anchor;
+        tape.Activate().SendMessage("OnJointBreak", 100f);
+
+        var spring = tape.GetComponent<SpringJoint>();
+        Assert.Same(anchor.GetComponent<Rigidbody>(), spring.connectedBody);
+        Assert.Equal(0.5f, spring.maxDistance);
+        Assert.Equal(new Vector3(1f, 0f, 0f), back.lineRenderTarget.position);
+        Assert.Same(back.lineRenderTarget.GetComponent<Rigidbody>(), back.GetComponent<SpringJoint>().connectedBody);
+        Assert.Equal(3, lines.transform.GetChild(0).GetComponent<LineRenderer>().numCapVertices);
+        Assert.True(holder.Get<AudioSource>("audioSource").isPlaying);
+        Engine.Run(3);
+        Assert.Equal(new Vector3(0f, 2f, 0f), tape.Get<LineRenderer>("lineRenderer").GetPosition(1));
+    }
+
+    [Fact]
+    public void AMadKeyboardGoesBlackThenShowsItsMessage()
+    {
+        var kb = SceneKit.Make<PCKeyboard>();
+        var text = Parts.On<TextMeshProUGUI>("Text");
+        text.transform.SetParent(Parts.Go("Screen").transform);
+        kb.Set("keyboardMat", new Material((Shader)null)).Set("screenMat", new Material((Shader)null)).Set("screenText", text)
+            .Set("possibleImages", new List<Vector2> { new Vector2(0f, 0.1f), new Vector2(0f, 0.2f) })
+            .Set("lineImages", new List<Vector2> { new Vector2(0.5f, 0.1f), new Vector2(0.5f, 0.2f) }).Activate();
+        Engine.Step();
+        kb.madAction = true;
+        Engine.Run(2);
+        Assert.False(text.transform.parent.gameObject.activeSelf);
+        Assert.Equal(0.5f, kb.Get<Material>("keyboardMat").mainTextureOffset.x);
+        Engine.RunSeconds(4f);
+        Assert.False(kb.madAction);
+        Assert.Equal("Hello", text.text);
+        Assert.Equal(new Vector2(0f, 0.75f), kb.Get<Material>("screenMat").mainTextureOffset);
+    }
 }

@@ -30,6 +30,7 @@ static class Parts
     public static UnityEvent Event(Action a) { var e = new UnityEvent(); e.AddListener(() => a()); return e; }
     public static LineRenderer Line(string name) { var l = On<LineRenderer>(name); l.positionCount = 2; return l; }
     public static List<Sprite> Sprites(int n) { var l = new List<Sprite>(); for (int i = 0; i < n; i++) l.Add(new Sprite { name = "icon" + i }); return l; }
+    /// <summary>A body with a box collider, at pos.</summary>
     public static Collider Item(string name, Vector3 pos, string tag = "Untagged")
     {
         var go = Go(name, pos);
@@ -70,45 +71,78 @@ public class PuzzleTests : IDisposable
     }
 
     // ---- J22 Chips ----
-    static ChipConnection Socket(Vector3 pos)
+    static ChipConnection Socket(string name, Vector3 pos)
     {
-        var s = SceneKit.Make<ChipConnection>();
+        var s = SceneKit.Make<ChipConnection>(name);
         s.transform.position = pos;
-        return s.Set("particleSystemHolder", Parts.On<ParticleSystem>("Sparks"))
-            .Set("spriteCorrect", Parts.Go("Ok")).Set("spriteWrong", Parts.Go("Bad")).Set("spriteWait", Parts.Go("Wait")).Activate();
+        s.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+        s.Set("particleSystemHolder", Parts.On<ParticleSystem>("Sparks"))
+            .Set("spriteCorrect", Parts.Go("Ok")).Set("spriteWrong", Parts.Go("Bad")).Set("spriteWait", Parts.Go("Wait"));
+        return s.Activate();
     }
     static ChipLED Chip(string name)
     {
         var led = SceneKit.Make<ChipLED>(name);
-        led.gameObject.AddComponent<Rigidbody>();
+        led.gameObject.AddComponent<Rigidbody>().drag = 0.5f;
         led.gameObject.AddComponent<BoxCollider>();
         Parts.Mesh(led.gameObject, 2);
         return led.Set("listOfColors", new List<Color> { Color.red, Color.green }).Activate();
+    }
+    static void Insert(ChipConnection s, ChipLED chip)
+    {
+        chip.transform.position = s.transform.position;
+        s.gameObject.SendMessage("OnTriggerEnter", chip.GetComponent<Collider>());
+    }
+    ChipManager Chips(out ChipConnection a, out ChipConnection b, out ChipLED chipA, out ChipLED chipB, Action opened)
+    {
+        Parts.Player();
+        a = Socket("SocketA", Vector3.zero);
+        b = Socket("SocketB", new Vector3(4f, 0f, 0f));
+        chipA = Chip("chipA");
+        chipB = Chip("chipB");
+        return SceneKit.Make<ChipManager>()
+            .Set("listOfChipHolders", new List<ChipConnection> { a, b }).Set("listOfChipItems", new List<ChipLED> { chipA, chipB })
+            .Set("listOfVisualSpriteRenders", new List<SpriteRenderer> { Parts.On<SpriteRenderer>("Hint") }).Set("listOfVisualSprites", Parts.Sprites(4))
+            .Set("listOfWallRenderSprites", new List<SpriteRenderer> { Parts.On<SpriteRenderer>("WallA"), Parts.On<SpriteRenderer>("WallB") })
+            .Set("listOfWallVisualSprites", Parts.Sprites(4)).Set("callbackOnActivation", Parts.Event(opened)).Activate();
     }
 
     [Fact]
     public void ChipsInTheirSocketsOpenTheMachine()
     {
-        Parts.Player();
         int opened = 0;
-        var sockets = new List<ChipConnection> { Socket(Vector3.zero), Socket(new Vector3(4f, 0f, 0f)) };
-        var chips = new List<ChipLED> { Chip("chipA"), Chip("chipB") };
-        var mgr = SceneKit.Make<ChipManager>().Set("listOfChipHolders", sockets).Set("listOfChipItems", chips)
-            .Set("listOfVisualSpriteRenders", new List<SpriteRenderer> { Parts.On<SpriteRenderer>("Hint") }).Set("listOfVisualSprites", Parts.Sprites(4))
-            .Set("listOfWallRenderSprites", new List<SpriteRenderer> { Parts.On<SpriteRenderer>("WallA"), Parts.On<SpriteRenderer>("WallB") })
-            .Set("listOfWallVisualSprites", Parts.Sprites(4)).Set("callbackOnActivation", Parts.Event(() => opened++)).Activate();
-        Assert.NotEqual(sockets[0].correctItemName, sockets[1].correctItemName);
-        foreach (var s in sockets)
-        {
-            var chip = chips.Find(c => c.name == s.correctItemName);
-            chip.transform.position = s.transform.position;
-            s.SendMessage("OnTriggerEnter", chip.GetComponent<Collider>());
-        }
+        var mgr = Chips(out var a, out var b, out var chipA, out var chipB, () => opened++);
+        Assert.NotEqual(a.correctItemName, b.correctItemName);
+        Insert(a, a.correctItemName == "chipA" ? chipA : chipB);
+        Insert(b, b.correctItemName == "chipA" ? chipA : chipB);
         Engine.Run(2);
         mgr.OnActivateTarget();
         Engine.RunSeconds(3f);
         Assert.Equal(1, opened);
-        Assert.True(sockets.TrueForAll(s => s.isCorrectChipInserted && s.Get<GameObject>("spriteCorrect").activeSelf));
+        Assert.True(a.Get<GameObject>("spriteCorrect").activeSelf && b.Get<GameObject>("spriteCorrect").activeSelf);
+    }
+
+    [Fact]
+    public void WrongChipsFailAndAFarChipIsLetGo()
+    {
+        int opened = 0;
+        var mgr = Chips(out var a, out var b, out var chipA, out var chipB, () => opened++);
+        Insert(a, a.correctItemName == "chipA" ? chipB : chipA);
+        Insert(b, b.correctItemName == "chipA" ? chipB : chipA);
+        Assert.Equal(10f, chipA.GetComponent<Rigidbody>().drag);
+        mgr.OnActivateTarget();
+        mgr.OnActivateTarget();
+        Engine.RunSeconds(3f);
+        Assert.Equal(0, opened);
+        Assert.True(a.Get<GameObject>("spriteWrong").activeSelf);
+
+        // Past 1.5 from its socket a chip is let go, its drag restored.
+        ChipConnection holder = chipA.activeConnection;
+        chipA.transform.position = holder.transform.position + new Vector3(0f, 2f, 0f);
+        Engine.Run(3);
+        Assert.Null(chipA.activeConnection);
+        Assert.Equal(0.5f, chipA.GetComponent<Rigidbody>().drag);
+        Assert.True(holder.Get<GameObject>("spriteWait").activeSelf);
     }
 
     // ---- J23 Card station ----
@@ -221,24 +255,60 @@ public class PuzzleTests : IDisposable
         Engine.RunSeconds(1.7f);
         Assert.Equal(exit.position, gear.transform.position);
         Assert.Equal(3f, gear.attachedRigidbody.velocity.z, 3);
-        Engine.RunSeconds(2.7f);
+        var spot = machine.Get<List<TeleportMachineSmall.TeleportSpot>>("listOfTarget")[0];
+        Assert.False(spot.teleportCollider.enabled);
+        Engine.RunSeconds(1.5f);
+        Assert.True(spot.teleportCollider.enabled);
         Assert.Equal(1, signals);
+        Engine.RunSeconds(1.2f);
         Assert.Equal(2f, machine.Get<List<GameObject>>("sideDoors")[0].transform.localPosition.y, 3);
     }
 
+    [Fact]
+    public void NonMetalOrAWrongCodeMovesNothing()
+    {
+        TeleportMachineSmall machine = null;
+        int matched = 0, signals = 0;
+        var tv = Tv(() => matched++, () => signals++);
+        machine = Teleport(tv, Parts.Go("Exit", new Vector3(10f, 0f, 0f)).transform);
+        var box = Parts.Item("Box", Vector3.zero, "Int_box");
+        machine.OnClouseDoors();
+        Engine.RunSeconds(1.5f);
+        Assert.True(tv.Get<GameObject>("Screen_Error").activeSelf);
+        Assert.Equal(2f, machine.Get<List<GameObject>>("sideDoors")[0].transform.localPosition.y, 3);
+        Engine.RunSeconds(0.6f);
+        Assert.False(tv.Get<GameObject>("Screen_Error").activeSelf);
+        Assert.Equal(0, signals);
+
+        // A display still turning drops a second press; the code differs in its first icon.
+        box.gameObject.tag = "Int_metal";
+        var code = tv.Get<List<TVObjects.activationCodes>>("possibleActivationCodes")[0].indexOrderReq;
+        Dial(tv, new List<int> { (code[0] + 1) % 3, code[1], code[2] });
+        int before = tv.Get<List<int>>("currentMachineIndex")[0];
+        tv.OnActivateInput(0);
+        tv.OnActivateInput(0);
+        Assert.Equal((before + 1) % 3, tv.Get<List<int>>("currentMachineIndex")[0]);
+        Engine.RunSeconds(0.6f);
+        machine.OnClouseDoors();
+        Engine.RunSeconds(2.5f);
+        Assert.Equal(0, matched);
+        Assert.Equal(1, signals);
+        Assert.Equal(Vector3.zero, box.transform.position);
+    }
+
     // ---- J25 PC power and reaction ----
-    static FixSpot Spot(string name, UnityEvent onFixed = null)
+    static FixSpot Spot(string name, UnityEvent onFixed = null, UnityEvent onDamage = null)
     {
         var spot = SceneKit.Make<FixSpot>(name);
         spot.gameObject.AddComponent<BoxCollider>().isTrigger = true;
         return spot.Set("damageParticles", Parts.On<ParticleSystem>("Smoke")).Set("damageParticlesSparks", Parts.On<ParticleSystem>("Sparks"))
-            .Set("isBroken", true).Set("onFixedEvent", onFixed ?? new UnityEvent()).Set("onDamageEvent", new UnityEvent()).Activate();
+            .Set("isBroken", true).Set("onFixedEvent", onFixed ?? new UnityEvent()).Set("onDamageEvent", onDamage ?? new UnityEvent()).Activate();
     }
-    static CustomPC_2 Pc(out FixSpot cable)
+    static CustomPC_2 Pc(out FixSpot cable, UnityEvent onDamage = null)
     {
         Parts.Localisation();
         var pc = SceneKit.Make<CustomPC_2>();
-        cable = Spot("Cable", Parts.Event(() => pc.OnCableFixedCall()));
+        cable = Spot("Cable", Parts.Event(() => pc.OnCableFixedCall()), onDamage);
         for (int r = 1; r <= 4; r++)
         {
             var row = new List<CustomPC_2.PCLight>();
@@ -303,6 +373,73 @@ public class PuzzleTests : IDisposable
         pc.OnActivateDot();
         Engine.RunSeconds(1.5f);
         Assert.All(locked, b => Assert.Equal(0f, b.transform.localPosition.z, 3));
+    }
+
+    [Fact]
+    public void TooMuchPowerBreaksTheCableAndTooLittleShowsTheNumber()
+    {
+        Parts.Tasks();
+        int damaged = 0;
+        var pc = Pc(out var cable, Parts.Event(() => damaged++));
+        Engine.Step();
+        int required = pc.Get<int>("requiredPower");
+        cable.OnFixSpot(200f);
+        pc.OnIncomingPower(required);
+        var gates = pc.Get<GameObject>("holderGateDoors");
+        Assert.True(gates.activeSelf);
+        pc.OnIncomingPower(required - 10);
+        Engine.RunSeconds(4f);
+        Assert.True(gates.activeSelf);
+        Engine.RunSeconds(1.5f);
+        Assert.False(gates.activeSelf);
+        var text = pc.Get<TextMeshPro>("textDisplay");
+        Assert.True(text.gameObject.activeSelf);
+        Assert.Equal((required - 10).ToString(), text.text);
+
+        pc.OnIncomingPower(required + 5);
+        Engine.RunSeconds(4f);
+        Assert.True(cable.isFixed);
+        Engine.RunSeconds(1.5f);
+        Assert.False(cable.isFixed);
+        Assert.Equal(1, damaged);
+        Assert.Equal(LocalizationManager.OnGetValue("CABLE_ERROR"), text.text);
+    }
+
+    [Fact]
+    public void ASecondPressTurnsTheLaserOffAndABrokenPlugHangsLoose()
+    {
+        var gun = Gun();
+        gun.Interact();
+        Engine.Run(2);
+        Assert.True(gun.Get<LineRenderer>("laserLine").enabled);
+        gun.Interact();
+        Engine.RunSeconds(0.4f);
+        Assert.False(gun.Get<LineRenderer>("laserLine").enabled);
+
+        var cable = SceneKit.Make<Cable>();
+        cable.initPoints = true;
+        cable.linePoints = new List<Transform>();
+        cable.line = Parts.Line("CableLine");
+        var end = Parts.Go("PlugEnd", new Vector3(0f, 1f, 0f), cable.transform);
+        cable.connectionEndFollow = Parts.Go("Plug", new Vector3(2f, 1f, 0f)).transform;
+        cable.connectionEnd = end.AddComponent<Rigidbody>();
+        cable.connectionEnd.isKinematic = true;
+        cable.connectionEnd.useGravity = false;
+        cable.Activate();
+        Engine.Run(4);
+        Assert.Equal(new Vector3(2f, 1f, 0f), cable.line.GetPosition(0));
+
+        var wall = Parts.Item("Socket", Vector3.zero).attachedRigidbody;
+        var plug = SceneKit.Make<CableBreakCall>("PlugBody");
+        plug.attachedCable = cable;
+        plug.connectRigidBody = wall;
+        plug.Activate().gameObject.SendMessage("OnJointBreak", 500f);
+        var joint = plug.GetComponent<ConfigurableJoint>();
+        Assert.Same(wall, joint.connectedBody);
+        Assert.Equal(0.3f, joint.linearLimit.limit);
+        Assert.Equal(ConfigurableJointMotion.Limited, joint.xMotion);
+        Assert.True(cable.connectionEnd.useGravity && !cable.connectionEnd.isKinematic);
+        Assert.Null(cable.connectionEndFollow);
     }
 
     // ---- J26 Pressure machine ----
