@@ -53,7 +53,7 @@ public class FireSpot : MonoBehaviour
     private void OnInitFire()
     {
         currentProgres = 0;
-        startScale = transform.localScale;
+        startScale = fireBase.localScale;
 
         float rand = Random.Range(0.4f, 0.6f);
         goalScale = new Vector3(rand, rand, 1f);

@@ -414,6 +414,14 @@ public class PropTests : IDisposable
         var simple = SceneKit.Make<CTriggerSimple>().Set("onCallbackObj", simpleEvent).Set("onCallbackExitObj", new ColliderEvent()).Activate();
         simple.SendMessage("OnTriggerEnter", ball);
         Assert.Same(simple, from);
+
+        var hits = new List<Collision>();
+        var collider = SceneKit.Make<CColliderSimple>();
+        collider.onCallbackEvent = new CollisionEvent();
+        collider.onCallbackEvent.AddListener(hits.Add);
+        var hit = Hit(ball, Vector3.zero);
+        collider.Activate().SendMessage("OnCollisionEnter", hit);
+        Assert.Same(hit, Assert.Single(hits));
     }
 
     [Fact]
@@ -544,5 +552,98 @@ public class PropTests : IDisposable
         Assert.False(kb.madAction);
         Assert.Equal("Hello", text.text);
         Assert.Equal(new Vector2(0f, 0.75f), kb.Get<Material>("screenMat").mainTextureOffset);
+    }
+
+    [Fact]
+    public void TheFireBaseFlickersFromItsOwnScaleOnTheGradient()
+    {
+        var fire = SceneKit.Make<FireSpot>();
+        var fireBase = Parts.Go("Base", default, fire.transform);
+        fireBase.transform.localScale = new Vector3(0.5f, 0.5f, 1f);
+        fire.fireBase = fireBase.transform;
+        fire.fireBaseSprite = fireBase.AddComponent<SpriteRenderer>();
+        fire.fireParticles = fireBase.AddComponent<ParticleSystem>();
+        fire.grad = new Gradient();
+        fire.grad.SetKeys(new[] { new GradientColorKey(Color.red, 0f), new GradientColorKey(Color.yellow, 1f) }, new[] { new GradientAlphaKey(1f, 0f) });
+        fire.Activate();
+        for (int i = 0; i < 120; i++)
+        {
+            Engine.Step();
+            Assert.InRange(fireBase.transform.localScale.x, 0.4f, 0.6f);
+        }
+        Assert.True(fire.fireParticles.isPlaying);
+        Assert.Equal(0f, fire.fireBaseSprite.color.b, 1);
+    }
+
+    [Fact]
+    public void AJumpBoardCreaksOncePerFlex()
+    {
+        var board = SceneKit.Make<JumpBoard>();
+        board.gameObject.AddComponent<Rigidbody>();
+        var hinge = board.gameObject.AddComponent<HingeJoint>();
+        hinge.axis = Vector3.forward;
+        var audio = board.gameObject.AddComponent<AudioSource>();
+        board.Set("boardJoint", hinge).Set("audioSource", audio).Set("listOfClips", new List<AudioClip> { new AudioClip("creak", 0.2f) }).Activate();
+        Engine.Run(2);
+        void Bend(float z) { board.transform.rotation = Quaternion.Euler(0f, 0f, z); Engine.Run(2); }
+        Bend(-7f);
+        Assert.False(audio.isPlaying);
+        Bend(-10f);
+        Assert.True(audio.isPlaying);
+        Engine.RunSeconds(0.5f);
+        Assert.False(audio.isPlaying);
+        Bend(0f);
+        Bend(-10f);
+        Assert.True(audio.isPlaying);
+    }
+
+    [Fact]
+    public void AColourChangeFadesOnlyItsOwnMaterialFromWhereItIs()
+    {
+        var change = SceneKit.Make<MaterialColorChange>();
+        var lamp = Parts.Mesh(Parts.Go("Lamp", default, change.transform), 2);
+        var twin = Parts.Go("Twin").AddComponent<MeshRenderer>();
+        twin.sharedMaterials = lamp.sharedMaterials;
+        change.Set("listOfColors", new List<Color> { Color.red, Color.green }).Set("materialIndex", 1).Activate();
+        Parts.Event(() => change.OnChangeColor(1)).Invoke();
+        Engine.RunSeconds(0.5f);
+        Assert.Equal(Color.white, twin.sharedMaterials[1].color);
+
+        // A change mid-fade starts from the blend (0.5, 1, 0.5) reached so far.
+        change.OnChangeColor(0);
+        Engine.RunSeconds(0.5f);
+        Assert.Equal(0.75f, lamp.materials[1].color.r, 2);
+        Assert.Equal(0.25f, lamp.materials[1].color.b, 2);
+        Engine.RunSeconds(0.6f);
+        Assert.Equal(Color.red, lamp.materials[1].color);
+    }
+
+    [Fact]
+    public void ThePointerOverTheHelpAreaShowsTheLevelHintsOnlyOnTheLevelScreen()
+    {
+        MenuScene.Start();
+        var levels = MenuScene.main.ZoneLevelController;
+        var area = MenuScene.UI("HelpArea").GetComponent<RectTransform>();
+        area.position = new Vector3(100f, 100f, 0f);
+        area.sizeDelta = new Vector2(50f, 50f);
+        var helper = SceneKit.Make<MouseHelperLevel>();
+        helper.levelHolder = levels;
+        helper.rectHolder = area;
+        helper.Activate();
+        Input.MoveMouse(new Vector3(110f, 110f, 0f));
+        Engine.Step();
+        Assert.False(levels.isHelperTasksVisible);
+        MenuScene.Tap(KeyCode.Return);
+        MenuScene.Tap(KeyCode.Return);
+        Assert.Equal(menuStep.LevelSelect, MenuController.Instance.currentMenuStep);
+        Assert.True(levels.isHelperTasksVisible);
+
+        Input.MoveMouse(new Vector3(500f, 500f, 0f));
+        Engine.Step();
+        Assert.False(levels.isHelperTasksVisible);
+        // Hints opened by the keyboard stay while the pointer is elsewhere.
+        MenuScene.Tap(KeyCode.RightArrow);
+        Engine.Run(5);
+        Assert.True(levels.isHelperTasksVisible);
     }
 }
