@@ -192,6 +192,10 @@ public class PuzzleTests : IDisposable
         Assert.Equal(1, completed);
         Assert.Equal(2f, rec.exitSpot.gateR.transform.localPosition.z, 2);
         Assert.Equal(new Vector2(0.5f, 0f), rec.machine.GetComponent<MeshRenderer>().sharedMaterials[1].mainTextureOffset);
+        // After a correct combination the sensor is ignored.
+        rec.OnActivateSensor();
+        Engine.RunSeconds(3f);
+        Assert.Equal(1, completed);
     }
 
     // ---- J24 TV code and teleport ----
