@@ -953,6 +953,7 @@ public class PlayerMovement : MonoBehaviour
 
                     GameProgress.Instance.userKnowHowToThrow = 1;
                     PlayerPrefs.SetInt("UserKnowThrow", 1);
+                    TaskController.Instance.OnHideExtraHint(TaskController.ExtraHintType.ThrowItem);
 
                 }
 

@@ -614,6 +614,11 @@ public class TaskController : MonoBehaviour
             }
         }
 
+        foreach (TaskSignLogic sign in FindObjectsOfType<TaskSignLogic>())
+        {
+            sign.OnTaskCompleted(completedInfo.type, completedInfo.id);
+        }
+
         AudioManager.instance.OnPlaySound(SoundType.TaskCompleted, 0f);
 
         OnRealignTasks();
@@ -1133,6 +1138,11 @@ public class TaskController : MonoBehaviour
         if (Debug.isDebugBuild)
         {
             Debug.Log("Completed Task with type [" + type + "] & amount[" + amount + "]");
+        }
+
+        foreach (TaskData taskData in FindObjectsOfType<TaskData>())
+        {
+            taskData.OnTaskTypeCompleted(type, amount);
         }
 
         for (int i = 0; i < availableTaskItems.Count; i++)

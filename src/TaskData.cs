@@ -26,7 +26,7 @@ public class TaskData : MonoBehaviour
     /// extraValue sets a threshold. 0 accepts any value, a negative one needs _value at or below
     /// it, and a positive one needs _value at or above it. Example: -5 accepts -7 but not -3.
     /// </summary>
-    void OnTaskTypeCompleted(TaskType _type, float _value)
+    public void OnTaskTypeCompleted(TaskType _type, float _value)
     {
         if (_type == this.Type)
         {

@@ -23,7 +23,7 @@ public class TaskSignLogic : MonoBehaviour
     /// Reacts only once: the first call matching both type and ID swaps the pictures, and later
     /// calls return early.
     /// </summary>
-    void OnTaskCompleted(TaskType _taskValue, int _taskID)
+    public void OnTaskCompleted(TaskType _taskValue, int _taskID)
     {
         if(didComplete == true)
         {

@@ -65,7 +65,7 @@ public class TrigerTouch : MonoBehaviour
 
     /// <summary>
     /// Each call completes one unfinished task of the type, in component order. Several tasks of
-    /// one type need several calls.
+    /// one type need several calls. TaskController hears of every call.
     /// </summary>
     private void OnCompletedTask(TaskType type)
     {
@@ -77,6 +77,8 @@ public class TrigerTouch : MonoBehaviour
                 break;
             }
         }
+
+        TaskController.Instance.OnCompletedTask(type, 1f);
     }
 
     void OnTriggerEnter(Collider obj)
