@@ -113,10 +113,11 @@ public class PickUpLogic : MonoBehaviour
 
         if (objectInHands != null)
         {
+            // The dehighlight goes first, so a hint the pick shows is not hidden by it.
+            OnUpdateClosest();
+
             if (Level_Base.Instance != null)
                 Level_Base.Instance.OnObjectPickedUp(objectInHands);
-
-            OnUpdateClosest();
         }
 
         return objectInHands;

@@ -5,15 +5,17 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>A level script that records the hooks the player's reach and hands call.</summary>
+/// <summary>A level script that records the hooks the player's reach and hands call, and hands them
+/// on to the first level's tutorial when there is one, as Level_00 does.</summary>
 public class HookLevel : Level_Base
 {
     public readonly List<string> calls = new List<string>();
-    public override void OnObjectHighlight(GameObject obj) { calls.Add("highlight " + obj.name); base.OnObjectHighlight(obj); }
-    public override void OnObjectDehighlight(GameObject obj) { calls.Add("dehighlight " + obj.name); base.OnObjectDehighlight(obj); }
-    public override void OnObjectPickedUp(GameObject obj) { calls.Add("pick " + obj.name); base.OnObjectPickedUp(obj); }
-    public override void OnObjectActivated(GameObject obj) { calls.Add("activate " + obj.name); base.OnObjectActivated(obj); }
-    public override void OnObjectThrowAway(GameObject obj) { calls.Add("throw " + obj.name); base.OnObjectThrowAway(obj); }
+    static Level_00_Tutorial First => Level_00_Tutorial.Instance;
+    public override void OnObjectHighlight(GameObject obj) { calls.Add("highlight " + obj.name); base.OnObjectHighlight(obj); if (First) First.OnObjectHighlight(obj); }
+    public override void OnObjectDehighlight(GameObject obj) { calls.Add("dehighlight " + obj.name); base.OnObjectDehighlight(obj); if (First) First.OnObjectDeHighlight(obj); }
+    public override void OnObjectPickedUp(GameObject obj) { calls.Add("pick " + obj.name); base.OnObjectPickedUp(obj); if (First) First.OnObjectPickedUp(obj); }
+    public override void OnObjectActivated(GameObject obj) { calls.Add("activate " + obj.name); base.OnObjectActivated(obj); if (First) First.OnObjectActivated(obj); }
+    public override void OnObjectThrowAway(GameObject obj) { calls.Add("throw " + obj.name); base.OnObjectThrowAway(obj); if (First) First.OnObjectThrow(obj); }
 }
 
 static class Play

@@ -78,7 +78,7 @@ public class ItemTests
         Play.Hold(KeyCode.Q, 40);
         Input.ReleaseKey(KeyCode.Q);
         Engine.Run(2);
-        Assert.Equal(new[] { "highlight Mattress", "pick Mattress", "dehighlight Mattress", "throw Mattress", "highlight Mattress" }, level.calls);
+        Assert.Equal(new[] { "highlight Mattress", "dehighlight Mattress", "pick Mattress", "throw Mattress", "highlight Mattress" }, level.calls);
     }
 
     [Fact]
