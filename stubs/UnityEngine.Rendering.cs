@@ -81,7 +81,8 @@ namespace UnityEngine
 
     public class LineRenderer : Renderer
     {
-        Vector3[] points = new Vector3[0];
+        // A new line has the engine's two points, (0, 0, 0) and (0, 0, 1).
+        Vector3[] points = { Vector3.zero, new Vector3(0f, 0f, 1f) };
         public Color startColor = Color.white, endColor = Color.white;
         public bool useWorldSpace = true;
         public int numCapVertices;

@@ -31,8 +31,16 @@ static class Play
         return go.AddComponent<T>();
     }
 
+    /// <summary>A particle system that waits for Play, as effects on a hit do.</summary>
+    public static ParticleSystem Burst(Transform parent, string name)
+    {
+        var p = Child<ParticleSystem>(parent, name);
+        p.main.playOnAwake = false;
+        return p;
+    }
+
     /// <summary>A task as the level data holds it.</summary>
-    public static TaskInfo Task(int id, TaskType type, float amount, TaskObjectType obj = TaskObjectType.None, bool sum = false, bool main = true)
+    public static TaskInfo Task(int id, TaskType type, int amount, TaskObjectType obj = TaskObjectType.None, bool sum = false, bool main = true)
     {
         var t = new TaskInfo();
         t.id = id; t.type = type; t.amountReq = amount; t.objType = obj; t.sumAmount = sum; t.isMain = main;
@@ -43,6 +51,13 @@ static class Play
     /// <summary>The task list of the HUD with four slots and the notice prefab, holding the tasks.</summary>
     public static TaskController Tasks(params TaskInfo[] tasks)
     {
+        if (Object.FindObjectOfType<LocalizationManager>() == null)
+        {
+            var english = new LocalizationManager.LanguageSettings { lang = "ENG" };
+            foreach (LanguageFontStyle style in System.Enum.GetValues(typeof(LanguageFontStyle)))
+                english.listOfData.Add(new LocalizationManager.LanguageFontSettings { fontStyle = style });
+            SceneKit.Make<LocalizationManager>().Set("fontSettings", new List<LocalizationManager.LanguageSettings> { english }).Activate();
+        }
         if (AudioManager.instance == null) SceneKit.Make<AudioManager>().Activate();
         var tc = SceneKit.Make<TaskController>();
         Transform hud = tc.transform;
@@ -81,6 +96,7 @@ static class Play
         tc.Set("CompletedTaskPref", notice);
 
         tc.Activate();
+        Engine.Step();
         foreach (TaskInfo t in tasks) tc.OnAddTaskToList(t);
         return tc;
     }
@@ -134,14 +150,13 @@ static class Play
 
         var particles = player.gameObject.AddComponent<PlayerParticles>();
         var dust = new GameObject("Dust");
-        dust.AddComponent<ParticleSystem>();
-        dust.SetActive(false);
+        dust.AddComponent<ParticleSystem>().main.playOnAwake = false;
         particles.Set("baseAudio", audio).Set("hitGroundHardParticle", dust)
             .Set("fastRunParticle", Child<ParticleSystem>(t, "Smoke"))
             .Set("groundHitTransform", Child<Transform>(t, "Feet", new Vector3(0f, -0.1f, 0f)))
-            .Set("listOfParticles_Low", new List<ParticleSystem> { Child<ParticleSystem>(t, "Low") })
-            .Set("listOfParticles_Med", new List<ParticleSystem> { Child<ParticleSystem>(t, "Med") })
-            .Set("listOfParticles_High", new List<ParticleSystem> { Child<ParticleSystem>(t, "High") });
+            .Set("listOfParticles_Low", new List<ParticleSystem> { Burst(t, "Low") })
+            .Set("listOfParticles_Med", new List<ParticleSystem> { Burst(t, "Med") })
+            .Set("listOfParticles_High", new List<ParticleSystem> { Burst(t, "High") });
 
         var safeBase = Child<Transform>(t, "SafeHolder", new Vector3(0f, 0.5f, 1f));
         player.Set("baseRB", body).Set("objectPickLogic", player.gameObject.AddComponent<PickUpLogic>())

@@ -41,6 +41,7 @@ public class ItemTests
         SceneKit.Tap(KeyCode.E);
         Assert.Equal(1, levers);
         Object.Destroy(lever.gameObject);
+        Engine.Step();
 
         var call = Play.Item<GameAI_Button>("CallRobot", Near);
         GameObject caller = null;

@@ -90,9 +90,9 @@ public class MovementTests
     [Fact]
     public void SpinsInOneFlightCompleteTheSpinTasksAndALandingStartsOver()
     {
-        TaskInfo one = Play.Task(0, TaskType.SpinAround, 1f, TaskObjectType.Spin_1);
-        TaskInfo two = Play.Task(1, TaskType.SpinAround, 1f, TaskObjectType.Spin_2);
-        TaskInfo three = Play.Task(2, TaskType.SpinAround, 1f, TaskObjectType.Spin_3);
+        TaskInfo one = Play.Task(0, TaskType.SpinAround, 1, TaskObjectType.Spin_1);
+        TaskInfo two = Play.Task(1, TaskType.SpinAround, 1, TaskObjectType.Spin_2);
+        TaskInfo three = Play.Task(2, TaskType.SpinAround, 1, TaskObjectType.Spin_3);
         Play.Level(null, one, two, three);
         float yaw = 0f;
         void Turn(int steps, float by) { for (int i = 0; i < steps; i++) { yaw += by; Play.player.transform.rotation = Quaternion.Euler(0f, yaw, 0f); Engine.Step(); } }
@@ -114,7 +114,7 @@ public class MovementTests
     [Fact]
     public void WallHitsReportTheirStrengthUnlessFromBelow()
     {
-        TaskInfo hard = Play.Task(0, TaskType.HIT_WALL, 6f);
+        TaskInfo hard = Play.Task(0, TaskType.HIT_WALL, 6);
         Play.Level(null, hard);
         var wall = new GameObject("Wall") { tag = "Wall_Outer" }.AddComponent<BoxCollider>();
         ParticleSystem Burst(string n) => Play.player.transform.Find(n).GetComponent<ParticleSystem>();

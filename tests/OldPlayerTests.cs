@@ -19,7 +19,7 @@ public class OldPlayerTests
         SceneKit.Make<InputController>().Activate();
         SceneKit.Make<TestLevel>().Activate();
         SceneKit.Make<GameCamera>().Activate();
-        Play.Tasks(Play.Task(0, TaskType.HIT_WALL, 6f)).Set("taskTabVisible", true);
+        Play.Tasks(Play.Task(0, TaskType.HIT_WALL, 6));
         SceneKit.Make<GameLogic>().Activate();
 
         logic = SceneKit.Make<PlayerLogic>("OldPlayer");
@@ -39,7 +39,7 @@ public class OldPlayerTests
         logic.throwTrajectoryLine = Play.Child<LineRenderer>(t, "Line");
         logic.throwTrajectoryMaterial = new Material((Shader)null);
         logic.hitWallList = new List<ParticleSystem>();
-        for (int i = 0; i < 6; i++) logic.hitWallList.Add(Play.Child<ParticleSystem>(t, "Spark" + i));
+        for (int i = 0; i < 6; i++) logic.hitWallList.Add(Play.Burst(t, "Spark" + i));
 
         check = Play.Child<SafePickCheck>(logic.objectHolder, "SafeCheck");
         checkBox = check.gameObject.AddComponent<BoxCollider>();

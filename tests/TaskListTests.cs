@@ -15,7 +15,10 @@ public class TaskListTests
         GameLogic.IsMoveInputEnabled = true;
         SceneKit.Make<InputController>().Activate();
         SceneKit.Make<GameCamera>().Activate();
-        SceneKit.Make<MenuController>().Activate().currentMenuStep = menuStep.GamePlay;
+        // Zone 0 level 5 has no tasks in the level data, so each test's own tasks fill the list.
+        MenuController menu = SceneKit.Make<MenuController>().Activate();
+        menu.currentMenuStep = menuStep.GamePlay;
+        menu.currentLevelIndex = 5;
     }
 
     static TrigerTouch Goal(int passAmount, params Collider[] waiting)
@@ -34,8 +37,8 @@ public class TaskListTests
     [Fact]
     public void ScenePartsCompleteTasksCountThemAndDropNotices()
     {
-        TaskInfo collect = Play.Task(0, TaskType.COLLECT_ITEM, 2f, sum: true);
-        TaskInfo pass = Play.Task(1, TaskType.PASS_ITEMS_TROUGH, 1f, main: false);
+        TaskInfo collect = Play.Task(0, TaskType.COLLECT_ITEM, 2, sum: true);
+        TaskInfo pass = Play.Task(1, TaskType.PASS_ITEMS_TROUGH, 1, main: false);
         TaskController tasks = Play.Tasks(collect, pass);
         Assert.Equal("0/2", Play.Slot(collect).counterText.text);
         Assert.False(Play.Slot(pass).counter.activeSelf);
@@ -59,8 +62,9 @@ public class TaskListTests
         sign.taskCompleted = new GameObject("Done").AddComponent<SpriteRenderer>().gameObject;
         sign.taskCompleted.GetComponent<SpriteRenderer>().color = Color.clear;
         Collider c = Ball("C");
-        TrigerTouch goal = Goal(0, c).Activate();
+        TrigerTouch goal = Goal(0, c);
         goal.gameObject.AddComponent<TaskData>().Type = TaskType.PASS_ITEMS_TROUGH;
+        goal.Activate();
         Engine.Step();
         goal.gameObject.SendMessage("OnTriggerEnter", c);
         Assert.True(goal.GetComponent<TaskData>().isCompleted);
@@ -82,8 +86,8 @@ public class TaskListTests
     [Fact]
     public void AnAmountCountsOnlyForItsObjectAndReplacesUnlessSummed()
     {
-        TaskInfo spin = Play.Task(0, TaskType.SpinAround, 1f, TaskObjectType.Spin_2);
-        TaskInfo far = Play.Task(1, TaskType.THROW_ITEM, 1.5f);
+        TaskInfo spin = Play.Task(0, TaskType.SpinAround, 1, TaskObjectType.Spin_2);
+        TaskInfo far = Play.Task(1, TaskType.THROW_ITEM, 2);
         TaskController tasks = Play.Tasks(spin, far);
         tasks.OnCompletedTask(TaskType.SpinAround, 1f, TaskObjectType.Spin_1);
         tasks.OnCompletedTask(TaskType.SpinAround, 1f);
@@ -91,10 +95,10 @@ public class TaskListTests
         tasks.OnCompletedTask(TaskType.THROW_ITEM, 1.2f);
         tasks.OnCompletedTask(TaskType.THROW_ITEM, 0.5f);
         Assert.Equal(0.5f, Play.Slot(far).currentAmount);
-        Assert.False(tasks.isTaskCompleted(TaskType.THROW_ITEM, 1.5f));
+        Assert.False(tasks.isTaskCompleted(TaskType.THROW_ITEM, 2f));
         tasks.OnCompletedTask(TaskType.THROW_ITEM, 2f);
         tasks.OnCompletedTask(TaskType.SpinAround, 1f, TaskObjectType.Spin_2);
-        Assert.True(tasks.isTaskCompleted(TaskType.THROW_ITEM, 1.5f));
+        Assert.True(tasks.isTaskCompleted(TaskType.THROW_ITEM, 2f));
         Assert.True(Play.Slot(spin).isCompleted);
         tasks.OnCompletedTask(TaskType.THROW_ITEM, 0.1f);
         Assert.Equal(2f, Play.Slot(far).currentAmount);
@@ -126,12 +130,13 @@ public class TaskListTests
     [Fact]
     public void AGoalZoneCountsListedPassesAndBangsOnThreeQuickEntries()
     {
-        TaskInfo bang = Play.Task(0, TaskType.BIG_BANG_FROM_DROPS, 1f);
-        TaskInfo amount = Play.Task(1, TaskType.PASS_AMOUNT_TROUGH, 1f);
+        TaskInfo bang = Play.Task(0, TaskType.BIG_BANG_FROM_DROPS, 1);
+        TaskInfo amount = Play.Task(1, TaskType.PASS_AMOUNT_TROUGH, 1);
         Play.Tasks(bang, amount);
         Collider a = Ball("A"), b = Ball("B"), c = Ball("C");
-        TrigerTouch goal = Goal(2, a, b, c).Activate();
+        TrigerTouch goal = Goal(2, a, b, c);
         goal.gameObject.AddComponent<TaskData>().Type = TaskType.PASS_AMOUNT_TROUGH;
+        goal.Activate();
         goal.ultraHitParticle = new GameObject("Ultra").AddComponent<ParticleSystem>();
         string progress = null;
         goal.OnProgressChange += v => progress = v;
@@ -153,7 +158,7 @@ public class TaskListTests
     [Fact]
     public void TabOpensTheListLeftAndRightBrowseAroundAndAnyOtherKeyCloses()
     {
-        TaskController tasks = Play.Tasks(Play.Task(0, TaskType.HIT_WALL, 9f), Play.Task(1, TaskType.FALL_DOWN, -20f), Play.Task(2, TaskType.THROW_ITEM, 9f));
+        TaskController tasks = Play.Tasks(Play.Task(0, TaskType.HIT_WALL, 9), Play.Task(1, TaskType.FALL_DOWN, -20), Play.Task(2, TaskType.THROW_ITEM, 9));
         GameTaskHint Hint(int i) => tasks.availableTaskItems[i].hintHolder;
         SceneKit.Tap(KeyCode.Tab);
         Assert.True(TaskController.IsTasksVisible);

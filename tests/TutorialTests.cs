@@ -30,9 +30,8 @@ public class TutorialTests
         Play.Level(SceneKit.Make<HookLevel>());
         var tutorial = SceneKit.Make<Level_00_Tutorial>("Tutorial");
         var followKey = Play.Child<Transform>(tutorial.transform, "FollowKey").gameObject;
-        TutorialActionButton forward = Play.Prompt(tutorial.transform, "Forward", KeyFunction.MoveVertical).Set("actionAxisValue", 1f);
-        TutorialActionButton left = Play.Prompt(tutorial.transform, "Left", KeyFunction.MoveHorizontal).Set("actionAxisValue", -1f);
-        TutorialActionButton jump = Play.Prompt(tutorial.transform, "Jump", KeyFunction.Jump);
+        TutorialActionButton Key(string n, KeyFunction key, float axis) => Play.Prompt(tutorial.transform, n, key).Set("actionAxisValue", axis).Set("canRemoveByInput", true);
+        TutorialActionButton forward = Key("Forward", KeyFunction.MoveVertical, 1f), left = Key("Left", KeyFunction.MoveHorizontal, -1f), jump = Key("Jump", KeyFunction.Jump, 0f);
         TutorialActionButton bubble = Bubble(followKey.transform);
         tutorial.Set("followKey", followKey).Set("tutorialActionDynamic", bubble)
             .Set("tutorialActionList", new List<TutorialActionButton> { forward, left, jump }).Activate();
@@ -60,17 +59,17 @@ public class TutorialTests
 
         Engine.RunSeconds(1f);
         ReHighlight(GameObject.Find("Ball").GetComponent<Collider>());
-        Engine.RunSeconds(0.4f);
+        Engine.RunSeconds(0.8f);
         Assert.Equal(Vector3.one, followKey.transform.localScale);
         Assert.Equal("Q", Play.KeyText(bubble));
-        Assert.Contains("PICK_BALL_UP", HintText(bubble));
+        Assert.Equal(LocalizationManager.OnGetValue("PICK_BALL_UP"), HintText(bubble));
         Engine.Run(3);
         Assert.Equal(Play.player.transform.position, followKey.transform.position);
 
         SceneKit.Tap(KeyCode.Q);
         Engine.RunSeconds(0.8f);
         Assert.Equal(Vector3.one, followKey.transform.localScale);
-        Assert.Contains("THROW_BALL_AWAY", HintText(bubble));
+        Assert.Equal(LocalizationManager.OnGetValue("THROW_BALL_AWAY"), HintText(bubble));
         Play.Hold(KeyCode.Q, 30);
         Input.ReleaseKey(KeyCode.Q);
         Engine.RunSeconds(0.5f);
@@ -112,7 +111,7 @@ public class TutorialTests
         Engine.RunSeconds(0.4f);
         Assert.Equal(Vector3.one, holder.transform.localScale);
         Assert.Equal("E", Play.KeyText(bubble));
-        Assert.Contains("HINT_ROBOT", HintText(bubble));
+        Assert.Equal(LocalizationManager.OnGetValue("HINT_ROBOT"), HintText(bubble));
 
         SceneKit.Tap(KeyCode.E);
         Engine.RunSeconds(0.4f);
