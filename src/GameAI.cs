@@ -403,6 +403,9 @@ public class GameAI : MonoBehaviour
 		navMeshAgent.stoppingDistance = 1.75f;
 		currentState = RobotState.WORK;
 		follow_obj = objectToReach;
+		// The path starts now: with none, remainingDistance reads 0 and the next physics step
+		// would count the robot as arrived where it stands.
+		navMeshAgent.destination = objectToReach.transform.position;
 		callbackOnDestination = callbackEvent;
 		checkDestinationCheck = true;
 	}

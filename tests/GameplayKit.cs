@@ -200,7 +200,7 @@ static class Play
         place.cSphere = col;
         place.itemMesh = place.gameObject.AddComponent<MeshFilter>();
         place.itemMesh.sharedMesh = new Mesh { vertices = new[] { new Vector3(0f, 0f, -0.25f), new Vector3(0f, 0f, 0.25f) } };
-        T c = typeof(T) == typeof(Transform) ? item.GetComponent<T>() : item.AddComponent<T>();
+        T c = item.GetComponent<T>() ?? item.AddComponent<T>();
         if (player != null) player.gameObject.SendMessage("OnTriggerEnter", col);
         return c;
     }

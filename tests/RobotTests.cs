@@ -1,0 +1,203 @@
+// Tests of the robot helper (J19): follow and look, walk to a spot, pick up and throw, waiting for the
+// player to let go, action bubbles and the trust zone. The physics stand-in moves no body, so the
+// robot is moved by the agent's velocity after each frame, as its body would be.
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.AI;
+using UnityEngine.UI;
+using Xunit;
+
+public class RobotTests
+{
+    readonly GameAI robot;
+    readonly NavMeshAgent agent;
+    readonly List<RobotState> states = new List<RobotState>();
+
+    public RobotTests()
+    {
+        SceneKit.Fresh();
+        Input.ReleaseAllKeys();
+        Play.Level(SceneKit.Make<HookLevel>(), Play.Task(0, TaskType.THROW_ITEM, 1));
+        robot = SceneKit.Make<GameAI>("Robot");
+        Transform t = robot.transform;
+        t.position = new Vector3(8f, 0.1f, 0f);
+        t.rotation = Quaternion.Euler(0f, 30f, 0f);
+        var body = robot.gameObject.AddComponent<Rigidbody>();
+        body.useGravity = false;
+        agent = robot.gameObject.AddComponent<NavMeshAgent>();
+        agent.updateRotation = false;
+        MeshRenderer Screen(string n)
+        {
+            var r = Play.Child<MeshRenderer>(t, n);
+            r.sharedMaterials = new[] { new Material((Shader)null), new Material((Shader)null) };
+            return r;
+        }
+        var audio = robot.gameObject.AddComponent<PlayerAudio>();
+        foreach (string s in new[] { "audioMoveStart", "audioMoveIdle", "audioMoveStop", "audioRandom" }) audio.Set(s, robot.gameObject.AddComponent<AudioSource>());
+        var swing = Play.Child<Transform>(t, "Swing", new Vector3(0f, 3f, 0f));
+        var safe = Play.Child<Transform>(t, "Safe", new Vector3(0f, 0.5f, 1f));
+        robot.Set("rBody", body).Set("navMeshAgent", agent).Set("faceMesh", Screen("Face")).Set("lcdMesh", Screen("Lcd"))
+            .Set("baseAudio", audio).Set("swingTarget", swing).Set("swingToTarget", Play.Child<Transform>(t, "SwingTo", new Vector3(0f, 3f, 0f)))
+            .Set("swingTargetRB", swing.gameObject.AddComponent<Rigidbody>()).Set("bodyOffset", Play.Child<Transform>(t, "Body"))
+            .Set("objectHolderFront", Play.Child<Transform>(t, "Front", new Vector3(0f, 0.5f, 1.5f)))
+            .Set("objectHolderBack", Play.Child<Transform>(t, "Back", new Vector3(0f, 0.5f, 0.5f)))
+            .Set("objectHolderFocus", Play.Child<Transform>(t, "Focus", new Vector3(0f, 0.5f, 1f)))
+            .Set("safeHolderBase", safe).Set("safeHolder_Box", safe.gameObject.AddComponent<BoxCollider>())
+            .Set("safeHolder_Sphere", safe.gameObject.AddComponent<SphereCollider>()).Set("safeHolder_Mesh", safe.gameObject.AddComponent<MeshCollider>());
+        robot.robotIsUnlocked = true;
+        robot.robotStateChangeDelegate += states.Add;
+        robot.Activate();
+    }
+
+    /// <summary>Frames in which the robot's body goes where its agent steers it.</summary>
+    void Walk(float seconds)
+    {
+        for (float t = 0f; t < seconds; t += 1f / 60f)
+        {
+            Engine.Step();
+            robot.transform.position += agent.velocity * Time.deltaTime;
+        }
+    }
+
+    static float Flat(Vector3 a, Vector3 b) { a.y = b.y = 0f; return Vector3.Distance(a, b); }
+
+    [Fact]
+    public void TheRobotFollowsLooksAtThePlayerThenPicksUpAndThrows()
+    {
+        GameObject player = Play.player.gameObject;
+        robot.OnFollowPlayer(player);
+        Assert.Equal(RobotState.FOLLOW, robot.currentState);
+        Walk(3f);
+        Assert.InRange(Flat(robot.transform.position, player.transform.position), 3.5f, 4.1f);
+        Vector3 toPlayer = player.transform.position - robot.transform.position;
+        toPlayer.y = 0f;
+        Assert.True(Vector3.Angle(robot.transform.forward, toPlayer) < 2f, "turned to the player");
+        robot.OnFollowPlayer(player);
+        Assert.Equal(RobotState.IDLE, robot.currentState);
+
+        Rigidbody ball = Play.Item<Rigidbody>("Ball", new Vector3(-2f, 0.3f, -3f));
+        bool? picked = null;
+        robot.OnTryToPickUpObject(ball.gameObject, ok => picked = ok);
+        Assert.Equal(RobotState.WORK, robot.currentState);
+        Walk(1f);
+        Assert.Null(picked);
+        Walk(3f);
+        Assert.True(picked);
+        Assert.True(Flat(robot.transform.position, new Vector3(-2f, 0f, -3f)) < 1.8f, "walked to the ball");
+        Assert.Same(ball, robot.GetComponent<FixedJoint>().connectedBody);
+
+        robot.OnPrepeareThrow(1f, 1.5f);
+        Walk(0.9f);
+        Assert.NotNull(robot.GetComponent<FixedJoint>());
+        Walk(0.2f);
+        Assert.Equal(18f, ball.velocity.y, 2);
+        Assert.True(TaskController.Instance.availableTaskItems[0].isCompleted);
+        Assert.Contains("throw Ball", ((HookLevel)Level_Base.Instance).calls);
+        Assert.Equal(new[] { RobotState.FOLLOW, RobotState.IDLE, RobotState.WORK, RobotState.WORK }, states.GetRange(0, 4));
+    }
+
+    [Fact]
+    public void AWalkToASpotReportsOnlyAfterTurningToItsLookPoint()
+    {
+        bool? reached = null;
+        robot.OnWalkToSpot(new Vector3(8f, 5f, 6f), ok => reached = ok, new Vector3(20f, 0f, 6f));
+        Walk(1.5f);
+        Assert.Null(reached);
+        Walk(0.4f);
+        Assert.True(Flat(robot.transform.position, new Vector3(8f, 0f, 6f)) < 0.2f);
+        Assert.Equal(0.1f, robot.transform.position.y, 3);
+        Walk(0.5f);
+        Assert.True(reached);
+        Assert.True(Vector3.Angle(robot.transform.forward, Vector3.right) < 1f);
+    }
+
+    [Fact]
+    public void APickUpWaitsWhileThePlayerHoldsTheItem()
+    {
+        GameObject ball = Play.Item<Transform>("Ball", new Vector3(0f, 0.3f, 0.8f)).gameObject;
+        SceneKit.Tap(KeyCode.Q);
+        Engine.Run(60);
+        bool? picked = null;
+        robot.OnTryToPickUpObject(ball, ok => picked = ok);
+        Walk(3f);
+        Assert.Null(picked);
+        Assert.True(Play.player.isHoldingObject(ball));
+        SceneKit.Tap(KeyCode.Q);
+        Walk(1.5f);
+        Assert.True(picked);
+    }
+
+    [Fact]
+    public void AnActionZoneBubblesTheFirstOpenActionAndClearsOnExit()
+    {
+        var bubbles = SceneKit.Make<BubbleController>();
+        var bubble = Play.Child<BubbleItem>(bubbles.transform, "Bubble");
+        bubble.Set("holderIcon", Play.Child<Image>(bubble.transform, "Icon")).Set("holderBase", Play.Child<RectTransform>(bubble.transform, "Base"))
+            .Set("holderParticle", Play.Burst(bubble.transform, "Sparkle"));
+        bubbles.Set("listOfBubbles", new List<BubbleItem> { bubble }).Activate();
+        var zone = new GameObject("Zone").AddComponent<ActionZone>();
+        CAction Action(bool on, float y)
+        {
+            var a = zone.gameObject.AddComponent<CAction>();
+            a.targetObject = robot.gameObject;
+            a.actionIcon = new Sprite();
+            a.offsetY = y;
+            a.OnEnableAction(on);
+            return a;
+        }
+        CAction off = Action(false, 1f), help = Action(true, 2f);
+        zone.Set("listOfActivators", new List<CAction> { off, help });
+        var trigger = new GameObject("HelpSpot").AddComponent<CTrigger>();
+        trigger.trigerOnAny = true;
+        trigger.canDestroyOnTrigger = false;
+        trigger.onCallbackObj = new GameObjectEvent();
+        trigger.onCallbackObj.AddListener(zone.OnEnterZone);
+        trigger.Set("onCallbackExitObj", new GameObjectEvent());
+        trigger.Get<GameObjectEvent>("onCallbackExitObj").AddListener(zone.OnExitZone);
+        trigger.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+
+        Collider robotCol = robot.gameObject.AddComponent<CapsuleCollider>();
+        trigger.gameObject.SendMessage("OnTriggerEnter", robotCol);
+        trigger.gameObject.SendMessage("OnTriggerEnter", Play.player.GetComponent<Collider>() ?? Play.player.gameObject.AddComponent<BoxCollider>());
+        Engine.Step();
+        Assert.True(BubbleController.Instance.HasActiveBubble(robot.gameObject));
+        Assert.False(BubbleController.Instance.HasActiveBubble(Play.player.gameObject));
+        Assert.Same(help.actionIcon, bubble.Get<Image>("holderIcon").sprite);
+        Assert.Equal(robot.transform.position + new Vector3(0f, 2f, 0f), bubble.transform.position);
+
+        trigger.gameObject.SendMessage("OnTriggerExit", robotCol);
+        Assert.True(bubble.isFree);
+        Engine.RunSeconds(0.3f);
+        Assert.True(bubble.Get<ParticleSystem>("holderParticle").isPlaying);
+        Assert.Equal(0f, bubble.Get<RectTransform>("holderBase").localScale.x, 3);
+        help.OnCompleteAction();
+        trigger.gameObject.SendMessage("OnTriggerEnter", robotCol);
+        Assert.False(BubbleController.Instance.HasActiveBubble(robot.gameObject));
+    }
+
+    [Fact]
+    public void TheTrustZoneShowsEachStateWithItsParticleSpeedAndSize()
+    {
+        var zone = SceneKit.Make<TrustZone>();
+        Transform t = zone.transform;
+        var line = Play.Child<SpriteRenderer>(t, "Line");
+        zone.Set("ParticleWelcome", Play.Burst(t, "Welcome")).Set("ParticleLeave", Play.Burst(t, "Leave")).Set("ParticleProcess", Play.Burst(t, "Process"))
+            .Set("ColorZoneLeave", Color.red).Set("linesToColor", new List<SpriteRenderer> { line })
+            .Set("ZoneBase", Play.Child<Transform>(t, "Base").gameObject).Set("animLines", Play.Child<Animator>(t, "Lines")).Activate();
+        GameObject zoneBase = zone.Get<GameObject>("ZoneBase");
+        zone.OnSetZoneState(ZoneType.Welcome, 5f);
+        zone.OnSetZoneState(ZoneType.Leave, 5f);
+        Engine.RunSeconds(0.3f);
+        Assert.True(zone.Get<ParticleSystem>("ParticleLeave").isPlaying);
+        Assert.False(zone.Get<ParticleSystem>("ParticleWelcome").isPlaying);
+        Assert.Equal(1f, zone.Get<Animator>("animLines").GetFloat("speed"));
+        Assert.Equal(new Vector3(2f, 2f, 1f), zoneBase.transform.localScale);
+        Assert.Equal(Color.red, line.color);
+
+        zone.OnSetZoneState(ZoneType.None);
+        Engine.RunSeconds(0.3f);
+        Assert.False(zone.Get<ParticleSystem>("ParticleLeave").isPlaying);
+        Assert.Equal(new Vector3(0f, 0f, 1f), zoneBase.transform.localScale);
+        Assert.Equal(0f, zone.Get<Animator>("animLines").GetFloat("speed"));
+    }
+}
