@@ -1,0 +1,155 @@
+// Tests of the drone (J20): patrol, an intruder carried to the nearest release spot, a player
+// intruder, a stuck drone breaking what is around it, and the explosion. The physics stand-in moves
+// no body, so each flight's end is placed by hand.
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Events;
+using Xunit;
+
+public class DroneTests
+{
+    readonly Drone drone;
+    readonly Rigidbody rb;
+    readonly List<Transform> points = new List<Transform>(), spots = new List<Transform>();
+    int explosions;
+
+    public DroneTests()
+    {
+        SceneKit.Fresh();
+        drone = SceneKit.Make<Drone>("Drone");
+        Transform t = drone.transform;
+        t.position = new Vector3(0f, 3f, 0f);
+        rb = drone.gameObject.AddComponent<Rigidbody>();
+        rb.useGravity = false;
+        Transform Spot(string n, Vector3 at) { var s = new GameObject(n).transform; s.position = at; return s; }
+        foreach (Vector3 p in new[] { new Vector3(10f, 3f, 0f), new Vector3(10f, 3f, 10f), new Vector3(0f, 3f, 10f), new Vector3(-10f, 3f, 0f) }) points.Add(Spot("Patrol", p));
+        spots.Add(Spot("SpotFar", new Vector3(-20f, 0f, 0f)));
+        spots.Add(Spot("SpotNear", new Vector3(5f, 0f, 5f)));
+        var sound = Play.Child<AudioAI>(t, "Sound");
+        foreach (string s in new[] { "AudioMoveStart", "AudioMoveIdle", "AudioMoveStop", "AudioRandom" }) sound.Set(s, sound.gameObject.AddComponent<AudioSource>());
+        var onExplode = new UnityEvent();
+        onExplode.AddListener(() => explosions++);
+        drone.Set("RB", rb).Set("patrolPoints", points).Set("listOfReleaseSpots", spots)
+            .Set("catchLight", Play.Child<Transform>(t, "Light").gameObject).Set("catchLightParticles", Play.Burst(t, "LightDust"))
+            .Set("soundManager", sound).Set("soundIntruder", new AudioClip("alarm", 0.5f)).Set("soundCompleted", new AudioClip("done", 0.5f))
+            .Set("callbackOnExplode", onExplode).Activate();
+    }
+
+    Drone.State State => drone.Get<Drone.State>("currentState");
+    Transform Target => drone.Get<Transform>("targetToReach");
+
+    /// <summary>The drone arrives over the point and stops, as its flight would end.</summary>
+    void FlyTo(Vector3 p)
+    {
+        drone.transform.position = new Vector3(p.x, 3f, p.z);
+        rb.velocity = Vector3.zero;
+        Engine.Run(4);
+    }
+
+    static Rigidbody Box(string tag = "Int_box")
+    {
+        var box = new GameObject("Box") { tag = tag };
+        box.transform.position = new Vector3(2f, 0.5f, 0f);
+        Rigidbody body = box.AddComponent<Rigidbody>();
+        body.drag = 0.3f;
+        return body;
+    }
+
+    [Fact]
+    public void TheDroneCarriesAnIntruderToTheNearestReleaseSpot()
+    {
+        Engine.RunSeconds(2.1f);
+        Assert.Equal(Drone.State.PATROL, State);
+        Assert.Same(points[3], Target);
+
+        Rigidbody box = Box();
+        drone.OnSafeZoneObjectEnter(box.gameObject);
+        Assert.Equal(Drone.State.CHECK_SUSPECT, State);
+        Assert.Same(box.transform, Target);
+        FlyTo(new Vector3(2f, 0f, 1.5f));
+        Assert.Equal(Drone.State.TRANSFER_SUSPECT, State);
+        Engine.RunSeconds(3f);
+        var hook = box.GetComponent<SpringJoint>();
+        Assert.Same(rb, hook.connectedBody);
+        Assert.Equal("Untagged", box.tag);
+        Assert.Equal(RigidbodyConstraints.FreezeRotation, box.constraints);
+        Assert.Equal(Vector3.one, drone.Get<GameObject>("catchLight").transform.localScale);
+        Engine.RunSeconds(3.5f);
+        Assert.Equal(200f, hook.spring);
+        Assert.Same(spots[1], Target);
+
+        drone.OnSafeZoneObjectExit(box.gameObject);
+        FlyTo(spots[1].position);
+        Assert.True(box.GetComponent<SpringJoint>() == null);
+        Assert.Equal("Int_box", box.tag);
+        Assert.Equal(0.3f, box.drag);
+        Assert.Equal(RigidbodyConstraints.None, box.constraints);
+        Assert.Equal(Drone.State.PATROL, State);
+    }
+
+    [Fact]
+    public void LeavingTheZoneEndsTheApproachAndTheNextIntruderWaitsItsTurn()
+    {
+        Rigidbody first = Box(), second = Box();
+        drone.OnSafeZoneObjectEnter(first.gameObject);
+        drone.OnSafeZoneObjectEnter(second.gameObject);
+        Assert.Same(first.transform, Target);
+        drone.OnSafeZoneObjectExit(first.gameObject);
+        Assert.Equal(Drone.State.PATROL, State);
+        drone.OnSafeZoneObjectEnter(first.gameObject);
+        Assert.Same(second.transform, Target);
+    }
+
+    [Fact]
+    public void APlayerIsHookedCloserAtOnceAndKeepsItsTag()
+    {
+        Rigidbody player = Box("Player");
+        drone.OnSafeZoneObjectEnter(player.gameObject);
+        FlyTo(new Vector3(2f, 0f, 1.6f));
+        Assert.Equal(Drone.State.CHECK_SUSPECT, State);
+        FlyTo(new Vector3(2f, 0f, 1.2f));
+        Engine.Run(45);
+        Assert.Equal(200f, player.GetComponent<SpringJoint>().spring);
+        Assert.Equal("Player", player.tag);
+        Assert.Same(spots[1], Target);
+    }
+
+    [Fact]
+    public void AStuckDroneBreaksTheBreakableItemsAroundIt()
+    {
+        SceneKit.Make<GameLogic>().Set("mainPlayer", SceneKit.Make<PlayerMovement>("Player")).Activate();
+        var crate = SceneKit.Make<BreakableItem>("Crate");
+        crate.transform.position = new Vector3(1f, 3f, 0f);
+        var whole = Play.Child<Transform>(crate.transform, "Whole").gameObject;
+        var parts = Play.Child<Transform>(crate.transform, "Parts").gameObject;
+        parts.SetActive(false);
+        crate.Set("bodyCollider", crate.gameObject.AddComponent<BoxCollider>()).Set("bodyRB", crate.gameObject.AddComponent<Rigidbody>())
+            .Set("holderBase", whole).Set("holderParts", parts).Activate();
+        Engine.RunSeconds(3.5f);
+        Assert.True(whole.activeSelf);
+        Engine.RunSeconds(2f);
+        Assert.False(whole.activeSelf, "3 s without moving on patrol breaks the crate");
+        Assert.True(parts.activeSelf);
+    }
+
+    [Fact]
+    public void ExplodingDropsTheCarriedIntruderAndFiresOnce()
+    {
+        Rigidbody box = Box();
+        drone.OnSafeZoneObjectEnter(box.gameObject);
+        FlyTo(new Vector3(2f, 0f, 1.5f));
+        Engine.RunSeconds(3f);
+        Assert.NotNull(box.GetComponent<SpringJoint>());
+        drone.OnExplode();
+        drone.OnExplode();
+        Engine.Step();
+        Assert.True(box.GetComponent<SpringJoint>() == null);
+        Assert.Equal("Int_box", box.tag);
+        Assert.Equal(1, explosions);
+        Assert.Equal(24f, rb.mass);
+        Assert.Equal(RigidbodyConstraints.None, rb.constraints);
+        Assert.False(drone.Get<AudioAI>("soundManager").gameObject.activeSelf);
+        Engine.RunSeconds(3f);
+        Assert.True(box.GetComponent<SpringJoint>() == null, "a dead drone hooks nothing");
+    }
+}
