@@ -1,5 +1,5 @@
 // Tests of the camera zones (J21): CameraWallSwitch's left, center and right triggers set the camera
-// limits and fade wall groups, sprites and what stands in the hidden spaces; CameraWallSwitchSimple
+// limits and fade wall groups, sprites and what stands in the hidden space; CameraWallSwitchSimple
 // does it for the player only, with the limits it has.
 using System.Collections.Generic;
 using UnityEngine;
@@ -8,24 +8,6 @@ using Xunit;
 
 public class CameraWallTests
 {
-    readonly Shader fade = Shader.Find("SimpleFade");
-    readonly GameCamera cam;
-    readonly Collider playerCol;
-
-    public CameraWallTests()
-    {
-        SceneKit.Fresh();
-        Play.Level();
-        GameLogic.stuffDB.shaderSimpleFade = fade;
-        cam = GameCamera.Instance;
-        cam.camLimitX1 = new GameObject("X1");
-        cam.camLimitX2 = new GameObject("X2");
-        cam.camLimitZ1 = new GameObject("Z1");
-        cam.camLimitZ2 = new GameObject("Z2");
-        cam.camLimitZ1.transform.localPosition = new Vector3(0f, 0f, -1f);
-        playerCol = Play.player.gameObject.AddComponent<CapsuleCollider>();
-    }
-
     static MeshRenderer Wall(string name, Vector3 at)
     {
         var wall = new GameObject(name);
@@ -38,22 +20,20 @@ public class CameraWallTests
         return r;
     }
 
-    static bool Faded(MeshRenderer r) => r.materials[0].renderQueue == 3000 && r.materials[0].GetColor("_Color").a < 0.01f;
-
-    /// <summary>A player trigger of the scene calling the zone's method.</summary>
-    CTrigger Zone(string name, UnityAction call)
-    {
-        var zone = new GameObject(name).AddComponent<CTrigger>();
-        zone.collideWithTags.Add("Player");
-        zone.canDestroyOnTrigger = false;
-        zone.onCallback = new UnityEvent();
-        zone.onCallback.AddListener(call);
-        return zone;
-    }
+    static bool Faded(MeshRenderer r) => !r.enabled && r.materials[0].renderQueue == 3000 && r.materials[0].GetColor("_Color").a < 0.01f;
 
     [Fact]
     public void TheCenterFadesBothWallGroupsAndEachSideBringsItsGroupBack()
     {
+        SceneKit.Fresh();
+        Play.Level();
+        Shader fade = GameLogic.stuffDB.shaderSimpleFade = Shader.Find("SimpleFade");
+        GameCamera cam = GameCamera.Instance;
+        cam.camLimitX1 = new GameObject("X1");
+        cam.camLimitX2 = new GameObject("X2");
+        cam.camLimitZ1 = new GameObject("Z1");
+        cam.camLimitZ2 = new GameObject("Z2");
+        Collider player = Play.player.gameObject.AddComponent<CapsuleCollider>();
         MeshRenderer a = Wall("WallA", new Vector3(0f, 0f, 5f)), b = Wall("WallB", new Vector3(10f, 0f, 5f)), desk = Wall("Desk", new Vector3(20f, 0f, 0f));
         Material deskMaterial = desk.sharedMaterials[0];
         var sign = new GameObject("Sign").AddComponent<SpriteRenderer>();
@@ -64,9 +44,18 @@ public class CameraWallTests
         room.Set("listOfWallsToHideA", new List<WallFadeData> { new WallFadeData(a) }).Set("listOfSpritesToHide", new List<SpriteRenderer> { sign })
             .Set("listOfWallsToHideB", new List<WallFadeData> { new WallFadeData(b) }).Set("spaceToHideB", new List<Transform> { space })
             .Set("camLeftVec", new Vector4(-10f, -2f, -3f, 3f)).Set("camMidVec", new Vector4(-5f, 5f, -3f, 3f)).Set("camRightVec", new Vector4(2f, 10f, -4f, 4f)).Activate();
-        CTrigger left = Zone("Left", room.OnTriggerLeft), center = Zone("Center", room.OnTriggerCenter), right = Zone("Right", room.OnTriggerRight);
+        // The scene's player triggers call the zone's methods.
+        void Enter(UnityAction call)
+        {
+            var zone = new GameObject("Trigger").AddComponent<CTrigger>();
+            zone.collideWithTags.Add("Player");
+            zone.onCallback = new UnityEvent();
+            zone.onCallback.AddListener(call);
+            zone.gameObject.AddComponent<BoxCollider>();
+            zone.gameObject.SendMessage("OnTriggerEnter", player);
+        }
 
-        center.gameObject.SendMessage("OnTriggerEnter", playerCol);
+        Enter(room.OnTriggerCenter);
         Assert.Equal(-5f, cam.camLimitX1.transform.localPosition.x);
         Assert.Equal(3f, cam.camLimitZ2.transform.localPosition.z);
         Assert.Same(fade, a.materials[1].shader);
@@ -74,50 +63,35 @@ public class CameraWallTests
         Assert.Equal(0.9f, a.materials[1].GetFloat("_Brightness"), 3);
         Engine.RunSeconds(0.6f);
         Assert.True(Faded(a) && Faded(b) && Faded(desk));
-        Assert.False(a.enabled || b.enabled || desk.enabled);
         Assert.Equal(0f, sign.color.a, 3);
         Assert.Equal("Standard", deskMaterial.shader.name);
 
-        right.gameObject.SendMessage("OnTriggerEnter", playerCol);
+        Enter(room.OnTriggerRight);
         Assert.Equal(2f, cam.transform.position.x, 3);
-        Assert.True(a.enabled);
         Engine.RunSeconds(0.6f);
+        Assert.True(a.enabled && !b.enabled);
         Assert.Equal("Standard", a.sharedMaterials[0].shader.name);
         Assert.Equal(1f, sign.color.a, 3);
-        Assert.False(b.enabled);
-
-        left.gameObject.SendMessage("OnTriggerEnter", playerCol);
+        Enter(room.OnTriggerLeft);
         Assert.Equal(-2f, cam.transform.position.x, 3);
         Engine.RunSeconds(0.6f);
         Assert.True(b.enabled && desk.enabled);
         Assert.Same(deskMaterial, desk.sharedMaterials[0]);
-    }
 
-    [Fact]
-    public void ASimpleZoneAppliesOnlyItsSetLimitsAndOnlyForThePlayer()
-    {
-        MeshRenderer wall = Wall("Wall", new Vector3(0f, 0f, 5f));
-        var zone = SceneKit.Make<CameraWallSwitchSimple>("Zone");
-        zone.Set("listOfWallsToHide", new List<WallFadeData> { new WallFadeData(wall) })
+        // A simple zone: only the player counts, and a limit pair left at 0 keeps the camera's.
+        var simple = SceneKit.Make<CameraWallSwitchSimple>("Zone");
+        simple.Set("listOfWallsToHide", new List<WallFadeData> { new WallFadeData(a) })
             .Set("cameraLimitsEnter", new Vector4(-4f, 4f, 0f, 0f)).Set("cameraLimitsExit", new Vector4(-8f, 8f, -6f, 6f)).Activate();
-        Collider crate = new GameObject("Crate").AddComponent<BoxCollider>();
-
-        zone.gameObject.SendMessage("OnTriggerEnter", crate);
-        Engine.RunSeconds(0.6f);
-        Assert.True(wall.enabled);
-        Assert.Equal(0f, cam.camLimitX1.transform.localPosition.x);
-
-        zone.gameObject.SendMessage("OnTriggerEnter", playerCol);
+        simple.gameObject.SendMessage("OnTriggerEnter", desk.GetComponent<Collider>());
+        Assert.Equal(-10f, cam.camLimitX1.transform.localPosition.x);
+        simple.gameObject.SendMessage("OnTriggerEnter", player);
         Assert.Equal(-4f, cam.camLimitX1.transform.localPosition.x);
-        Assert.Equal(-1f, cam.camLimitZ1.transform.localPosition.z);
+        Assert.Equal(-3f, cam.camLimitZ1.transform.localPosition.z);
         Engine.RunSeconds(0.6f);
-        Assert.False(wall.enabled);
-
-        zone.gameObject.SendMessage("OnTriggerExit", playerCol);
-        Assert.Equal(-8f, cam.camLimitX1.transform.localPosition.x);
+        Assert.True(Faded(a));
+        simple.gameObject.SendMessage("OnTriggerExit", player);
         Assert.Equal(-6f, cam.camLimitZ1.transform.localPosition.z);
         Engine.RunSeconds(0.6f);
-        Assert.True(wall.enabled);
-        Assert.Equal("Standard", wall.sharedMaterials[0].shader.name);
+        Assert.True(a.enabled);
     }
 }

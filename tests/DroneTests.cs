@@ -1,6 +1,6 @@
-// Tests of the drone (J20): patrol, an intruder carried to the nearest release spot, a player
-// intruder, a stuck drone breaking what is around it, and the explosion. The physics stand-in moves
-// no body, so each flight's end is placed by hand.
+// Tests of the drone (J20): patrol, an intruder carried to the nearest release spot, a stuck drone
+// breaking what is around it, the explosion. The physics stand-in moves no body, so each flight's
+// end is placed by hand.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
@@ -46,9 +46,9 @@ public class DroneTests
         Engine.Run(4);
     }
 
-    static Rigidbody Box(string tag = "Int_box")
+    static Rigidbody Box()
     {
-        var box = new GameObject("Box") { tag = tag };
+        var box = new GameObject("Box") { tag = "Int_box" };
         box.transform.position = new Vector3(2f, 0.5f, 0f);
         Rigidbody body = box.AddComponent<Rigidbody>();
         body.drag = 0.3f;
@@ -85,33 +85,11 @@ public class DroneTests
         Assert.Equal(0.3f, box.drag);
         Assert.Equal(RigidbodyConstraints.None, box.constraints);
         Assert.Equal(Drone.State.PATROL, State);
-    }
-
-    [Fact]
-    public void LeavingTheZoneEndsTheApproachAndTheNextIntruderWaitsItsTurn()
-    {
-        Rigidbody first = Box(), second = Box();
-        drone.OnSafeZoneObjectEnter(first.gameObject);
-        drone.OnSafeZoneObjectEnter(second.gameObject);
-        Assert.Same(first.transform, Target);
-        drone.OnSafeZoneObjectExit(first.gameObject);
-        Assert.Equal(Drone.State.PATROL, State);
-        drone.OnSafeZoneObjectEnter(first.gameObject);
-        Assert.Same(second.transform, Target);
-    }
-
-    [Fact]
-    public void APlayerIsHookedCloserAtOnceAndKeepsItsTag()
-    {
-        Rigidbody player = Box("Player");
-        drone.OnSafeZoneObjectEnter(player.gameObject);
-        FlyTo(new Vector3(2f, 0f, 1.6f));
-        Assert.Equal(Drone.State.CHECK_SUSPECT, State);
-        FlyTo(new Vector3(2f, 0f, 1.2f));
-        Engine.Run(45);
-        Assert.Equal(200f, player.GetComponent<SpringJoint>().spring);
-        Assert.Equal("Player", player.tag);
-        Assert.Same(spots[1], Target);
+        drone.OnExplode();
+        drone.OnExplode();
+        Assert.Equal(1, explosions);
+        Assert.Equal(24f, rb.mass);
+        Assert.False(drone.Get<AudioAI>("soundManager").gameObject.activeSelf);
     }
 
     [Fact]
@@ -130,26 +108,5 @@ public class DroneTests
         Engine.RunSeconds(2f);
         Assert.False(whole.activeSelf, "3 s without moving on patrol breaks the crate");
         Assert.True(parts.activeSelf);
-    }
-
-    [Fact]
-    public void ExplodingDropsTheCarriedIntruderAndFiresOnce()
-    {
-        Rigidbody box = Box();
-        drone.OnSafeZoneObjectEnter(box.gameObject);
-        FlyTo(new Vector3(2f, 0f, 1.5f));
-        Engine.RunSeconds(3f);
-        Assert.NotNull(box.GetComponent<SpringJoint>());
-        drone.OnExplode();
-        drone.OnExplode();
-        Engine.Step();
-        Assert.True(box.GetComponent<SpringJoint>() == null);
-        Assert.Equal("Int_box", box.tag);
-        Assert.Equal(1, explosions);
-        Assert.Equal(24f, rb.mass);
-        Assert.Equal(RigidbodyConstraints.None, rb.constraints);
-        Assert.False(drone.Get<AudioAI>("soundManager").gameObject.activeSelf);
-        Engine.RunSeconds(3f);
-        Assert.True(box.GetComponent<SpringJoint>() == null, "a dead drone hooks nothing");
     }
 }

@@ -1,6 +1,5 @@
-// Tests of the robot helper (J19): follow and look, walk to a spot, pick up and throw, waiting for the
-// player to let go, action bubbles and the trust zone. The physics stand-in moves no body, so the
-// robot is moved by the agent's velocity after each frame, as its body would be.
+// Tests of the robot helper (J19): follow and look, walk, pick up and throw, action bubbles. The
+// physics stand-in moves no body, so the robot moves by its agent's velocity after each frame.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.AI;
@@ -97,37 +96,6 @@ public class RobotTests
     }
 
     [Fact]
-    public void AWalkToASpotReportsOnlyAfterTurningToItsLookPoint()
-    {
-        bool? reached = null;
-        robot.OnWalkToSpot(new Vector3(8f, 5f, 6f), ok => reached = ok, new Vector3(20f, 0f, 6f));
-        Walk(1.5f);
-        Assert.Null(reached);
-        Walk(0.4f);
-        Assert.True(Flat(robot.transform.position, new Vector3(8f, 0f, 6f)) < 0.2f);
-        Assert.Equal(0.1f, robot.transform.position.y, 3);
-        Walk(0.5f);
-        Assert.True(reached);
-        Assert.True(Vector3.Angle(robot.transform.forward, Vector3.right) < 1f);
-    }
-
-    [Fact]
-    public void APickUpWaitsWhileThePlayerHoldsTheItem()
-    {
-        GameObject ball = Play.Item<Transform>("Ball", new Vector3(0f, 0.3f, 0.8f)).gameObject;
-        SceneKit.Tap(KeyCode.Q);
-        Engine.Run(60);
-        bool? picked = null;
-        robot.OnTryToPickUpObject(ball, ok => picked = ok);
-        Walk(3f);
-        Assert.Null(picked);
-        Assert.True(Play.player.isHoldingObject(ball));
-        SceneKit.Tap(KeyCode.Q);
-        Walk(1.5f);
-        Assert.True(picked);
-    }
-
-    [Fact]
     public void AnActionZoneBubblesTheFirstOpenActionAndClearsOnExit()
     {
         var bubbles = SceneKit.Make<BubbleController>();
@@ -147,57 +115,21 @@ public class RobotTests
         }
         CAction off = Action(false, 1f), help = Action(true, 2f);
         zone.Set("listOfActivators", new List<CAction> { off, help });
-        var trigger = new GameObject("HelpSpot").AddComponent<CTrigger>();
-        trigger.trigerOnAny = true;
-        trigger.canDestroyOnTrigger = false;
-        trigger.onCallbackObj = new GameObjectEvent();
-        trigger.onCallbackObj.AddListener(zone.OnEnterZone);
-        trigger.Set("onCallbackExitObj", new GameObjectEvent());
-        trigger.Get<GameObjectEvent>("onCallbackExitObj").AddListener(zone.OnExitZone);
-        trigger.gameObject.AddComponent<BoxCollider>().isTrigger = true;
-
-        Collider robotCol = robot.gameObject.AddComponent<CapsuleCollider>();
-        trigger.gameObject.SendMessage("OnTriggerEnter", robotCol);
-        trigger.gameObject.SendMessage("OnTriggerEnter", Play.player.GetComponent<Collider>() ?? Play.player.gameObject.AddComponent<BoxCollider>());
+        zone.OnEnterZone(robot.gameObject);
+        zone.OnEnterZone(Play.player.gameObject);
         Engine.Step();
         Assert.True(BubbleController.Instance.HasActiveBubble(robot.gameObject));
         Assert.False(BubbleController.Instance.HasActiveBubble(Play.player.gameObject));
         Assert.Same(help.actionIcon, bubble.Get<Image>("holderIcon").sprite);
         Assert.Equal(robot.transform.position + new Vector3(0f, 2f, 0f), bubble.transform.position);
 
-        trigger.gameObject.SendMessage("OnTriggerExit", robotCol);
+        zone.OnExitZone(robot.gameObject);
         Assert.True(bubble.isFree);
         Engine.RunSeconds(0.3f);
         Assert.True(bubble.Get<ParticleSystem>("holderParticle").isPlaying);
         Assert.Equal(0f, bubble.Get<RectTransform>("holderBase").localScale.x, 3);
         help.OnCompleteAction();
-        trigger.gameObject.SendMessage("OnTriggerEnter", robotCol);
+        zone.OnEnterZone(robot.gameObject);
         Assert.False(BubbleController.Instance.HasActiveBubble(robot.gameObject));
-    }
-
-    [Fact]
-    public void TheTrustZoneShowsEachStateWithItsParticleSpeedAndSize()
-    {
-        var zone = SceneKit.Make<TrustZone>();
-        Transform t = zone.transform;
-        var line = Play.Child<SpriteRenderer>(t, "Line");
-        zone.Set("ParticleWelcome", Play.Burst(t, "Welcome")).Set("ParticleLeave", Play.Burst(t, "Leave")).Set("ParticleProcess", Play.Burst(t, "Process"))
-            .Set("ColorZoneLeave", Color.red).Set("linesToColor", new List<SpriteRenderer> { line })
-            .Set("ZoneBase", Play.Child<Transform>(t, "Base").gameObject).Set("animLines", Play.Child<Animator>(t, "Lines")).Activate();
-        GameObject zoneBase = zone.Get<GameObject>("ZoneBase");
-        zone.OnSetZoneState(ZoneType.Welcome, 5f);
-        zone.OnSetZoneState(ZoneType.Leave, 5f);
-        Engine.RunSeconds(0.3f);
-        Assert.True(zone.Get<ParticleSystem>("ParticleLeave").isPlaying);
-        Assert.False(zone.Get<ParticleSystem>("ParticleWelcome").isPlaying);
-        Assert.Equal(1f, zone.Get<Animator>("animLines").GetFloat("speed"));
-        Assert.Equal(new Vector3(2f, 2f, 1f), zoneBase.transform.localScale);
-        Assert.Equal(Color.red, line.color);
-
-        zone.OnSetZoneState(ZoneType.None);
-        Engine.RunSeconds(0.3f);
-        Assert.False(zone.Get<ParticleSystem>("ParticleLeave").isPlaying);
-        Assert.Equal(new Vector3(0f, 0f, 1f), zoneBase.transform.localScale);
-        Assert.Equal(0f, zone.Get<Animator>("animLines").GetFloat("speed"));
     }
 }

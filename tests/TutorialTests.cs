@@ -1,5 +1,5 @@
 // Tests of the tutorials (J18): the first level's key prompts and its pick and throw hints, and a
-// level's own tutorial steps through Level_Base and Level_Tutorial, each learned once.
+// level's own tutorial step through Level_Base and Level_Tutorial, each learned once.
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
@@ -7,13 +7,9 @@ using Xunit;
 
 public class TutorialTests
 {
-    public TutorialTests()
-    {
-        SceneKit.Fresh();
-        Input.ReleaseAllKeys();
-    }
+    public TutorialTests() { SceneKit.Fresh(); Input.ReleaseAllKeys(); }
 
-    /// <summary>A prompt with a hint text above it, as the bubble that follows the player holds.</summary>
+    /// <summary>The prompt of the bubble that follows the player, with its hint text.</summary>
     static TutorialActionButton Bubble(Transform parent)
     {
         TutorialActionButton prompt = Play.Prompt(parent, "Dynamic");
@@ -22,19 +18,28 @@ public class TutorialTests
         return prompt.Set("hintHolder", hint);
     }
 
-    static string HintText(TutorialActionButton prompt) => prompt.GetComponentInChildren<TextMeshPro>().text;
+    static void Hint(string key, TutorialActionButton bubble) => Assert.Equal(LocalizationManager.OnGetValue(key), bubble.GetComponentInChildren<TextMeshPro>().text);
+
+    /// <summary>The reach forgets the item and finds it again, as stepping away and back does.</summary>
+    static void ReHighlight(string item)
+    {
+        Collider c = GameObject.Find(item).GetComponent<Collider>();
+        Play.player.gameObject.SendMessage("OnTriggerExit", c);
+        Engine.Step();
+        Play.player.gameObject.SendMessage("OnTriggerEnter", c);
+        Engine.RunSeconds(0.8f);
+    }
 
     [Fact]
     public void TheFirstLevelPromptsEachKeyThenTeachesPickAndThrowOnce()
     {
         Play.Level(SceneKit.Make<HookLevel>());
         var tutorial = SceneKit.Make<Level_00_Tutorial>("Tutorial");
-        var followKey = Play.Child<Transform>(tutorial.transform, "FollowKey").gameObject;
-        TutorialActionButton Key(string n, KeyFunction key, float axis) => Play.Prompt(tutorial.transform, n, key).Set("actionAxisValue", axis).Set("canRemoveByInput", true);
-        TutorialActionButton forward = Key("Forward", KeyFunction.MoveVertical, 1f), left = Key("Left", KeyFunction.MoveHorizontal, -1f), jump = Key("Jump", KeyFunction.Jump, 0f);
-        TutorialActionButton bubble = Bubble(followKey.transform);
-        tutorial.Set("followKey", followKey).Set("tutorialActionDynamic", bubble)
-            .Set("tutorialActionList", new List<TutorialActionButton> { forward, left, jump }).Activate();
+        GameObject follow = Play.Child<Transform>(tutorial.transform, "FollowKey").gameObject;
+        TutorialActionButton Key(KeyFunction key, float axis) => Play.Prompt(tutorial.transform, key.ToString(), key).Set("actionAxisValue", axis).Set("canRemoveByInput", true);
+        TutorialActionButton forward = Key(KeyFunction.MoveVertical, 1f), left = Key(KeyFunction.MoveHorizontal, -1f), jump = Key(KeyFunction.Jump, 0f);
+        TutorialActionButton bubble = Bubble(follow.transform);
+        tutorial.Set("followKey", follow).Set("tutorialActionDynamic", bubble).Set("tutorialActionList", new List<TutorialActionButton> { forward, left, jump }).Activate();
 
         tutorial.OnShowTutorialStep(Level_00_Tutorial.TutorialStep.BasicMovement);
         Engine.RunSeconds(0.5f);
@@ -48,44 +53,32 @@ public class TutorialTests
         Input.ReleaseKey(KeyCode.A);
         Assert.True(left.isCompleted);
 
+        // Before the jump is done, items give no hint.
         Play.Item<Transform>("Ball", new Vector3(0f, 0.3f, 0.8f));
         Engine.Step();
-        Assert.Equal(Vector3.zero, followKey.transform.localScale);
+        Assert.Equal(Vector3.zero, follow.transform.localScale);
         tutorial.OnTriggerStep(1);
         Engine.RunSeconds(0.4f);
         SceneKit.Tap(KeyCode.Space);
         Assert.True(jump.isCompleted);
         tutorial.OnTriggerStep(2);
 
-        Engine.RunSeconds(1f);
-        ReHighlight(GameObject.Find("Ball").GetComponent<Collider>());
-        Engine.RunSeconds(0.8f);
-        Assert.Equal(Vector3.one, followKey.transform.localScale);
+        ReHighlight("Ball");
+        Assert.Equal(Vector3.one, follow.transform.localScale);
         Assert.Equal("Q", Play.KeyText(bubble));
-        Assert.Equal(LocalizationManager.OnGetValue("PICK_BALL_UP"), HintText(bubble));
-        Engine.Run(3);
-        Assert.Equal(Play.player.transform.position, followKey.transform.position);
-
+        Hint("PICK_BALL_UP", bubble);
+        Assert.Equal(Play.player.transform.position, follow.transform.position);
         SceneKit.Tap(KeyCode.Q);
         Engine.RunSeconds(0.8f);
-        Assert.Equal(Vector3.one, followKey.transform.localScale);
-        Assert.Equal(LocalizationManager.OnGetValue("THROW_BALL_AWAY"), HintText(bubble));
+        Assert.Equal(Vector3.one, follow.transform.localScale);
+        Hint("THROW_BALL_AWAY", bubble);
         Play.Hold(KeyCode.Q, 30);
         Input.ReleaseKey(KeyCode.Q);
         Engine.RunSeconds(0.5f);
-
+        // Both learned: the next pick shows nothing.
         SceneKit.Tap(KeyCode.Q);
         Engine.RunSeconds(0.8f);
-        Assert.Equal(Vector3.zero, followKey.transform.localScale);
-    }
-
-    /// <summary>The reach forgets the ball and finds it again, as stepping away and back does.</summary>
-    static void ReHighlight(Collider ball)
-    {
-        Play.player.gameObject.SendMessage("OnTriggerExit", ball);
-        Engine.Step();
-        Play.player.gameObject.SendMessage("OnTriggerEnter", ball);
-        Engine.Step();
+        Assert.Equal(Vector3.zero, follow.transform.localScale);
     }
 
     [Fact]
@@ -94,16 +87,12 @@ public class TutorialTests
         var level = SceneKit.Make<HookLevel>();
         Play.Level(level);
         var tutorial = SceneKit.Make<Level_Tutorial>("LevelTutorial");
-        var holder = Play.Child<Transform>(tutorial.transform, "Holder").gameObject;
+        GameObject holder = Play.Child<Transform>(tutorial.transform, "Holder").gameObject;
         TutorialActionButton bubble = Bubble(holder.transform);
         tutorial.Set("holder", holder).Set("tutorialActionDynamic", bubble).Activate();
-
-        var robotButton = Play.Item<GameButton>("RobotButton", new Vector3(0f, 0.3f, 0.8f));
-        level.Set("listOfTutorialSteps", new List<TutorialObject> { new TutorialObject
-        {
-            highlightObject = robotButton.gameObject, stepToLearn = TutorialStepToLearn.RobotFirstInteract,
-            hintString = "HINT_ROBOT", keyToDoAction = KeyFunction.Activate, stepAction = TutorialActionType.Activate
-        } });
+        var button = Play.Item<GameButton>("RobotButton", new Vector3(0f, 0.3f, 0.8f));
+        level.Set("listOfTutorialSteps", new List<TutorialObject> { new TutorialObject { highlightObject = button.gameObject,
+            stepToLearn = TutorialStepToLearn.RobotFirstInteract, hintString = "HINT_ROBOT", keyToDoAction = KeyFunction.Activate, stepAction = TutorialActionType.Activate } });
         Engine.RunSeconds(0.5f);
         Assert.Equal(Vector3.zero, holder.transform.localScale);
 
@@ -111,13 +100,11 @@ public class TutorialTests
         Engine.RunSeconds(0.4f);
         Assert.Equal(Vector3.one, holder.transform.localScale);
         Assert.Equal("E", Play.KeyText(bubble));
-        Assert.Equal(LocalizationManager.OnGetValue("HINT_ROBOT"), HintText(bubble));
-
+        Hint("HINT_ROBOT", bubble);
         SceneKit.Tap(KeyCode.E);
         Engine.RunSeconds(0.4f);
         Assert.Equal(Vector3.zero, holder.transform.localScale);
-        ReHighlight(robotButton.GetComponent<Collider>());
-        Engine.RunSeconds(0.4f);
+        ReHighlight("RobotButton");
         Assert.Equal(Vector3.zero, holder.transform.localScale);
     }
 }
