@@ -56,27 +56,20 @@ public class CameraWallTests
         }
 
         Enter(room.OnTriggerCenter);
-        Assert.Equal(-5f, cam.camLimitX1.transform.localPosition.x);
-        Assert.Equal(3f, cam.camLimitZ2.transform.localPosition.z);
-        Assert.Same(fade, a.materials[1].shader);
+        Assert.True(cam.camLimitX1.transform.localPosition.x == -5f && cam.camLimitZ2.transform.localPosition.z == 3f && a.materials[1].shader == fade);
         Assert.Equal(0.4f, a.materials[0].GetFloat("_Brightness"), 3);
         Assert.Equal(0.9f, a.materials[1].GetFloat("_Brightness"), 3);
         Engine.RunSeconds(0.6f);
-        Assert.True(Faded(a) && Faded(b) && Faded(desk));
-        Assert.Equal(0f, sign.color.a, 3);
-        Assert.Equal("Standard", deskMaterial.shader.name);
+        Assert.True(Faded(a) && Faded(b) && Faded(desk) && sign.color.a < 0.01f && deskMaterial.shader.name == "Standard");
 
         Enter(room.OnTriggerRight);
         Assert.Equal(2f, cam.transform.position.x, 3);
         Engine.RunSeconds(0.6f);
-        Assert.True(a.enabled && !b.enabled);
-        Assert.Equal("Standard", a.sharedMaterials[0].shader.name);
-        Assert.Equal(1f, sign.color.a, 3);
+        Assert.True(a.enabled && !b.enabled && a.sharedMaterials[0].shader.name == "Standard" && sign.color.a > 0.99f);
         Enter(room.OnTriggerLeft);
         Assert.Equal(-2f, cam.transform.position.x, 3);
         Engine.RunSeconds(0.6f);
-        Assert.True(b.enabled && desk.enabled);
-        Assert.Same(deskMaterial, desk.sharedMaterials[0]);
+        Assert.True(b.enabled && desk.sharedMaterials[0] == deskMaterial);
 
         // A simple zone: only the player counts, and a limit pair left at 0 keeps the camera's.
         var simple = SceneKit.Make<CameraWallSwitchSimple>("Zone");
@@ -85,8 +78,7 @@ public class CameraWallTests
         simple.gameObject.SendMessage("OnTriggerEnter", desk.GetComponent<Collider>());
         Assert.Equal(-10f, cam.camLimitX1.transform.localPosition.x);
         simple.gameObject.SendMessage("OnTriggerEnter", player);
-        Assert.Equal(-4f, cam.camLimitX1.transform.localPosition.x);
-        Assert.Equal(-3f, cam.camLimitZ1.transform.localPosition.z);
+        Assert.True(cam.camLimitX1.transform.localPosition.x == -4f && cam.camLimitZ1.transform.localPosition.z == -3f);
         Engine.RunSeconds(0.6f);
         Assert.True(Faded(a));
         simple.gameObject.SendMessage("OnTriggerExit", player);

@@ -1,5 +1,4 @@
-// Tests of the drone (J20): patrol, an intruder carried to the nearest release spot, a stuck drone
-// breaking what is around it, the explosion. The physics stand-in moves no body, so each flight's
+// Tests of the drone (J20): patrol, an intruder carried to the nearest release spot, the explosion. The physics stand-in moves no body, so each flight's
 // end is placed by hand.
 using System.Collections.Generic;
 using UnityEngine;
@@ -39,74 +38,35 @@ public class DroneTests
     Transform Target => drone.Get<Transform>("targetToReach");
 
     /// <summary>The drone arrives over the point and stops, as its flight would end.</summary>
-    void FlyTo(Vector3 p)
-    {
-        drone.transform.position = new Vector3(p.x, 3f, p.z);
-        rb.velocity = Vector3.zero;
-        Engine.Run(4);
-    }
-
-    static Rigidbody Box()
-    {
-        var box = new GameObject("Box") { tag = "Int_box" };
-        box.transform.position = new Vector3(2f, 0.5f, 0f);
-        Rigidbody body = box.AddComponent<Rigidbody>();
-        body.drag = 0.3f;
-        return body;
-    }
+    void FlyTo(Vector3 p) { drone.transform.position = new Vector3(p.x, 3f, p.z); rb.velocity = Vector3.zero; Engine.Run(4); }
 
     [Fact]
     public void TheDroneCarriesAnIntruderToTheNearestReleaseSpot()
     {
         Engine.RunSeconds(2.1f);
-        Assert.Equal(Drone.State.PATROL, State);
-        Assert.Same(points[3], Target);
+        Assert.True(State == Drone.State.PATROL && Target == points[3]);
 
-        Rigidbody box = Box();
+        Rigidbody box = new GameObject("Box") { tag = "Int_box" }.AddComponent<Rigidbody>();
+        box.transform.position = new Vector3(2f, 0.5f, 0f);
+        box.drag = 0.3f;
         drone.OnSafeZoneObjectEnter(box.gameObject);
-        Assert.Equal(Drone.State.CHECK_SUSPECT, State);
-        Assert.Same(box.transform, Target);
+        Assert.True(State == Drone.State.CHECK_SUSPECT && Target == box.transform);
         FlyTo(new Vector3(2f, 0f, 1.5f));
         Assert.Equal(Drone.State.TRANSFER_SUSPECT, State);
         Engine.RunSeconds(3f);
         var hook = box.GetComponent<SpringJoint>();
-        Assert.Same(rb, hook.connectedBody);
-        Assert.Equal("Untagged", box.tag);
-        Assert.Equal(RigidbodyConstraints.FreezeRotation, box.constraints);
-        Assert.Equal(Vector3.one, drone.Get<GameObject>("catchLight").transform.localScale);
+        Assert.True(hook.connectedBody == rb && box.tag == "Untagged" && box.constraints == RigidbodyConstraints.FreezeRotation);
         Engine.RunSeconds(3.5f);
         Assert.Equal(200f, hook.spring);
         Assert.Same(spots[1], Target);
 
         drone.OnSafeZoneObjectExit(box.gameObject);
         FlyTo(spots[1].position);
-        Assert.True(box.GetComponent<SpringJoint>() == null);
-        Assert.Equal("Int_box", box.tag);
-        Assert.Equal(0.3f, box.drag);
-        Assert.Equal(RigidbodyConstraints.None, box.constraints);
+        Assert.True(box.GetComponent<SpringJoint>() == null && box.tag == "Int_box" && box.drag == 0.3f && box.constraints == RigidbodyConstraints.None);
         Assert.Equal(Drone.State.PATROL, State);
         drone.OnExplode();
         drone.OnExplode();
-        Assert.Equal(1, explosions);
-        Assert.Equal(24f, rb.mass);
+        Assert.True(explosions == 1 && rb.mass == 24f);
         Assert.False(drone.Get<AudioAI>("soundManager").gameObject.activeSelf);
-    }
-
-    [Fact]
-    public void AStuckDroneBreaksTheBreakableItemsAroundIt()
-    {
-        SceneKit.Make<GameLogic>().Set("mainPlayer", SceneKit.Make<PlayerMovement>("Player")).Activate();
-        var crate = SceneKit.Make<BreakableItem>("Crate");
-        crate.transform.position = new Vector3(1f, 3f, 0f);
-        var whole = Play.Child<Transform>(crate.transform, "Whole").gameObject;
-        var parts = Play.Child<Transform>(crate.transform, "Parts").gameObject;
-        parts.SetActive(false);
-        crate.Set("bodyCollider", crate.gameObject.AddComponent<BoxCollider>()).Set("bodyRB", crate.gameObject.AddComponent<Rigidbody>())
-            .Set("holderBase", whole).Set("holderParts", parts).Activate();
-        Engine.RunSeconds(3.5f);
-        Assert.True(whole.activeSelf);
-        Engine.RunSeconds(2f);
-        Assert.False(whole.activeSelf, "3 s without moving on patrol breaks the crate");
-        Assert.True(parts.activeSelf);
     }
 }

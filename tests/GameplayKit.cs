@@ -1,11 +1,11 @@
-// Helpers of the gameplay tests (issue 11): a level with its managers, the HUD task list holding
-// given tasks, key prompts, and the player on a floor, built as a scene holds them.
+// Helpers of the gameplay tests (issue 11): a level, its HUD task list, key prompts and the player
+// on a floor, built as a scene holds them.
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>A level script that records its hooks and hands them to the first level's tutorial, as Level_00 does.</summary>
+/// <summary>Records its hooks and hands them to the first level's tutorial, as Level_00 does.</summary>
 public class HookLevel : Level_Base
 {
     public readonly List<string> calls = new List<string>();
@@ -30,7 +30,6 @@ static class Play
         return go.AddComponent<T>();
     }
 
-    /// <summary>A particle system that waits for Play, as hit effects do.</summary>
     public static ParticleSystem Burst(Transform parent, string name)
     {
         var p = Child<ParticleSystem>(parent, name);
@@ -43,52 +42,20 @@ static class Play
 
     public static TaskController.TaskItem Slot(int i) => TaskController.Instance.availableTaskItems[i];
 
-    /// <summary>The HUD task list (four slots, the notice prefab, the extra hint) holding the tasks.</summary>
+    /// <summary>A level's managers (LevelScene's, at a level without data) with the extra hint, the tasks in the HUD.</summary>
     public static TaskController Tasks(params TaskInfo[] tasks)
     {
-        if (Object.FindObjectOfType<LocalizationManager>() == null)
-        {
-            var english = new LocalizationManager.LanguageSettings { lang = "ENG" };
-            foreach (LanguageFontStyle s in System.Enum.GetValues(typeof(LanguageFontStyle))) english.listOfData.Add(new LocalizationManager.LanguageFontSettings { fontStyle = s });
-            SceneKit.Make<LocalizationManager>().Set("fontSettings", new List<LocalizationManager.LanguageSettings> { english }).Activate();
-        }
-        if (AudioManager.instance == null) SceneKit.Make<AudioManager>().Activate();
-        var tc = SceneKit.Make<TaskController>();
-        Transform hud = tc.transform;
-        for (int i = 0; i < 4; i++)
-        {
-            Transform h = Child<RectTransform>(hud, "Slot" + i);
-            h.gameObject.SetActive(false);
-            var text = Child<TextMeshProUGUI>(h, "Counter");
-            var hint = Child<GameTaskHint>(h, "Hint");
-            hint.textField = Child<TextMeshProUGUI>(hint.transform, "Text");
-            tc.availableTaskItems.Add(new TaskController.TaskItem
-            {
-                taskID = i, holder = h.gameObject, icon = Child<Image>(h, "Icon"), mainTaskIcon = Child<Image>(h, "Main").gameObject,
-                sideTaskIcon = Child<Image>(h, "Side").gameObject, counterText = text, counter = text.gameObject, hintHolder = hint
-            });
-        }
-        tc.AllTaskBar = Child<RectTransform>(hud, "AllTasks");
-        tc.QuickTaskBar = Child<RectTransform>(hud, "QuickBar");
-        tc.TaskCounter = Child<TextMeshProUGUI>(hud, "TaskCounter");
-        tc.allTasksCompleted = Child<RectTransform>(hud, "AllDone").gameObject;
-        tc.extraHolder = Child<RectTransform>(hud, "Extra");
+        player = LevelScene.Managers();
+        TaskController tc = TaskController.Instance;
+        tc.extraHolder = LevelScene.Rect("Extra", tc.transform);
         tc.extraText = Child<TextMeshProUGUI>(tc.extraHolder, "Text");
-        // The notice: a base (bar, icon, main mark, side mark, flash) and a text.
-        var notice = new GameObject("Notice");
-        notice.SetActive(false);
-        notice.AddComponent<RectTransform>();
-        notice.AddComponent<CanvasGroup>();
-        Transform nb = Child<RectTransform>(notice.transform, "Base");
-        foreach (string n in new[] { "Bar", "Icon", "Main", "Side", "Flash" }) Child<Image>(nb, n);
-        Child<TextMeshProUGUI>(notice.transform, "Text");
-        tc.Set("extraButton", Prompt(tc.extraHolder, "Key")).Set("CompletedTaskHolder", Child<RectTransform>(hud, "Notices")).Set("CompletedTaskPref", notice).Activate();
+        tc.Set("extraButton", Prompt(tc.extraHolder, "Key"));
         Engine.Step();
         foreach (TaskInfo t in tasks) tc.OnAddTaskToList(t);
         return tc;
     }
 
-    /// <summary>A key prompt with one flat face (text and icon) for the key of the action.</summary>
+    /// <summary>A key prompt with one flat face.</summary>
     public static TutorialActionButton Prompt(Transform parent, string name, KeyFunction key = KeyFunction.Null)
     {
         var prompt = Child<TutorialActionButton>(parent, name);
@@ -99,27 +66,20 @@ static class Play
 
     public static string KeyText(TutorialActionButton p) => p.GetComponentInChildren<TutorialActionButton2D>(true).Get<TextMeshProUGUI>("text").text;
 
-    /// <summary>The managers a level holds, a floor on layer 8 and the player standing on it.</summary>
+    /// <summary>A level with its managers, a floor on layer 8 and the player standing on it.</summary>
     public static PlayerMovement Level(Level_Base level = null, params TaskInfo[] tasks)
     {
-        GameLogic.IsInputEnabled = true;
-        SceneKit.Make<InputController>().Activate();
-        (level ?? SceneKit.Make<TestLevel>()).Activate();
-        SceneKit.Make<GameProgress>().Activate();
         Tasks(tasks);
-        SceneKit.Make<GameCamera>().Activate();
+        (level ?? SceneKit.Make<TestLevel>()).Activate();
         var floor = new GameObject("Floor") { layer = 8 };
         floor.AddComponent<BoxCollider>().size = new Vector3(40f, 1f, 40f);
         floor.transform.position = new Vector3(0f, -0.5f, 0f);
-
-        player = SceneKit.Make<PlayerMovement>("Player");
         player.tag = "Player";
         Transform t = player.transform;
         t.position = new Vector3(0f, 0.1f, 0f);
         body = player.gameObject.AddComponent<Rigidbody>();
         body.useGravity = false;
-        var audio = player.gameObject.AddComponent<PlayerAudio>();
-        foreach (string s in new[] { "audioMoveStart", "audioMoveIdle", "audioMoveStop", "audioRandom" }) audio.Set(s, player.gameObject.AddComponent<AudioSource>());
+        var audio = player.GetComponent<PlayerAudio>();
         var dust = new GameObject("Dust");
         dust.AddComponent<ParticleSystem>().main.playOnAwake = false;
         var particles = player.gameObject.AddComponent<PlayerParticles>();
@@ -136,7 +96,6 @@ static class Play
             .Set("swingToTarget", Child<Transform>(t, "SwingTo", new Vector3(0f, 3f, 0f))).Set("swingTarget", Child<Transform>(t, "Swing", new Vector3(0f, 3f, 0f)));
         player.throwTrajectoryLine = Child<LineRenderer>(t, "Line");
         player.throwTrajectoryMaterial = new Material((Shader)null);
-        SceneKit.Make<GameLogic>().Set("mainPlayer", player).Activate();
         player.Activate();
         Engine.Run(3);
         return player;
@@ -163,6 +122,5 @@ static class Play
 
     public static void Hold(KeyCode key, int frames) { Input.PressKey(key); Engine.Run(frames); }
 
-    /// <summary>Picks up the closest item and waits for it to fly into the hands.</summary>
     public static void Fetch() { SceneKit.Tap(KeyCode.Q); Engine.Run(60); }
 }

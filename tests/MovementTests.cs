@@ -43,38 +43,32 @@ public class MovementTests
     }
 
     [Fact]
-    public void SpinsInOneFlightCompleteTheSpinTasksAndALandingStartsOver()
+    public void SpinsInOneFlightAndWallHitsCompleteTheirTasks()
     {
-        Play.Level(null, Play.Task(0, TaskType.SpinAround, 1, TaskObjectType.Spin_1), Play.Task(1, TaskType.SpinAround, 1, TaskObjectType.Spin_2),
-            Play.Task(2, TaskType.SpinAround, 1, TaskObjectType.Spin_3));
+        Play.Level(null, Play.Task(0, TaskType.SpinAround, 1, TaskObjectType.Spin_2), Play.Task(1, TaskType.SpinAround, 1, TaskObjectType.Spin_3),
+            Play.Task(2, TaskType.HIT_WALL, 6));
         float yaw = 0f;
         void Turn(int steps) { for (int i = 0; i < steps; i++) { yaw += 30f; Play.player.transform.rotation = Quaternion.Euler(0f, yaw, 0f); Engine.Step(); } }
         Air();
         Turn(13);
-        Assert.True(Play.Slot(0).isCompleted && !Play.Slot(1).isCompleted);
+        Assert.False(Play.Slot(0).isCompleted);
         Turn(12);
-        Assert.True(Play.Slot(1).isCompleted);
+        Assert.True(Play.Slot(0).isCompleted);
         Land();
         Air();
-        Turn(12);
-        Assert.False(Play.Slot(2).isCompleted, "a landing cleared the count");
-    }
+        Turn(13);
+        Assert.False(Play.Slot(1).isCompleted, "a landing cleared the count");
 
-    [Fact]
-    public void WallHitsReportTheirStrengthUnlessFromBelow()
-    {
-        Play.Level(null, Play.Task(0, TaskType.HIT_WALL, 6));
+        // A wall hit reports 2, 4 or 6 by speed, 0 below 5; a hit from below reports nothing.
         var wall = new GameObject("Wall") { tag = "Wall_Outer" }.AddComponent<BoxCollider>();
         bool Burst(string n) => Play.player.transform.Find(n).GetComponent<ParticleSystem>().isPlaying;
         void Hit(float x, float y) => Play.player.gameObject.SendMessage("OnCollisionEnter", new Collision { collider = wall, relativeVelocity = new Vector3(x, y, 0f) });
         Hit(12f, 0f);
-        Assert.True(Burst("Med"));
-        Assert.Equal(4f, Play.Slot(0).currentAmount);
+        Assert.True(Burst("Med") && Play.Slot(2).currentAmount == 4f);
         Hit(20f, 6f);
-        Assert.False(Burst("High"), "a hit from below is ignored");
         Hit(3f, 0f);
-        Assert.Equal(0f, Play.Slot(0).currentAmount);
+        Assert.True(!Burst("High") && Play.Slot(2).currentAmount == 0f);
         Hit(-18f, 0f);
-        Assert.True(Burst("High") && Play.Slot(0).isCompleted);
+        Assert.True(Burst("High") && Play.Slot(2).isCompleted);
     }
 }

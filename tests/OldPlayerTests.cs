@@ -9,12 +9,8 @@ public class OldPlayerTests
     public void ThePlacementCheckPushesTheHeldItemOutAndAHardKnockDropsIt()
     {
         SceneKit.Fresh();
-        Input.ReleaseAllKeys();
-        GameLogic.IsInputEnabled = true;
-        SceneKit.Make<InputController>().Activate();
-        SceneKit.Make<TestLevel>().Activate();
         Play.Tasks();
-        SceneKit.Make<GameLogic>().Activate();
+        SceneKit.Make<TestLevel>().Activate();
         var logic = SceneKit.Make<PlayerLogic>("OldPlayer");
         Transform t = logic.transform;
         t.gameObject.AddComponent<Rigidbody>().useGravity = false;

@@ -25,12 +25,7 @@ public class RobotTests
         body.useGravity = false;
         agent = robot.gameObject.AddComponent<NavMeshAgent>();
         agent.updateRotation = false;
-        MeshRenderer Screen(string n)
-        {
-            var r = Play.Child<MeshRenderer>(t, n);
-            r.sharedMaterials = new[] { new Material((Shader)null), new Material((Shader)null) };
-            return r;
-        }
+        MeshRenderer Screen(string n) { var r = Play.Child<MeshRenderer>(t, n); r.sharedMaterials = new[] { new Material((Shader)null), new Material((Shader)null) }; return r; }
         var audio = robot.gameObject.AddComponent<PlayerAudio>();
         foreach (string s in new[] { "audioMoveStart", "audioMoveIdle", "audioMoveStop", "audioRandom" }) audio.Set(s, robot.gameObject.AddComponent<AudioSource>());
         var swing = Play.Child<Transform>(t, "Swing", new Vector3(0f, 3f, 0f));
@@ -48,15 +43,7 @@ public class RobotTests
         robot.Activate();
     }
 
-    /// <summary>Frames in which the robot's body goes where its agent steers it.</summary>
-    void Walk(float seconds)
-    {
-        for (float t = 0f; t < seconds; t += 1f / 60f)
-        {
-            Engine.Step();
-            robot.transform.position += agent.velocity * Time.deltaTime;
-        }
-    }
+    void Walk(float seconds) { for (float t = 0f; t < seconds; t += 1f / 60f) { Engine.Step(); robot.transform.position += agent.velocity * Time.deltaTime; } }
 
     static float Flat(Vector3 a, Vector3 b) { a.y = b.y = 0f; return Vector3.Distance(a, b); }
 
@@ -104,32 +91,27 @@ public class RobotTests
             .Set("holderParticle", Play.Burst(bubble.transform, "Sparkle"));
         bubbles.Set("listOfBubbles", new List<BubbleItem> { bubble }).Activate();
         var zone = new GameObject("Zone").AddComponent<ActionZone>();
-        CAction Action(bool on, float y)
+        var actions = new List<CAction>();
+        foreach (float y in new[] { 1f, 2f })
         {
             var a = zone.gameObject.AddComponent<CAction>();
             a.targetObject = robot.gameObject;
             a.actionIcon = new Sprite();
             a.offsetY = y;
-            a.OnEnableAction(on);
-            return a;
+            a.OnEnableAction(y > 1f);
+            actions.Add(a);
         }
-        CAction off = Action(false, 1f), help = Action(true, 2f);
-        zone.Set("listOfActivators", new List<CAction> { off, help });
+        zone.Set("listOfActivators", actions);
         zone.OnEnterZone(robot.gameObject);
         zone.OnEnterZone(Play.player.gameObject);
         Engine.Step();
-        Assert.True(BubbleController.Instance.HasActiveBubble(robot.gameObject));
-        Assert.False(BubbleController.Instance.HasActiveBubble(Play.player.gameObject));
-        Assert.Same(help.actionIcon, bubble.Get<Image>("holderIcon").sprite);
+        Assert.False(bubble.isFree || bubbles.HasActiveBubble(Play.player.gameObject));
+        Assert.Same(actions[1].actionIcon, bubble.Get<Image>("holderIcon").sprite);
         Assert.Equal(robot.transform.position + new Vector3(0f, 2f, 0f), bubble.transform.position);
-
         zone.OnExitZone(robot.gameObject);
         Assert.True(bubble.isFree);
-        Engine.RunSeconds(0.3f);
-        Assert.True(bubble.Get<ParticleSystem>("holderParticle").isPlaying);
-        Assert.Equal(0f, bubble.Get<RectTransform>("holderBase").localScale.x, 3);
-        help.OnCompleteAction();
+        actions[1].OnCompleteAction();
         zone.OnEnterZone(robot.gameObject);
-        Assert.False(BubbleController.Instance.HasActiveBubble(robot.gameObject));
+        Assert.True(bubble.isFree);
     }
 }

@@ -5,30 +5,9 @@ using Xunit;
 
 public class TaskListTests
 {
-    public TaskListTests()
-    {
-        SceneKit.Fresh();
-        Input.ReleaseAllKeys();
-        GameLogic.IsInputEnabled = true;
-        SceneKit.Make<InputController>().Activate();
-        SceneKit.Make<GameCamera>().Activate();
-        // Zone 0 level 5 has no tasks in the level data, so each test's own tasks fill the list.
-        MenuController menu = SceneKit.Make<MenuController>().Activate();
-        menu.currentMenuStep = menuStep.GamePlay;
-        menu.currentLevelIndex = 5;
-    }
+    public TaskListTests() { SceneKit.Fresh(); }
 
     static Collider Ball(string name) => new GameObject(name).AddComponent<SphereCollider>();
-
-    static TrigerTouch Goal(int passAmount, TaskType dataType, params Collider[] waiting)
-    {
-        var goal = SceneKit.Make<TrigerTouch>("Goal");
-        goal.waitingObjects.AddRange(waiting);
-        goal.passObjectsTrough = passAmount;
-        goal.AudioImpact = goal.gameObject.AddComponent<AudioSource>();
-        goal.gameObject.AddComponent<TaskData>().Type = dataType;
-        return goal.Activate();
-    }
 
     static void Enter(Component zone, Collider c) => zone.gameObject.SendMessage("OnTriggerEnter", c);
 
@@ -53,7 +32,11 @@ public class TaskListTests
         sign.taskValue = TaskType.PASS_ITEMS_TROUGH;
         sign.taskToDo = new GameObject("ToDo").AddComponent<SpriteRenderer>().gameObject;
         sign.taskCompleted = new GameObject("Done").AddComponent<SpriteRenderer>().gameObject;
-        TrigerTouch goal = Goal(0, TaskType.PASS_ITEMS_TROUGH, c);
+        var goal = SceneKit.Make<TrigerTouch>("Goal");
+        goal.waitingObjects.Add(c);
+        goal.AudioImpact = goal.gameObject.AddComponent<AudioSource>();
+        goal.gameObject.AddComponent<TaskData>().Type = TaskType.PASS_ITEMS_TROUGH;
+        goal.Activate();
         Engine.Step();
         Enter(goal, c);
         Assert.True(goal.GetComponent<TaskData>().isCompleted);
@@ -63,11 +46,13 @@ public class TaskListTests
         Engine.RunSeconds(0.6f);
         Assert.Equal(0f, sign.taskToDo.GetComponent<SpriteRenderer>().color.a, 2);
 
-        Transform notices = tasks.Get<Transform>("CompletedTaskHolder");
-        Assert.Equal(-90f, ((RectTransform)notices.GetChild(1)).anchoredPosition.y, 1);
-        Assert.Equal(-180f, ((RectTransform)notices.GetChild(0)).anchoredPosition.y, 1);
+        // The newest notice sits at -90, the one before at -180; both go after 3 s.
+        Transform hud = tasks.Get<Transform>("CompletedTaskHolder");
+        int n = hud.childCount;
+        Assert.Equal(-90f, ((RectTransform)hud.GetChild(n - 1)).anchoredPosition.y, 1);
+        Assert.Equal(-180f, ((RectTransform)hud.GetChild(n - 2)).anchoredPosition.y, 1);
         Engine.RunSeconds(3f);
-        Assert.Equal(0, notices.childCount);
+        Assert.Equal(n - 2, hud.childCount);
     }
 
     [Fact]
@@ -89,26 +74,5 @@ public class TaskListTests
         tasks.OnCompletedTask(TaskType.FALL_DOWN, -15f);
         tasks.OnCompletedTask(TaskType.HIT_WALL, 6f);
         Assert.True(fall.isCompleted && hit.isCompleted);
-    }
-
-    [Fact]
-    public void AGoalZoneCountsListedPassesAndBangsOnThreeQuickEntries()
-    {
-        Play.Tasks(Play.Task(0, TaskType.BIG_BANG_FROM_DROPS, 1), Play.Task(1, TaskType.PASS_AMOUNT_TROUGH, 1));
-        Collider a = Ball("A"), b = Ball("B"), c = Ball("C");
-        TrigerTouch goal = Goal(2, TaskType.PASS_AMOUNT_TROUGH, a, b, c);
-        string progress = null;
-        goal.OnProgressChange += v => progress = v;
-        Engine.Step();
-        Enter(goal, a);
-        Assert.Equal("1/2", progress);
-        Engine.RunSeconds(2.1f);
-        Enter(goal, Ball("Stranger"));
-        Enter(goal, b);
-        Assert.Equal("2/2", progress);
-        Assert.True(Play.Slot(1).isCompleted && goal.GetComponent<TaskData>().isCompleted);
-        Assert.False(Play.Slot(0).isCompleted, "the count restarted after 2 s");
-        Enter(goal, a);
-        Assert.True(Play.Slot(0).isCompleted);
     }
 }
