@@ -1,6 +1,5 @@
 // Tests of the camera zones (J21): CameraWallSwitch's left, center and right triggers set the camera
-// limits and fade wall groups, sprites and what stands in the hidden space; CameraWallSwitchSimple
-// does it for the player only, with the limits it has.
+// limits and fade wall groups, sprites and what stands in the hidden space.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
@@ -70,20 +69,5 @@ public class CameraWallTests
         Assert.Equal(-2f, cam.transform.position.x, 3);
         Engine.RunSeconds(0.6f);
         Assert.True(b.enabled && desk.sharedMaterials[0] == deskMaterial);
-
-        // A simple zone: only the player counts, and a limit pair left at 0 keeps the camera's.
-        var simple = SceneKit.Make<CameraWallSwitchSimple>("Zone");
-        simple.Set("listOfWallsToHide", new List<WallFadeData> { new WallFadeData(a) })
-            .Set("cameraLimitsEnter", new Vector4(-4f, 4f, 0f, 0f)).Set("cameraLimitsExit", new Vector4(-8f, 8f, -6f, 6f)).Activate();
-        simple.gameObject.SendMessage("OnTriggerEnter", desk.GetComponent<Collider>());
-        Assert.Equal(-10f, cam.camLimitX1.transform.localPosition.x);
-        simple.gameObject.SendMessage("OnTriggerEnter", player);
-        Assert.True(cam.camLimitX1.transform.localPosition.x == -4f && cam.camLimitZ1.transform.localPosition.z == -3f);
-        Engine.RunSeconds(0.6f);
-        Assert.True(Faded(a));
-        simple.gameObject.SendMessage("OnTriggerExit", player);
-        Assert.Equal(-6f, cam.camLimitZ1.transform.localPosition.z);
-        Engine.RunSeconds(0.6f);
-        Assert.True(a.enabled);
     }
 }

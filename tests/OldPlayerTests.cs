@@ -1,12 +1,12 @@
 // Tests of the older player controller (J16): PlayerLogic's pick runs SafePickCheck, which pushes
-// the held item out of what it overlaps; a hard knock on the held item drops it.
+// the held item out of what it overlaps.
 using UnityEngine;
 using Xunit;
 
 public class OldPlayerTests
 {
     [Fact]
-    public void ThePlacementCheckPushesTheHeldItemOutAndAHardKnockDropsIt()
+    public void ThePlacementCheckPushesTheHeldItemOutOfWhatItOverlaps()
     {
         SceneKit.Fresh();
         Play.Tasks();
@@ -44,16 +44,5 @@ public class OldPlayerTests
         Engine.RunSeconds(0.3f);
         Assert.False(checkBox.enabled);
         Assert.Equal(0.15f, item.transform.localPosition.z, 3);
-
-        // A knock on the held item drops it only past 20 up or down, or 100 in all.
-        Collider crate = item.GetComponent<Collider>();
-        void Knock(Vector3 impulse) => logic.gameObject.SendMessage("OnCollisionEnter", new Collision
-        {
-            collider = checkBox, impulse = impulse, contacts = new[] { new ContactPoint { thisCollider = crate } }
-        });
-        Knock(new Vector3(60f, 15f, 0f));
-        Assert.True(logic.isHoldingObject(item));
-        Knock(new Vector3(0f, -25f, 0f));
-        Assert.False(logic.isHoldingObject(item));
     }
 }

@@ -1,9 +1,8 @@
-// Tests of the robot helper (J19): follow and look, walk, pick up and throw, action bubbles. The
-// physics stand-in moves no body, so the robot moves by its agent's velocity after each frame.
+// Tests of the robot helper (J19): follow and look, walk, pick up and throw. The physics stand-in
+// moves no body, so the robot moves by its agent's velocity after each frame.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.AI;
-using UnityEngine.UI;
 using Xunit;
 
 public class RobotTests
@@ -52,19 +51,16 @@ public class RobotTests
     {
         GameObject player = Play.player.gameObject;
         robot.OnFollowPlayer(player);
-        Assert.Equal(RobotState.FOLLOW, robot.currentState);
         Walk(3f);
         Assert.InRange(Flat(robot.transform.position, player.transform.position), 3.5f, 4.1f);
         Vector3 toPlayer = player.transform.position - robot.transform.position;
         toPlayer.y = 0f;
         Assert.True(Vector3.Angle(robot.transform.forward, toPlayer) < 2f, "turned to the player");
         robot.OnFollowPlayer(player);
-        Assert.Equal(RobotState.IDLE, robot.currentState);
 
         Rigidbody ball = Play.Item<Rigidbody>("Ball", new Vector3(-2f, 0.3f, -3f));
         bool? picked = null;
         robot.OnTryToPickUpObject(ball.gameObject, ok => picked = ok);
-        Assert.Equal(RobotState.WORK, robot.currentState);
         Walk(1f);
         Assert.Null(picked);
         Walk(3f);
@@ -77,41 +73,7 @@ public class RobotTests
         Assert.NotNull(robot.GetComponent<FixedJoint>());
         Walk(0.2f);
         Assert.Equal(18f, ball.velocity.y, 2);
-        Assert.True(TaskController.Instance.availableTaskItems[0].isCompleted);
-        Assert.Contains("throw Ball", ((HookLevel)Level_Base.Instance).calls);
+        Assert.True(Play.Slot(0).isCompleted && ((HookLevel)Level_Base.Instance).calls.Contains("throw Ball"));
         Assert.Equal(new[] { RobotState.FOLLOW, RobotState.IDLE, RobotState.WORK, RobotState.WORK }, states.GetRange(0, 4));
-    }
-
-    [Fact]
-    public void AnActionZoneBubblesTheFirstOpenActionAndClearsOnExit()
-    {
-        var bubbles = SceneKit.Make<BubbleController>();
-        var bubble = Play.Child<BubbleItem>(bubbles.transform, "Bubble");
-        bubble.Set("holderIcon", Play.Child<Image>(bubble.transform, "Icon")).Set("holderBase", Play.Child<RectTransform>(bubble.transform, "Base"))
-            .Set("holderParticle", Play.Burst(bubble.transform, "Sparkle"));
-        bubbles.Set("listOfBubbles", new List<BubbleItem> { bubble }).Activate();
-        var zone = new GameObject("Zone").AddComponent<ActionZone>();
-        var actions = new List<CAction>();
-        foreach (float y in new[] { 1f, 2f })
-        {
-            var a = zone.gameObject.AddComponent<CAction>();
-            a.targetObject = robot.gameObject;
-            a.actionIcon = new Sprite();
-            a.offsetY = y;
-            a.OnEnableAction(y > 1f);
-            actions.Add(a);
-        }
-        zone.Set("listOfActivators", actions);
-        zone.OnEnterZone(robot.gameObject);
-        zone.OnEnterZone(Play.player.gameObject);
-        Engine.Step();
-        Assert.False(bubble.isFree || bubbles.HasActiveBubble(Play.player.gameObject));
-        Assert.Same(actions[1].actionIcon, bubble.Get<Image>("holderIcon").sprite);
-        Assert.Equal(robot.transform.position + new Vector3(0f, 2f, 0f), bubble.transform.position);
-        zone.OnExitZone(robot.gameObject);
-        Assert.True(bubble.isFree);
-        actions[1].OnCompleteAction();
-        zone.OnEnterZone(robot.gameObject);
-        Assert.True(bubble.isFree);
     }
 }

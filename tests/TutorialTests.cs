@@ -9,7 +9,7 @@ public class TutorialTests
 {
     public TutorialTests() { SceneKit.Fresh(); Input.ReleaseAllKeys(); }
 
-    /// <summary>The prompt of the bubble that follows the player, with its hint text.</summary>
+    /// <summary>The bubble's prompt with its hint text.</summary>
     static TutorialActionButton Bubble(Transform parent)
     {
         TutorialActionButton prompt = Play.Prompt(parent, "Dynamic");
@@ -20,7 +20,7 @@ public class TutorialTests
 
     static void Hint(string key, TutorialActionButton bubble) => Assert.Equal(LocalizationManager.OnGetValue(key), bubble.GetComponentInChildren<TextMeshPro>().text);
 
-    /// <summary>The reach forgets the item and finds it again, as stepping away and back does.</summary>
+    /// <summary>The reach loses the item and finds it again, as a step away and back does.</summary>
     static void ReHighlight(string item)
     {
         Collider c = GameObject.Find(item).GetComponent<Collider>();
@@ -44,8 +44,7 @@ public class TutorialTests
         tutorial.OnShowTutorialStep(Level_00_Tutorial.TutorialStep.BasicMovement);
         Engine.RunSeconds(0.5f);
         Assert.True(forward.isActive && left.isActive && !jump.isActive);
-        Assert.Equal("W", Play.KeyText(forward));
-        Assert.Equal("A", Play.KeyText(left));
+        Assert.Equal("W A", Play.KeyText(forward) + " " + Play.KeyText(left));
         Play.Hold(KeyCode.W, 3);
         Assert.True(forward.isCompleted && !left.isCompleted);
         Input.ReleaseKey(KeyCode.W);
@@ -53,12 +52,11 @@ public class TutorialTests
         Input.ReleaseKey(KeyCode.A);
         Assert.True(left.isCompleted);
 
-        // Before the jump is done, items give no hint.
+        // Items give no hint before the jump is done.
         Play.Item<Transform>("Ball", new Vector3(0f, 0.3f, 0.8f));
-        Engine.Step();
-        Assert.Equal(Vector3.zero, follow.transform.localScale);
         tutorial.OnTriggerStep(1);
         Engine.RunSeconds(0.4f);
+        Assert.Equal(Vector3.zero, follow.transform.localScale);
         SceneKit.Tap(KeyCode.Space);
         Assert.True(jump.isCompleted);
         tutorial.OnTriggerStep(2);
