@@ -47,25 +47,16 @@ public class RobotTests
     static float Flat(Vector3 a, Vector3 b) { a.y = b.y = 0f; return Vector3.Distance(a, b); }
 
     [Fact]
-    public void TheRobotFollowsLooksAtThePlayerThenPicksUpAndThrows()
+    public void TheRobotWalksToPickUpThrowsThenFollowsAndLooksAtThePlayer()
     {
-        GameObject player = Play.player.gameObject;
-        robot.OnFollowPlayer(player);
-        Walk(3f);
-        Assert.InRange(Flat(robot.transform.position, player.transform.position), 3.5f, 4.1f);
-        Vector3 toPlayer = player.transform.position - robot.transform.position;
-        toPlayer.y = 0f;
-        Assert.True(Vector3.Angle(robot.transform.forward, toPlayer) < 2f, "turned to the player");
-        robot.OnFollowPlayer(player);
-
-        Rigidbody ball = Play.Item<Rigidbody>("Ball", new Vector3(-2f, 0.3f, -3f));
+        Rigidbody ball = Play.Item<Rigidbody>("Ball", new Vector3(2f, 0.3f, -4f));
         bool? picked = null;
         robot.OnTryToPickUpObject(ball.gameObject, ok => picked = ok);
         Walk(1f);
         Assert.Null(picked);
         Walk(3f);
         Assert.True(picked);
-        Assert.True(Flat(robot.transform.position, new Vector3(-2f, 0f, -3f)) < 1.8f, "walked to the ball");
+        Assert.True(Flat(robot.transform.position, new Vector3(2f, 0f, -4f)) < 1.8f, "walked to the ball");
         Assert.Same(ball, robot.GetComponent<FixedJoint>().connectedBody);
 
         robot.OnPrepeareThrow(1f, 1.5f);
@@ -74,6 +65,15 @@ public class RobotTests
         Walk(0.2f);
         Assert.Equal(18f, ball.velocity.y, 2);
         Assert.True(Play.Slot(0).isCompleted && ((HookLevel)Level_Base.Instance).calls.Contains("throw Ball"));
-        Assert.Equal(new[] { RobotState.FOLLOW, RobotState.IDLE, RobotState.WORK, RobotState.WORK }, states.GetRange(0, 4));
+
+        GameObject player = Play.player.gameObject;
+        robot.OnFollowPlayer(player);
+        Walk(3f);
+        Assert.InRange(Flat(robot.transform.position, player.transform.position), 3.5f, 4.1f);
+        Vector3 toPlayer = player.transform.position - robot.transform.position;
+        toPlayer.y = 0f;
+        Assert.True(Vector3.Angle(robot.transform.forward, toPlayer) < 2f, "turned to the player");
+        robot.OnFollowPlayer(player);
+        Assert.Equal(new[] { RobotState.WORK, RobotState.WORK, RobotState.FOLLOW, RobotState.IDLE }, states);
     }
 }
