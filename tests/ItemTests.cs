@@ -1,0 +1,80 @@
+// Tests of picking, carrying, throwing and activating (J15): the item kinds with the level hooks,
+// and the throw hint.
+using UnityEngine;
+using UnityEngine.Events;
+using Xunit;
+
+public class ItemTests
+{
+    public ItemTests() { SceneKit.Fresh(); Input.ReleaseAllKeys(); }
+
+    static readonly Vector3 Near = new Vector3(0f, 0.3f, 0.8f);
+
+    [Fact]
+    public void ActivateReachesEachItemKindInReachOrInHandAndTheLevelHears()
+    {
+        var level = SceneKit.Make<HookLevel>();
+        Play.Level(level);
+        var lever = Play.Item<CombineBase>("Lever", Near);
+        int levers = 0;
+        lever.callbackOnActivate = new UnityEvent();
+        lever.callbackOnActivate.AddListener(() => levers++);
+        SceneKit.Tap(KeyCode.E);
+        Assert.Equal(1, levers);
+        Object.Destroy(lever.gameObject);
+        Engine.Step();
+
+        var call = Play.Item<GameAI_Button>("CallRobot", Near);
+        GameObject caller = null;
+        call.onCallback = new InteractGameObjectEvent();
+        call.onCallback.AddListener(go => caller = go);
+        SceneKit.Tap(KeyCode.E);
+        Assert.Same(Play.player.gameObject, caller);
+        Object.Destroy(call.gameObject);
+        Engine.Step();
+
+        // A laser gun as a scene holds it, picked up and fired from the hands.
+        var gun = Play.Item<Transform>("LaserGun", Near);
+        gun.gameObject.SetActive(false);
+        LaserGun laser = gun.gameObject.AddComponent<LaserGun>();
+        var line = Play.Child<LineRenderer>(gun, "Line");
+        var beam = Play.Child<Transform>(gun, "Beam").gameObject;
+        laser.Set("laserLine", line).Set("laserBeamHolder", beam).Set("fromTransPosition", gun).Set("contactParticle", Play.Burst(gun, "Sparks"))
+            .Set("sourceAudio", gun.gameObject.AddComponent<AudioSource>()).Set("audioTurnOn", new AudioClip("on", 0.5f));
+        gun.gameObject.SetActive(true);
+        Play.player.gameObject.SendMessage("OnTriggerEnter", gun.GetComponent<Collider>());
+        Play.Fetch();
+        Assert.True(Play.player.isHoldingObject(gun.gameObject));
+        SceneKit.Tap(KeyCode.E);
+        Assert.True(line.enabled && beam.activeSelf, "the carried laser fires");
+        Assert.Equal("on", laser.Get<AudioSource>("sourceAudio").clip.name);
+        Assert.Equal(new[] { "highlight Lever", "activate Lever", "highlight CallRobot", "activate CallRobot", "highlight LaserGun", "dehighlight LaserGun", "pick LaserGun" },
+            level.calls);
+    }
+
+    [Fact]
+    public void TheThrowHintShowsOnTheThirdPickAndHidesOnceThrowingIsLearned()
+    {
+        Play.Level();
+        Play.Item<Transform>("Ball", Near);
+        TaskController tasks = TaskController.Instance;
+        for (int i = 0; i < 3; i++)
+        {
+            Assert.Equal(TaskController.ExtraHintType.None, tasks.currentExtraHintVisible);
+            Play.Fetch();
+            SceneKit.Tap(KeyCode.Q);
+        }
+        Assert.Equal(TaskController.ExtraHintType.ThrowItem, tasks.currentExtraHintVisible);
+        Play.Fetch();
+        Play.Hold(KeyCode.Q, 70);
+        Input.ReleaseKey(KeyCode.Q);
+        Engine.Run(20);
+        Assert.Equal(1, GameProgress.Instance.userKnowHowToThrow);
+        Assert.Equal(TaskController.ExtraHintType.None, tasks.currentExtraHintVisible);
+        // The side move hint, blocked while the throw hint stayed, now shows.
+        Play.Item<Transform>("SimplePipe", new Vector3(0f, 0.2f, 0.3f));
+        Engine.Step();
+        Play.Fetch();
+        Assert.Equal(TaskController.ExtraHintType.MoveSideWays, tasks.currentExtraHintVisible);
+    }
+}

@@ -1,0 +1,79 @@
+// Tests of the robot helper (J19): follow and look, walk, pick up and throw. The physics stand-in
+// moves no body, so the robot moves by its agent's velocity after each frame.
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.AI;
+using Xunit;
+
+public class RobotTests
+{
+    readonly GameAI robot;
+    readonly NavMeshAgent agent;
+    readonly List<RobotState> states = new List<RobotState>();
+
+    public RobotTests()
+    {
+        SceneKit.Fresh();
+        Input.ReleaseAllKeys();
+        Play.Level(SceneKit.Make<HookLevel>(), Play.Task(0, TaskType.THROW_ITEM, 1));
+        robot = SceneKit.Make<GameAI>("Robot");
+        Transform t = robot.transform;
+        t.position = new Vector3(8f, 0.1f, 0f);
+        t.rotation = Quaternion.Euler(0f, 30f, 0f);
+        var body = robot.gameObject.AddComponent<Rigidbody>();
+        body.useGravity = false;
+        agent = robot.gameObject.AddComponent<NavMeshAgent>();
+        agent.updateRotation = false;
+        MeshRenderer Screen(string n) { var r = Play.Child<MeshRenderer>(t, n); r.sharedMaterials = new[] { new Material((Shader)null), new Material((Shader)null) }; return r; }
+        var audio = robot.gameObject.AddComponent<PlayerAudio>();
+        foreach (string s in new[] { "audioMoveStart", "audioMoveIdle", "audioMoveStop", "audioRandom" }) audio.Set(s, robot.gameObject.AddComponent<AudioSource>());
+        var swing = Play.Child<Transform>(t, "Swing", new Vector3(0f, 3f, 0f));
+        var safe = Play.Child<Transform>(t, "Safe", new Vector3(0f, 0.5f, 1f));
+        robot.Set("rBody", body).Set("navMeshAgent", agent).Set("faceMesh", Screen("Face")).Set("lcdMesh", Screen("Lcd"))
+            .Set("baseAudio", audio).Set("swingTarget", swing).Set("swingToTarget", Play.Child<Transform>(t, "SwingTo", new Vector3(0f, 3f, 0f)))
+            .Set("swingTargetRB", swing.gameObject.AddComponent<Rigidbody>()).Set("bodyOffset", Play.Child<Transform>(t, "Body"))
+            .Set("objectHolderFront", Play.Child<Transform>(t, "Front", new Vector3(0f, 0.5f, 1.5f)))
+            .Set("objectHolderBack", Play.Child<Transform>(t, "Back", new Vector3(0f, 0.5f, 0.5f)))
+            .Set("objectHolderFocus", Play.Child<Transform>(t, "Focus", new Vector3(0f, 0.5f, 1f)))
+            .Set("safeHolderBase", safe).Set("safeHolder_Box", safe.gameObject.AddComponent<BoxCollider>())
+            .Set("safeHolder_Sphere", safe.gameObject.AddComponent<SphereCollider>()).Set("safeHolder_Mesh", safe.gameObject.AddComponent<MeshCollider>());
+        robot.robotIsUnlocked = true;
+        robot.robotStateChangeDelegate += states.Add;
+        robot.Activate();
+    }
+
+    void Walk(float seconds) { for (float t = 0f; t < seconds; t += 1f / 60f) { Engine.Step(); robot.transform.position += agent.velocity * Time.deltaTime; } }
+
+    static float Flat(Vector3 a, Vector3 b) { a.y = b.y = 0f; return Vector3.Distance(a, b); }
+
+    [Fact]
+    public void TheRobotWalksToPickUpThrowsThenFollowsAndLooksAtThePlayer()
+    {
+        Rigidbody ball = Play.Item<Rigidbody>("Ball", new Vector3(2f, 0.3f, -4f));
+        bool? picked = null;
+        robot.OnTryToPickUpObject(ball.gameObject, ok => picked = ok);
+        Walk(1f);
+        Assert.Null(picked);
+        Walk(3f);
+        Assert.True(picked);
+        Assert.True(Flat(robot.transform.position, new Vector3(2f, 0f, -4f)) < 1.8f, "walked to the ball");
+        Assert.Same(ball, robot.GetComponent<FixedJoint>().connectedBody);
+
+        robot.OnPrepeareThrow(1f, 1.5f);
+        Walk(0.9f);
+        Assert.NotNull(robot.GetComponent<FixedJoint>());
+        Walk(0.2f);
+        Assert.Equal(18f, ball.velocity.y, 2);
+        Assert.True(Play.Slot(0).isCompleted && ((HookLevel)Level_Base.Instance).calls.Contains("throw Ball"));
+
+        GameObject player = Play.player.gameObject;
+        robot.OnFollowPlayer(player);
+        Walk(3f);
+        Assert.InRange(Flat(robot.transform.position, player.transform.position), 3.5f, 4.1f);
+        Vector3 toPlayer = player.transform.position - robot.transform.position;
+        toPlayer.y = 0f;
+        Assert.True(Vector3.Angle(robot.transform.forward, toPlayer) < 2f, "turned to the player");
+        robot.OnFollowPlayer(player);
+        Assert.Equal(new[] { RobotState.WORK, RobotState.WORK, RobotState.FOLLOW, RobotState.IDLE }, states);
+    }
+}
