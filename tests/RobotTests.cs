@@ -77,3 +77,80 @@ public class RobotTests
         Assert.Equal(new[] { RobotState.WORK, RobotState.WORK, RobotState.FOLLOW, RobotState.IDLE }, states);
     }
 }
+
+/// <summary>The action bubbles (J19): a scene trigger hands what enters to its ActionZone, which shows the first open action's icon over it.</summary>
+public class ActionBubbleTests
+{
+    [Fact]
+    public void AZoneShowsTheFirstOpenActionOverItsTargetInAFreeBubbleAndClearsItOnExit()
+    {
+        SceneKit.Fresh();
+        var hud = SceneKit.Make<BubbleController>("Bubbles");
+        var bubbles = new List<BubbleItem>();
+        for (int i = 0; i < 2; i++)
+        {
+            var b = Play.Child<BubbleItem>(hud.transform, "Bubble" + i);
+            bubbles.Add(b.Set("holderIcon", Play.Child<UnityEngine.UI.Image>(b.transform, "Icon"))
+                .Set("holderBase", LevelScene.Rect("Base", b.transform)).Set("holderParticle", Play.Burst(b.transform, "Pop")));
+        }
+        hud.Set("listOfBubbles", bubbles).Activate();
+        SceneKit.Make<BubbleController>("Copy").Activate();
+        Engine.Step();
+        Assert.True(GameObject.Find("Copy") == null && BubbleController.Instance == hud);
+
+        GameObject robot = new GameObject("Robot"), crate = new GameObject("Crate"), ball = new GameObject("Ball");
+        robot.transform.position = new Vector3(3f, 0f, 2f);
+        var zone = new GameObject("Zone").AddComponent<ActionZone>();
+        Sprite open = new Sprite(), other = new Sprite();
+        CAction Act(GameObject target, Sprite icon, bool on)
+        {
+            var a = zone.gameObject.AddComponent<CAction>();
+            a.targetObject = target;
+            a.actionIcon = icon;
+            a.offsetY = 2f;
+            a.OnEnableAction(on);
+            return a;
+        }
+        CAction done = Act(robot, other, true), off = Act(robot, other, false), robotHelp = Act(robot, open, true);
+        done.OnCompleteAction();
+        zone.Set("listOfActivators", new List<CAction> { done, off, robotHelp, Act(crate, other, true), Act(ball, other, true) });
+        var trigger = zone.gameObject.AddComponent<CTrigger>();
+        trigger.trigerOnAny = true;
+        trigger.canDestroyOnTrigger = false;
+        trigger.onCallbackObj = new GameObjectEvent();
+        trigger.onCallbackObj.AddListener(zone.OnEnterZone);
+        var exit = new GameObjectEvent();
+        exit.AddListener(zone.OnExitZone);
+        trigger.Set("onCallbackExitObj", exit);
+        void Send(string message, GameObject go) => zone.gameObject.SendMessage(message, go.GetComponent<Collider>() ?? go.AddComponent<SphereCollider>());
+
+        Send("OnTriggerEnter", robot);
+        Engine.RunSeconds(0.3f);
+        Assert.True(bubbles[0].isFollowing(robot) && bubbles[0].Get<UnityEngine.UI.Image>("holderIcon").sprite == open);
+        Assert.Equal(new Vector3(3f, 2f, 2f), bubbles[0].transform.position);
+        Assert.Equal(Vector3.one, bubbles[0].Get<RectTransform>("holderBase").localScale);
+        robot.transform.position = new Vector3(5f, 0f, 2f);
+        Engine.Step();
+        Assert.Equal(new Vector3(5f, 2f, 2f), bubbles[0].transform.position);
+
+        // Both bubbles taken: a third object gets none until a followed object is gone.
+        Send("OnTriggerEnter", crate);
+        Send("OnTriggerEnter", ball);
+        Assert.True(bubbles[1].isFollowing(crate) && !hud.HasActiveBubble(ball));
+        Object.Destroy(crate);
+        Engine.Step();
+        Send("OnTriggerEnter", ball);
+        Assert.True(bubbles[1].isFollowing(ball));
+
+        // On exit the bubble closes and its particles restart 0.15 s later; a done action shows no bubble.
+        Send("OnTriggerExit", robot);
+        ParticleSystem pop = bubbles[0].Get<ParticleSystem>("holderParticle");
+        Engine.RunSeconds(0.1f);
+        Assert.True(bubbles[0].isFree && !pop.isPlaying);
+        Engine.RunSeconds(0.2f);
+        Assert.True(pop.isPlaying && bubbles[0].Get<RectTransform>("holderBase").localScale.x < 0.01f);
+        robotHelp.OnCompleteAction();
+        Send("OnTriggerEnter", robot);
+        Assert.False(hud.HasActiveBubble(robot));
+    }
+}
