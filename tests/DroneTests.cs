@@ -69,4 +69,31 @@ public class DroneTests
         Assert.True(explosions == 1 && rb.mass == 24f);
         Assert.False(drone.Get<AudioAI>("soundManager").gameObject.activeSelf);
     }
+
+    [Fact]
+    public void ADroneStuckThreeSecondsOnItsWayBreaksTheItemsRightAroundIt()
+    {
+        var player = SceneKit.Make<PlayerMovement>("Player");
+        SceneKit.Make<GameLogic>().Set("mainPlayer", player).Activate();
+        BreakableItem Vase(Vector3 at)
+        {
+            var vase = SceneKit.Make<BreakableItem>("Vase");
+            vase.transform.position = at;
+            var whole = Play.Child<BoxCollider>(vase.transform, "Whole");
+            var parts = Play.Child<Transform>(vase.transform, "Parts").gameObject;
+            parts.SetActive(false);
+            return vase.Set("bodyCollider", whole).Set("holderBase", whole.gameObject).Set("holderParts", parts).Activate();
+        }
+        BreakableItem near = Vase(new Vector3(1f, 3f, -1f)), beside = Vase(new Vector3(0f, 3f, 3f)), below = Vase(new Vector3(0f, 1f, 0f));
+        Engine.RunSeconds(2.1f);
+        Assert.Equal(Drone.State.PATROL, State);
+        // A drone that keeps moving, however little, is not stuck.
+        for (int i = 0; i < 240; i++) { drone.transform.position += new Vector3(0f, 0f, (i % 2 - 0.5f) * 0.002f); Engine.Step(); }
+        Assert.True(near.transform.Find("Whole").gameObject.activeSelf);
+        Engine.RunSeconds(2.8f);
+        Assert.True(near.transform.Find("Whole").gameObject.activeSelf);
+        Engine.RunSeconds(0.4f);
+        Assert.True(near.transform.Find("Parts").gameObject.activeSelf && !near.transform.Find("Whole").gameObject.activeSelf);
+        Assert.True(beside.transform.Find("Whole").gameObject.activeSelf && below.transform.Find("Whole").gameObject.activeSelf);
+    }
 }
