@@ -70,4 +70,40 @@ public class CameraWallTests
         Engine.RunSeconds(0.6f);
         Assert.True(b.enabled && desk.sharedMaterials[0] == deskMaterial);
     }
+
+    [Fact]
+    public void TheSimpleZoneSetsTheNonZeroLimitsForThePlayerAndFadesGlassAndHologramsTheirOwnWay()
+    {
+        SceneKit.Fresh();
+        Play.Level();
+        GameLogic.stuffDB.shaderSimpleFade = Shader.Find("SimpleFade");
+        GameCamera cam = GameCamera.Instance;
+        foreach (string n in new[] { "X1", "X2", "Z1", "Z2" }) cam.Set("camLimit" + n, new GameObject(n));
+        cam.camLimitZ1.transform.localPosition = new Vector3(0f, 0f, -7f);
+        MeshRenderer plain = Wall("Plain", Vector3.zero), glass = Wall("Glass", Vector3.zero), holo = Wall("Holo", Vector3.zero);
+        glass.sharedMaterials[0].SetColor("_Color", new Color(1f, 1f, 1f, 0.5f));
+        holo.sharedMaterials[0].SetFloat("_Alpha", 0.36f);
+        Material[] glassOwn = glass.sharedMaterials;
+        var zone = SceneKit.Make<CameraWallSwitchSimple>("Zone");
+        zone.Set("listOfWallsToHide", new List<WallFadeData> { new WallFadeData(plain), new WallFadeData(glass) { caseGlass = true }, new WallFadeData(holo) { caseHologram = true } })
+            .Set("cameraLimitsEnter", new Vector4(3f, 9f, 0f, 0f)).Set("cameraLimitsExit", new Vector4(-4f, 4f, -2f, 2f)).Activate();
+        Collider player = Play.player.gameObject.AddComponent<CapsuleCollider>(), box = new GameObject("Box").AddComponent<BoxCollider>();
+
+        zone.SendMessage("OnTriggerEnter", box);
+        Assert.True(plain.enabled && cam.camLimitX1.transform.localPosition.x == 0f);
+        zone.SendMessage("OnTriggerEnter", player);
+        Assert.True(cam.camLimitX1.transform.localPosition.x == 3f && cam.camLimitZ1.transform.localPosition.z == -7f);
+        Assert.Equal(3f, cam.transform.position.x, 3);
+        Assert.True(plain.materials[0].shader.name == "SimpleFade" && glass.materials[0].shader.name == "Standard" && glass.materials[0].renderQueue != 3000);
+        Assert.Equal(0.9f, plain.materials[1].GetFloat("_Brightness"), 3);
+        Engine.RunSeconds(0.6f);
+        Assert.True(!plain.enabled && !glass.enabled && !holo.enabled && holo.materials[0].GetFloat("_Alpha") < 0.01f);
+
+        zone.SendMessage("OnTriggerExit", player);
+        Assert.True(cam.camLimitZ1.transform.localPosition.z == -2f && cam.camLimitX2.transform.localPosition.x == 4f);
+        Engine.RunSeconds(0.6f);
+        Assert.True(glass.enabled && glass.sharedMaterials[0] == glassOwn[0] && plain.sharedMaterials[0].shader.name == "Standard");
+        Assert.Equal(0.5f, glass.materials[0].GetColor("_Color").a, 3);
+        Assert.Equal(0.36f, holo.materials[0].GetFloat("_Alpha"), 3);
+    }
 }
