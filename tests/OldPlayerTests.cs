@@ -1,18 +1,21 @@
 // Tests of the older player controller (J16): PlayerLogic's pick runs SafePickCheck, which pushes
-// the held item out of what it overlaps.
+// the held item out of what it overlaps; a hard knock on the held item drops it.
 using UnityEngine;
 using Xunit;
 
 public class OldPlayerTests
 {
-    [Fact]
-    public void ThePlacementCheckPushesTheHeldItemOutOfWhatItOverlaps()
+    PlayerLogic logic;
+    Transform t;
+
+    public OldPlayerTests() => SceneKit.Fresh();
+
+    void Old(Level_Base level, SafePickCheck check = null)
     {
-        SceneKit.Fresh();
         Play.Tasks();
-        SceneKit.Make<TestLevel>().Activate();
-        var logic = SceneKit.Make<PlayerLogic>("OldPlayer");
-        Transform t = logic.transform;
+        level.Activate();
+        logic = SceneKit.Make<PlayerLogic>("OldPlayer");
+        t = logic.transform;
         t.gameObject.AddComponent<Rigidbody>().useGravity = false;
         Play.Child<Transform>(Play.Child<Transform>(t, "BodyHolder"), "BodyRotate");
         logic.AudioMoveStart = logic.AudioMoveIdle = logic.AudioMoveStop = logic.AudioRandom = t.gameObject.AddComponent<AudioSource>();
@@ -22,18 +25,30 @@ public class OldPlayerTests
         logic.objectHolder = Play.Child<Transform>(logic.objectBaseForHolder.transform, "Hold", new Vector3(0f, 0.5f, 1f));
         logic.throwTrajectoryLine = Play.Child<LineRenderer>(t, "Line");
         logic.throwTrajectoryMaterial = new Material((Shader)null);
-        var check = Play.Child<SafePickCheck>(logic.objectHolder, "SafeCheck");
-        Collider checkBox = check.gameObject.AddComponent<BoxCollider>();
-        checkBox.enabled = false;
-        check.Set("hostLogic", logic).Set("localCollider", checkBox);
-        logic.Set("pickedPlacementCheck", check).Activate();
+    }
 
+    GameObject Crate()
+    {
         var item = new GameObject("Crate") { tag = "Int_box" };
         item.transform.position = new Vector3(0f, 0.3f, 1.5f);
         item.AddComponent<Rigidbody>().useGravity = false;
         t.gameObject.SendMessage("OnTriggerEnter", item.AddComponent<BoxCollider>());
         Engine.Run(2);
         SceneKit.Tap(KeyCode.Q);
+        return item;
+    }
+
+    [Fact]
+    public void ThePlacementCheckPushesTheHeldItemOutOfWhatItOverlaps()
+    {
+        Old(SceneKit.Make<TestLevel>());
+        var check = Play.Child<SafePickCheck>(logic.objectHolder, "SafeCheck");
+        Collider checkBox = check.gameObject.AddComponent<BoxCollider>();
+        checkBox.enabled = false;
+        check.Set("hostLogic", logic).Set("localCollider", checkBox);
+        logic.Set("pickedPlacementCheck", check).Activate();
+
+        GameObject item = Crate();
         for (int i = 0; i < 60 && !checkBox.enabled; i++) Engine.Step();
         Assert.True(checkBox.enabled, "the check wakes once the item is in the hold point");
         checkBox.gameObject.SendMessage("OnCollisionStay", new Collision
@@ -44,5 +59,33 @@ public class OldPlayerTests
         Engine.RunSeconds(0.3f);
         Assert.False(checkBox.enabled);
         Assert.Equal(0.15f, item.transform.localPosition.z, 3);
+    }
+
+    [Fact]
+    public void AKnockOnTheHeldItemAboveTwentyUpOrDownOrAHundredInAllDropsIt()
+    {
+        var level = SceneKit.Make<HookLevel>();
+        Old(level);
+        logic.Activate();
+        Collider own = t.gameObject.AddComponent<CapsuleCollider>(), shelf = new GameObject("Shelf").AddComponent<BoxCollider>();
+        GameObject item = Crate();
+        Collider part = Play.Child<SphereCollider>(item.transform, "Handle");
+        Engine.Run(20);
+        void Knock(Collider hit, Vector3 impulse) =>
+            t.gameObject.SendMessage("OnCollisionEnter", new Collision { collider = shelf, impulse = impulse, contacts = new[] { new ContactPoint { thisCollider = hit } } });
+
+        Knock(own, new Vector3(0f, 30f, 0f));
+        Knock(item.GetComponent<Collider>(), new Vector3(60f, 15f, 0f));
+        Assert.True(logic.isHoldingObject(item));
+        Knock(item.GetComponent<Collider>(), new Vector3(0f, -25f, 0f));
+        Assert.False(logic.isHoldingObject(item));
+        Assert.Null(item.transform.parent);
+        Assert.Contains("throw Crate", level.calls);
+
+        SceneKit.Tap(KeyCode.Q);
+        Engine.Run(20);
+        Assert.True(logic.isHoldingObject(item));
+        Knock(part, new Vector3(101f, 0f, 0f));
+        Assert.False(logic.isHoldingObject(item));
     }
 }
