@@ -21,7 +21,7 @@ public static class Trajectory
         List<Vector3> points = new List<Vector3>() { startPos };
         hitPoints = new Vector3[0];
 
-        for (float t = 0f; t < time; t += step)
+        for (int i = Mathf.RoundToInt(time / step); i > 0; i--)
         {
             // Drag scales the velocity by 1 - drag * step after gravity, as the engine's drag does.
             velocity += Physics.gravity * step;

@@ -77,4 +77,60 @@ public class ItemTests
         Play.Fetch();
         Assert.Equal(TaskController.ExtraHintType.MoveSideWays, tasks.currentExtraHintVisible);
     }
+
+    [Fact]
+    public void TheChargedThrowPreviewsTheFlightAndStopsASphereRadiusShortOfAWall()
+    {
+        Play.Level();
+        Play.player.throwTrajectoryLayer = 1 << 10;
+        Play.player.throwTrajectoryFadeColor = Color.clear;
+        LineRenderer line = Play.player.throwTrajectoryLine;
+        var ball = Play.Item<Rigidbody>("Ball", Near);
+        Play.Fetch();
+        Play.Hold(KeyCode.Q, 15);
+        Assert.Equal(0, line.positionCount);
+        Play.Hold(KeyCode.Q, 25);
+        Assert.Equal(51, line.positionCount);
+        Vector3 first = line.GetPosition(0), step = line.GetPosition(1) - first;
+        Assert.Equal(ball.position, first);
+        Input.ReleaseKey(KeyCode.Q);
+        Engine.Step();
+        // The preview's first step is the thrown body's velocity after one step of gravity.
+        Vector3 flight = (ball.velocity + Physics.gravity * 0.02f) * 0.02f;
+        Assert.True((step - flight).magnitude < 1e-4f, step + " vs " + flight);
+        Engine.RunSeconds(0.7f);
+        Assert.Equal(Color.clear, Play.player.throwTrajectoryMaterial.GetColor("_TintColor"));
+
+        var wall = new GameObject("Wall") { layer = 10 }.AddComponent<BoxCollider>();
+        wall.size = new Vector3(6f, 6f, 0.2f);
+        wall.transform.position = new Vector3(0f, 1f, 3f);
+        ball.velocity = Vector3.zero;
+        Play.Fetch();
+        Assert.True(line.positionCount == 0 && Play.player.throwTrajectoryMaterial.GetColor("_TintColor") == Color.white);
+        Play.Hold(KeyCode.Q, 40);
+        Vector3 last = line.GetPosition(line.positionCount - 1), dir = (last - line.GetPosition(line.positionCount - 2)).normalized;
+        Assert.True(line.positionCount < 20);
+        Assert.Equal(0.5f * dir.z, 2.9f - last.z, 3);
+    }
+
+    [Fact]
+    public void AStickRingsItsOwnSourceFromASpeedOfTwoWithoutRestartingIt()
+    {
+        var stick = SceneKit.Make<Stick>();
+        stick.gameObject.AddComponent<Rigidbody>();
+        var source = stick.gameObject.AddComponent<AudioSource>();
+        source.clip = new AudioClip("knock", 1f);
+        source.pitch = 3f;
+        stick.Activate();
+        Engine.Step();
+        Collider other = new GameObject("Ball").AddComponent<SphereCollider>();
+        void Hit(float speed) => stick.SendMessage("OnCollisionEnter", new Collision { collider = other, relativeVelocity = new Vector3(0f, speed, 0f) });
+        Hit(1.9f);
+        Assert.False(source.isPlaying);
+        Hit(2f);
+        float pitch = source.pitch;
+        Assert.True(source.isPlaying && pitch >= 0.9f && pitch <= 1.1f);
+        Hit(8f);
+        Assert.Equal(pitch, source.pitch);
+    }
 }
