@@ -1,5 +1,6 @@
 // Tests of the tasks (J17): tasks completed by type, object and amount from the scene's reporters
 // (OutsideCollision, TrigerTouch, TaskData, TaskSignLogic), the counter and the notices.
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -74,5 +75,66 @@ public class TaskListTests
         tasks.OnCompletedTask(TaskType.FALL_DOWN, -15f);
         tasks.OnCompletedTask(TaskType.HIT_WALL, 6f);
         Assert.True(fall.isCompleted && hit.isCompleted);
+    }
+
+    [Fact]
+    public void AGoalZoneCountsItsAmountAndThreeEntriesLessThanTwoSecondsApartMakeABigBang()
+    {
+        Play.Tasks(Play.Task(0, TaskType.PASS_AMOUNT_TROUGH, 1), Play.Task(1, TaskType.BIG_BANG_FROM_DROPS, 1));
+        Collider a = Ball("A"), b = Ball("B"), stranger = Ball("Stranger");
+        var goal = SceneKit.Make<TrigerTouch>("Goal");
+        goal.waitingObjects.AddRange(new[] { a, b, Ball("C") });
+        goal.passObjectsTrough = 2;
+        goal.AudioImpact = goal.gameObject.AddComponent<AudioSource>();
+        goal.ImpactSoft = new AudioClip("soft", 0.1f);
+        goal.ImpactHard = new AudioClip("hard", 2f);
+        var amount = goal.gameObject.AddComponent<TaskData>();
+        amount.Type = TaskType.PASS_AMOUNT_TROUGH;
+        goal.Activate();
+        Engine.Step();
+        var progress = new List<string>();
+        goal.OnProgressChange += progress.Add;
+
+        Enter(goal, a);
+        Engine.RunSeconds(2.1f);
+        Enter(goal, stranger);
+        Engine.RunSeconds(1.9f);
+        Enter(goal, stranger);
+        Assert.True(!Play.Slot(1).isCompleted && !amount.isCompleted && !Play.Slot(0).isCompleted);
+        Enter(goal, b);
+        Assert.Equal(new[] { "1/2", "2/2" }, progress);
+        Assert.True(amount.isCompleted && Play.Slot(0).isCompleted && Play.Slot(1).isCompleted);
+        Engine.RunSeconds(0.5f);
+        Assert.True(goal.AudioImpact.isPlaying, "the hard impact rings");
+    }
+
+    [Fact]
+    public void TabOpensTheListThatStopsThePlayerBrowsesOpenTasksWithWrapAndAnyOtherKeyClosesIt()
+    {
+        Play.Level(null, Play.Task(0, TaskType.HIT_WALL, 1), Play.Task(1, TaskType.FALL_DOWN, 1), Play.Task(2, TaskType.THROW_ITEM, 1));
+        TaskController tasks = TaskController.Instance;
+        bool Hint(int i) => Play.Slot(i).hintHolder.fadeIn;
+        // A key held from before does not close the list, and walks no more.
+        Play.Hold(KeyCode.W, 2);
+        SceneKit.Tap(KeyCode.Tab);
+        Play.body.velocity = Vector3.zero;
+        Engine.RunSeconds(0.3f);
+        Assert.True(Play.body.velocity.magnitude < 0.01f, "no walk while the list is open");
+        Input.ReleaseKey(KeyCode.W);
+        Assert.True(TaskController.IsTasksVisible && Cursor.visible && Hint(0));
+        Assert.True(tasks.QuickTaskBar.localPosition.x == -100f && tasks.AllTaskBar.localPosition.y == -44f);
+
+        tasks.OnCompletedTask(TaskType.FALL_DOWN, 1f);
+        SceneKit.Tap(KeyCode.RightArrow);
+        Assert.True(Hint(2) && !Hint(1));
+        SceneKit.Tap(KeyCode.RightArrow);
+        SceneKit.Tap(KeyCode.LeftArrow);
+        Assert.True(Hint(2));
+        Assert.True(TaskController.IsTasksVisible);
+        SceneKit.Tap(KeyCode.E);
+        Engine.RunSeconds(0.3f);
+        Assert.True(!TaskController.IsTasksVisible && !Cursor.visible && tasks.QuickTaskBar.localPosition.x == 50f);
+        Play.Hold(KeyCode.W, 10);
+        Assert.True(Play.body.velocity.magnitude > 0.1f);
     }
 }
