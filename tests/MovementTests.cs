@@ -1,5 +1,6 @@
 // Tests of the player's movement (J14): flip and landing, spins and wall hits
 // with their tasks. The physics stand-in moves no body, so flights and landings are placed by hand.
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -70,5 +71,43 @@ public class MovementTests
         Assert.True(!Burst("High") && Play.Slot(2).currentAmount == 0f);
         Hit(-18f, 0f);
         Assert.True(Burst("High") && Play.Slot(2).isCompleted);
+    }
+
+    [Fact]
+    public void RunSmokeRampsOnTheGroundAndAHardLandingLeavesDustAndPlaysItsOwnSound()
+    {
+        Play.Level();
+        PlayerAudio audio = Play.player.GetComponent<PlayerAudio>();
+        AudioSource voice = audio.Get<AudioSource>("audioRandom"), idle = audio.Get<AudioSource>("audioMoveIdle");
+        audio.Set("robotSounds", new List<RobotSounds> { new RobotSounds { type = RobotAudioType.FallDownHard, sound = new AudioClip("thud", 3f) } });
+        ParticleSystem.EmissionModule smoke = Play.player.transform.Find("Smoke").GetComponent<ParticleSystem>().emission;
+        void Run(int frames, float speed) { for (int i = 0; i < frames; i++) { Play.body.velocity = new Vector3(speed, Play.body.velocity.y, 0f); Engine.Step(); } }
+        Run(9, 12f);
+        Assert.Equal(45f, smoke.rateOverTime.constant);
+        Run(3, 12f);
+        Assert.Equal(50f, smoke.rateOverTime.constant);
+
+        // In the air the smoke mutes and the move loop falls to a quarter; a soft landing plays no thud.
+        Air();
+        Run(30, 12f);
+        Assert.True(smoke.rateOverTime.constant == 0f && idle.volume == 0.25f);
+        Play.body.velocity = new Vector3(12f, -5f, 0f);
+        Play.player.transform.position = new Vector3(0f, 0.1f, 0f);
+        Run(1, 12f);
+        Assert.True(smoke.rateOverTime.constant == 50f && !voice.isPlaying);
+        Run(30, 12f);
+        Assert.Equal(0.5f, idle.volume);
+        Run(1, 5f);
+        Assert.Equal(0f, smoke.rateOverTime.constant);
+
+        Air();
+        Play.body.velocity = new Vector3(0f, -15f, 0f);
+        Play.player.transform.position = new Vector3(2f, 0.1f, 0f);
+        Engine.Run(3);
+        GameObject dust = GameObject.Find("Dust(Clone)");
+        Assert.True(dust.transform.parent == null && dust.transform.position == Play.player.transform.position && dust.GetComponent<ParticleSystem>().isPlaying);
+        Assert.True(voice.isPlaying, "the thud");
+        Engine.RunSeconds(1f);
+        Assert.True(dust == null);
     }
 }
