@@ -39,6 +39,17 @@ public class TargetSpotControler : MonoBehaviour
         {
             targetCounter.OnUpdateAmount(placeInZone.Count);
         }
+
+        GameLogic.Instance.OnGetMainPlayer.OnItemDroped += OnPlayerDropedItem;
+        GameLogic.Instance.OnGetMainPlayer.OnItemPicked += DidPickUpTarget;
+    }
+
+    private void OnDestroy()
+    {
+        // Paired with the subscriptions in Start. GameLogic.Instance must still exist at this
+        // point.
+        GameLogic.Instance.OnGetMainPlayer.OnItemDroped -= OnPlayerDropedItem;
+        GameLogic.Instance.OnGetMainPlayer.OnItemPicked -= DidPickUpTarget;
     }
 
     // Update is called once per frame
@@ -207,9 +218,30 @@ public class TargetSpotControler : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// An object the main player carries into the zone is checked when the player drops it; any
+    /// other starts the check at once.
+    /// </summary>
     void OnCheckIfHolding(GameObject obj)
     {
+        if (GameLogic.Instance.OnGetMainPlayer.isHoldingObject(obj))
+        {
+            holdedObjectInHands = obj;
+        }
+        else
+        {
+            OnStartCheck();
+        }
+    }
 
+    // The held object is kept until it leaves the zone, so a drop after picking it up again
+    // starts a new check.
+    void OnPlayerDropedItem(GameObject obj)
+    {
+        if (holdedObjectInHands != null && holdedObjectInHands == obj)
+        {
+            OnStartCheck();
+        }
     }
 
     public void OnStartCheck()

@@ -196,54 +196,49 @@ public class PropTests : IDisposable
     }
 
     [Fact]
-    public void DeliveredItemsCompleteTheZoneAfterTheDropCheck()
+    public void ACrateThePlayerDropsInTheZoneCountsAfterTheCheckAndAPickUpCancelsIt()
     {
-        var crate = Parts.Item("Crate", Vector3.zero);
-        var other = Parts.Item("Other", Vector3.zero);
-        var zone = Zone(out var inner, out var outer, out var counter, crate);
+        Play.Level();
+        var crateA = Play.Item<Collider>("CrateA", new Vector3(0f, 0.3f, 0.8f));
+        var crateB = Parts.Item("CrateB", new Vector3(5f, 0f, 0f));
+        var zone = Zone(out var inner, out var outer, out var counter, crateA, crateB);
         var number = counter.Get<TextMeshPro>("numberCounter");
-        Assert.Equal("1", number.text);
+        Assert.Equal("2", number.text);
 
-        outer.SendMessage("OnTriggerEnter", other);
-        inner.SendMessage("OnTriggerEnter", other);
-        outer.SendMessage("OnTriggerEnter", crate);
-        inner.SendMessage("OnTriggerEnter", crate);
+        // Carried over the edge into the zone: no check while it is in the hands.
+        Play.Fetch();
+        outer.SendMessage("OnTriggerEnter", crateA);
+        inner.SendMessage("OnTriggerEnter", crateA);
         Engine.RunSeconds(0.6f);
         Assert.Equal(new Color32(255, 25, 103, 255), (Color32)zone.zoneColor.material.color);
-        outer.SendMessage("OnTriggerExit", crate);
-
-        // The player's drop starts the check: the counter waits 3 s, then counts.
-        zone.OnStartCheck();
-        Assert.True(counter.Get<bool>("waitingForInfo"));
-        Engine.RunSeconds(2.9f);
-        Assert.Equal("1", number.text);
-        Engine.RunSeconds(0.2f);
-        Assert.Equal("0", number.text);
+        outer.SendMessage("OnTriggerExit", crateA);
         Assert.False(counter.Get<bool>("waitingForInfo"));
+
+        // The drop starts the check; picking the crate up again cancels it.
+        SceneKit.Tap(KeyCode.Q);
+        Assert.True(counter.Get<bool>("waitingForInfo"));
+        Engine.RunSeconds(1f);
+        Play.Fetch();
+        Assert.False(counter.Get<bool>("waitingForInfo"));
+        Engine.RunSeconds(3f);
+        Assert.Equal("2", number.text);
+        SceneKit.Tap(KeyCode.Q);
+        Engine.RunSeconds(2.9f);
+        Assert.Equal("2", number.text);
+        Engine.RunSeconds(0.2f);
+        Assert.Equal("1", number.text);
+
+        // A crate pushed in is checked at once, but not while it still touches the edge.
+        outer.SendMessage("OnTriggerEnter", crateB);
+        inner.SendMessage("OnTriggerEnter", crateB);
+        Engine.RunSeconds(3.1f);
+        Assert.Equal("1", number.text);
+        outer.SendMessage("OnTriggerExit", crateB);
+        Engine.RunSeconds(3.1f);
+        Assert.Equal("0", number.text);
         Assert.True(counter.Get<SpriteRenderer>("completedSprite").gameObject.activeSelf);
         Engine.RunSeconds(0.6f);
         Assert.Equal(new Color32(47, 146, 0, 255), (Color32)zone.zoneColor.material.color);
-    }
-
-    [Fact]
-    public void APickUpCancelsTheCheckAndEndsItsWait()
-    {
-        var crate = Parts.Item("Crate", Vector3.zero);
-        var zone = Zone(out var inner, out var outer, out var counter, crate);
-        inner.SendMessage("OnTriggerEnter", crate);
-        zone.OnStartCheck();
-        Engine.RunSeconds(1f);
-        zone.DidPickUpTarget(crate.gameObject);
-        Assert.False(counter.Get<bool>("waitingForInfo"));
-        Engine.RunSeconds(3f);
-        Assert.Equal("1", counter.Get<TextMeshPro>("numberCounter").text);
-
-        // An item still touching the outer trigger is not counted.
-        outer.SendMessage("OnTriggerEnter", crate);
-        zone.OnStartCheck();
-        Engine.RunSeconds(3.1f);
-        Assert.Equal("1", counter.Get<TextMeshPro>("numberCounter").text);
-        Assert.False(counter.Get<bool>("waitingForInfo"));
     }
 
     // ---- J32 Triggers ----
