@@ -658,6 +658,7 @@ public class MenuMain : MonoBehaviour
     public void OnClearAllData() {
         // Removes every PlayerPrefs key for the app, not just menu settings.
         PlayerPrefs.DeleteAll();
+        GameProgress.Instance.OnResetProgress();
     }
 
     public void OnExitApp() {

@@ -220,8 +220,8 @@ public class SettingsController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Maps the current quality to a 0–3 level: disabled is 0, VeryHigh 3, High 2, Medium 1, and
-	/// anything else 0.
+	/// Maps the current quality to a 0–3 level, the inverse of OnInitShadowSettings: disabled is 0,
+	/// High (or VeryHigh) 3, Medium 2 and Low 1.
 	/// </summary>
 	private int OnCalculateShadowValue()
 	{
@@ -232,15 +232,15 @@ public class SettingsController : MonoBehaviour
 		{
 			result = 0;
 		}
-		else if (shadowResolution == ShadowResolution.VeryHigh)
+		else if (shadowResolution >= ShadowResolution.High)
 		{
 			result = 3;
 		}
-		else if (shadowResolution == ShadowResolution.High)
+		else if (shadowResolution == ShadowResolution.Medium)
 		{
 			result = 2;
 		}
-		else if (shadowResolution == ShadowResolution.Medium)
+		else if (shadowResolution == ShadowResolution.Low)
 		{
 			result = 1;
 		}

@@ -134,6 +134,13 @@ public class MenuJobsTests
         Assert.True(PlayerPrefs.HasKey("LvlData_Z0L0"));
         main.OnClearAllData();
         Assert.False(PlayerPrefs.HasKey("LvlData_Z0L0"));
+        // The zone and level lists show fresh progress at once.
+        MenuScene.Tap(KeyCode.Return);
+        Assert.Equal("0/" + LevelDataManager.instance.OnGetZoneLevelCount(0), main.ZoneController.possibleZones[0].levelsText.text);
+        MenuScene.Tap(KeyCode.Return);
+        Assert.True(main.ZoneLevelController.possibleLevels[1].lockedHolder.activeSelf);
+        MenuScene.Tap(KeyCode.Escape);
+        MenuScene.Tap(KeyCode.Escape);
 
         // The pointer over exit, then accept, quits.
         PopupLevel.Hover(main.mainButtonList[2]);

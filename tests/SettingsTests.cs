@@ -59,6 +59,7 @@ public class SettingsTests
         GameSettings settings = Open();
         settings.OnSelectCategory(2);
         Assert.Equal("2", Text(settings, "graphicParts", 2).text);
+        Assert.Equal(LocalizationManager.OnGetValue("MAIN_HIGH"), Text(settings, "graphicParts", 4).text);
 
         // By pointer: hovering a cell activates the category, clicking the raise cell steps anti-aliasing.
         var pointer = new PointerEventData(null);
@@ -75,6 +76,9 @@ public class SettingsTests
         apply.OnPointerClick(pointer);
         Assert.Equal(4, QualitySettings.antiAliasing);
         Assert.Equal(4, PlayerPrefs.GetInt("GameSettings_AA", 0));
+        // The shadows, not changed, stay as they were on this first save.
+        Assert.Equal(ShadowResolution.High, QualitySettings.shadowResolution);
+        Assert.Equal(ShadowQuality.All, QualitySettings.shadows);
         Assert.Empty(Engine.Exceptions);
 
         string saves = Application.persistentDataPath;
