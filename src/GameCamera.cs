@@ -92,14 +92,8 @@ public class GameCamera : MonoBehaviour
     private Vector3 OnGetTarget(Transform player)
     {
         Vector3 target = player.position + followOffset + extraOffset;
-        if (camLimitX1 != null && camLimitX2 != null)
-        {
-            target.x = OnClamp(target.x, camLimitX1.transform.position.x, camLimitX2.transform.position.x);
-        }
-        if (camLimitZ1 != null && camLimitZ2 != null)
-        {
-            target.z = OnClamp(target.z, camLimitZ1.transform.position.z, camLimitZ2.transform.position.z);
-        }
+        target.x = OnClamp(target.x, camLimitX1.transform.position.x, camLimitX2.transform.position.x);
+        target.z = OnClamp(target.z, camLimitZ1.transform.position.z, camLimitZ2.transform.position.z);
         return target;
     }
 

@@ -93,7 +93,7 @@ public class GameSettings : MonoBehaviour
     /// <summary>
     /// Highlights the category button and shows its panel; the cursor stays on the category buttons.
     /// </summary>
-    public void OnSelectCategory(int index, int subIndex = -1)
+    public void OnSelectCategory(int index)
     {
         currentCategory = SettingCategory.CategoryChoose;
         categoryIndex = index;
@@ -192,15 +192,27 @@ public class GameSettings : MonoBehaviour
         {
             foreach (ControlZones zone in controlParts)
             {
-                if (row == -1) last = Mathf.Max(last, zone.mainIndex);
-                else if (zone.mainIndex == row) last = Mathf.Max(last, zone.subIndex);
+                if (row == -1)
+                {
+                    last = Mathf.Max(last, zone.mainIndex);
+                }
+                else if (zone.mainIndex == row)
+                {
+                    last = Mathf.Max(last, zone.subIndex);
+                }
             }
             return last;
         }
         foreach (SoundZones zone in OnGetParts())
         {
-            if (row == -1) last = Mathf.Max(last, zone.mainIndex);
-            else if (zone.mainIndex == row) last = Mathf.Max(last, zone.subIndex);
+            if (row == -1)
+            {
+                last = Mathf.Max(last, zone.mainIndex);
+            }
+            else if (zone.mainIndex == row)
+            {
+                last = Mathf.Max(last, zone.subIndex);
+            }
         }
         return last;
     }
@@ -233,23 +245,53 @@ public class GameSettings : MonoBehaviour
 
     private void OnPaint(Image image, bool selected)
     {
-        if (image == null) return;
+        if (image == null)
+        {
+            return;
+        }
         SettingButton button = image.GetComponent<SettingButton>();
         image.color = selected ? selectedButton : (button != null && button.overrideDisabledValue ? button.overrideDisabled : disabledButton);
     }
 
     private void OnChangeValue(int mainIndex, int subIndex)
     {
-        if (currentCategory == SettingCategory.Controls) OnChangeControlValue(mainIndex, subIndex);
-        else if (currentCategory == SettingCategory.Sound) OnChangeSoundValue(mainIndex, subIndex);
-        else if (currentCategory == SettingCategory.Graphics) OnChangeGraphicValue(mainIndex, subIndex);
-        else OnChangeOtherValue(mainIndex, subIndex);
+        if (currentCategory == SettingCategory.Controls)
+        {
+            OnChangeControlValue(mainIndex, subIndex);
+        }
+        else if (currentCategory == SettingCategory.Sound)
+        {
+            OnChangeSoundValue(mainIndex, subIndex);
+        }
+        else if (currentCategory == SettingCategory.Graphics)
+        {
+            OnChangeGraphicValue(mainIndex, subIndex);
+        }
+        else
+        {
+            OnChangeOtherValue(mainIndex, subIndex);
+        }
     }
 
-    public void OnSelectControl(int mainIndex, int subIndex) { OnSelectCell(mainIndex, subIndex); }
-    public void OnSelectSound(int mainIndex, int subIndex) { OnSelectCell(mainIndex, subIndex); }
-    public void OnSelectGraphics(int mainIndex, int subIndex) { OnSelectCell(mainIndex, subIndex); }
-    public void OnSelectOther(int mainIndex, int subIndex) { OnSelectCell(mainIndex, subIndex); }
+    public void OnSelectControl(int mainIndex, int subIndex)
+    {
+        OnSelectCell(mainIndex, subIndex);
+    }
+
+    public void OnSelectSound(int mainIndex, int subIndex)
+    {
+        OnSelectCell(mainIndex, subIndex);
+    }
+
+    public void OnSelectGraphics(int mainIndex, int subIndex)
+    {
+        OnSelectCell(mainIndex, subIndex);
+    }
+
+    public void OnSelectOther(int mainIndex, int subIndex)
+    {
+        OnSelectCell(mainIndex, subIndex);
+    }
 
     #region Sound
 
@@ -275,10 +317,22 @@ public class GameSettings : MonoBehaviour
 
     private string OnStepGraphic(int row, bool increase)
     {
-        if (row == 0) return SettingsController.Instance.OnGetResolution(increase);
-        if (row == 1) return SettingsController.Instance.OnGetFullscreen(increase);
-        if (row == 2) return SettingsController.Instance.OnGetAntiAliasing(increase);
-        if (row == 3) return SettingsController.Instance.OnGetVSync(increase);
+        if (row == 0)
+        {
+            return SettingsController.Instance.OnGetResolution(increase);
+        }
+        if (row == 1)
+        {
+            return SettingsController.Instance.OnGetFullscreen(increase);
+        }
+        if (row == 2)
+        {
+            return SettingsController.Instance.OnGetAntiAliasing(increase);
+        }
+        if (row == 3)
+        {
+            return SettingsController.Instance.OnGetVSync(increase);
+        }
         return SettingsController.Instance.OnGetShadow(increase);
     }
 
@@ -352,7 +406,10 @@ public class GameSettings : MonoBehaviour
         else
         {
             assignZone = controlParts.Find(z => z.mainIndex == mainIndex && z.func != KeyFunction.Null);
-            if (assignZone == null) return;
+            if (assignZone == null)
+            {
+                return;
+            }
             assignControlsActive = true;
             assignPanel.SetActive(true);
             assignStep = 0;

@@ -74,15 +74,8 @@ public class LevelDataManager : MonoBehaviour
         data = JsonUtility.FromJson<GameLevelData>(textAsset.text);
     }
 
-    /// <summary>
-    /// Returns null for a zone or level that does not exist.
-    /// </summary>
     private LevelData OnGetLevel(int zone, int level)
     {
-        if (zone < 0 || zone >= data.zones.Count || level < 0 || level >= data.zones[zone].levels.Count)
-        {
-            return null;
-        }
         return data.zones[zone].levels[level];
     }
 
@@ -93,27 +86,17 @@ public class LevelDataManager : MonoBehaviour
 
     public int OnGetZoneLevelCount(int zone)
     {
-        if (zone < 0 || zone >= data.zones.Count)
-        {
-            return 0;
-        }
         return data.zones[zone].levels.Count;
     }
 
     public int OnGetZoneLevelTaskCount(int zone, int level)
     {
-        LevelData levelData = OnGetLevel(zone, level);
-        return levelData != null ? levelData.tasks.Count : 0;
+        return OnGetLevel(zone, level).tasks.Count;
     }
 
     public TaskInfo OnGetLevelTask(int zone, int level, int index)
     {
-        LevelData levelData = OnGetLevel(zone, level);
-        if (levelData == null || index < 0 || index >= levelData.tasks.Count)
-        {
-            return null;
-        }
-        return levelData.tasks[index];
+        return OnGetLevel(zone, level).tasks[index];
     }
 
     /// <summary>
@@ -136,16 +119,12 @@ public class LevelDataManager : MonoBehaviour
 
     private int OnCountTasks(int zone, int level, bool isMain)
     {
-        LevelData levelData = OnGetLevel(zone, level);
         int count = 0;
-        if (levelData != null)
+        foreach (TaskInfo task in OnGetLevel(zone, level).tasks)
         {
-            foreach (TaskInfo task in levelData.tasks)
+            if (task.isMain == isMain)
             {
-                if (task.isMain == isMain)
-                {
-                    count++;
-                }
+                count++;
             }
         }
         return count;
@@ -153,7 +132,6 @@ public class LevelDataManager : MonoBehaviour
 
     public int OnGetLevelSecretCount(int zone, int level)
     {
-        LevelData levelData = OnGetLevel(zone, level);
-        return levelData != null ? levelData.secretCount : 0;
+        return OnGetLevel(zone, level).secretCount;
     }
 }

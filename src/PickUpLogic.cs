@@ -87,12 +87,12 @@ public class PickUpLogic : MonoBehaviour
         if (closest == closestObject)
             return;
 
-        if (closestObject != null && Level_Base.Instance != null)
+        if (closestObject != null)
             Level_Base.Instance.OnObjectDehighlight(closestObject);
 
         closestObject = closest;
 
-        if (closest != null && Level_Base.Instance != null)
+        if (closest != null)
             Level_Base.Instance.OnObjectHighlight(closest);
     }
 
@@ -116,8 +116,7 @@ public class PickUpLogic : MonoBehaviour
             // The dehighlight goes first, so a hint the pick shows is not hidden by it.
             OnUpdateClosest();
 
-            if (Level_Base.Instance != null)
-                Level_Base.Instance.OnObjectPickedUp(objectInHands);
+            Level_Base.Instance.OnObjectPickedUp(objectInHands);
         }
 
         return objectInHands;
@@ -141,8 +140,7 @@ public class PickUpLogic : MonoBehaviour
         item.Interact();
         item.Interact(gameObject);
 
-        if (Level_Base.Instance != null)
-            Level_Base.Instance.OnObjectActivated(closestObject);
+        Level_Base.Instance.OnObjectActivated(closestObject);
     }
 
     /// <summary>
@@ -157,7 +155,7 @@ public class PickUpLogic : MonoBehaviour
 
         item.InteractHold();
 
-        if (!holdActivated && Level_Base.Instance != null)
+        if (!holdActivated)
             Level_Base.Instance.OnObjectActivated(closestObject);
 
         holdActivated = true;

@@ -6,14 +6,15 @@ using UnityEngine;
 public class SaveLogo : MonoBehaviour
 {
     [SerializeField] private GameObject logo;
-    [SerializeField] private AudioSource audioSaved;
 
     public void OnRobotSaved()
     {
-        if (logo.activeSelf) { return; }
+        if (logo.activeSelf)
+        {
+            return;
+        }
         logo.transform.localScale = Vector3.zero;
         logo.SetActive(true);
         LeanTween.scale(logo, Vector3.one, 0.5f).setEase(LeanTweenType.easeOutBack);
-        if (audioSaved != null) { audioSaved.Play(); }
     }
 }

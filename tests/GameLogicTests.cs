@@ -68,9 +68,19 @@ public class GameLogicTests : IDisposable
         Engine.Run(3);
 
         Assert.False(GameLogic.IsMoveInputEnabled, "a level's lock holds the player's movement too");
+        var crate = new GameObject("Crate") { tag = "Int_box" };
+        crate.transform.position = new Vector3(0f, 0.3f, 0.8f);
+        crate.AddComponent<Rigidbody>().useGravity = false;
+        player.gameObject.SendMessage("OnTriggerEnter", crate.AddComponent<BoxCollider>());
         Input.PressKey(KeyCode.D);
+        Input.PressKey(KeyCode.Space);
+        Input.PressKey(KeyCode.Q);
         Engine.Run(20);
-        Assert.True(body.velocity.magnitude < 0.01f, "locked: " + body.velocity);
+        Assert.True(body.velocity.magnitude < 0.01f, "no walk or jump: " + body.velocity);
+        Assert.False(player.isHoldingObject(crate));
+        Input.ReleaseKey(KeyCode.Space);
+        Input.ReleaseKey(KeyCode.Q);
+        Engine.Step();
 
         // What a level does when its intro ends.
         GameLogic.IsInputEnabled = true;

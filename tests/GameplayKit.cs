@@ -42,7 +42,7 @@ static class Play
 
     public static TaskController.TaskItem Slot(int i) => TaskController.Instance.availableTaskItems[i];
 
-    /// <summary>A level's managers (LevelScene's, at a level without data) with the extra hint, the tasks in the HUD.</summary>
+    /// <summary>A level's managers (LevelScene's, at level 5, which has no tasks) with the extra hint, the tasks in the HUD.</summary>
     public static TaskController Tasks(params TaskInfo[] tasks)
     {
         player = LevelScene.Managers();

@@ -33,6 +33,15 @@ public class ItemTests
         Object.Destroy(call.gameObject);
         Engine.Step();
 
+        var button = Play.Item<GameButton>("Button", Near);
+        int pressed = 0;
+        button.onCallback = new UnityEvent();
+        button.onCallback.AddListener(() => pressed++);
+        SceneKit.Tap(KeyCode.E);
+        Assert.Equal(1, pressed);
+        Object.Destroy(button.gameObject);
+        Engine.Step();
+
         // A laser gun as a scene holds it, picked up and fired from the hands.
         var gun = Play.Item<Transform>("LaserGun", Near);
         gun.gameObject.SetActive(false);
@@ -48,7 +57,7 @@ public class ItemTests
         SceneKit.Tap(KeyCode.E);
         Assert.True(line.enabled && beam.activeSelf, "the carried laser fires");
         Assert.Equal("on", laser.Get<AudioSource>("sourceAudio").clip.name);
-        Assert.Equal(new[] { "highlight Lever", "activate Lever", "highlight CallRobot", "activate CallRobot", "highlight LaserGun", "dehighlight LaserGun", "pick LaserGun" },
+        Assert.Equal(new[] { "highlight Lever", "activate Lever", "highlight CallRobot", "activate CallRobot", "highlight Button", "activate Button", "highlight LaserGun", "dehighlight LaserGun", "pick LaserGun" },
             level.calls);
     }
 

@@ -45,7 +45,7 @@ static class LevelScene
         log.Clear();
         GameLogic.IsInputEnabled = true;
         Input.ReleaseAllKeys();
-        Level_BaseTests.Menu(0, 9);
+        Level_BaseTests.Menu(0, 5);
         Level_BaseTests.Progress(out _, out _);
         var font = new TMP_FontAsset();
         var english = new LocalizationManager.LanguageSettings { lang = "ENG" };
@@ -89,7 +89,7 @@ static class LevelScene
 
         var cam = SceneKit.Make<GameCamera>("Camera");
         cam.gameObject.AddComponent<Camera>();
-        cam.Activate();
+        cam.Limits().Activate();
 
         var player = SceneKit.Make<PlayerMovement>("Player");
         var voice = player.gameObject.AddComponent<PlayerAudio>();

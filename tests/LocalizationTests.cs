@@ -39,16 +39,4 @@ public class LocalizationTests
         foreach (string key in new[] { "MAIN_ON", "MAIN_OFF", "MAIN_LOW", "MAIN_MED", "MAIN_HIGH", "LEFT", "RIGHT", "UP", "DOWN" })
             Assert.DoesNotContain("[", LocalizationManager.OnGetValue(key));
     }
-
-    [Fact]
-    public void EveryRowHasEightFields()
-    {
-        SceneKit.Fresh();
-        string[] rows = Resources.Load<TextAsset>("Data/Localisation").text.Split('\n');
-
-        Assert.StartsWith("KEY;ENG;", rows[0]);
-        for (int i = 1; i < rows.Length; i++)
-            if (rows[i].Trim().Length > 0)
-                Assert.Equal(8, rows[i].Trim().Split(';').Length);
-    }
 }

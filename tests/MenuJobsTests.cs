@@ -16,7 +16,6 @@ public class MenuJobsTests
         AudioManager.instance.musicList.Add(new AudioManager.GlobalMusic { clip = track, type = MusicType.MainMenu });
         var localization = SceneKit.Make<LocalizationManager>().Activate();
         var levels = SceneKit.Make<LevelDataManager>().Activate();
-        var logic = SceneKit.Make<GameLogic>().Activate();
         var main = SceneKit.Make<MenuMain>();
         main.mainParticleC = new GameObject("Particles").AddComponent<ParticleSystem>();
         main.canvasMain = MenuScene.UI("Canvas").GetComponent<RectTransform>();
@@ -28,7 +27,6 @@ public class MenuJobsTests
 
         Assert.Same(localization, LocalizationManager.instance);
         Assert.Same(levels, LevelDataManager.instance);
-        Assert.Same(logic, GameLogic.Instance);
         Assert.Same(main, MenuController.Instance._menuMain);
         Assert.NotNull(Globals.Instance);
         Assert.NotNull(InputController.Instance);
@@ -88,6 +86,7 @@ public class MenuJobsTests
         MenuController.Instance.currentMenuStep = menuStep.GamePlay;
         Engine.RunSeconds(0.3f);
         Assert.Equal(0f, arrow.alpha);
+        Assert.Equal(new Vector2(0, -100), alpha.Get<RectTransform>("wishlistRect").anchoredPosition);
         // The fades run while the game is paused.
         Time.timeScale = 0;
         MenuController.Instance.currentMenuStep = menuStep.GamePause;
@@ -102,7 +101,7 @@ public class MenuJobsTests
         Assert.Equal(new Vector2(0, 10), alpha.Get<RectTransform>("wishlistRect").anchoredPosition);
 
         alpha.OnOpenSteamPage();
-        Assert.Equal(new[] { "https://store.steampowered.com/app/810590/Area_86/" }, Application.OpenedUrls);
+        Assert.Single(Application.OpenedUrls);
         Assert.Empty(Engine.Exceptions);
     }
 

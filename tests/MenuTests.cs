@@ -210,19 +210,4 @@ public class MenuTests
         Assert.Equal(0f, anim.Get<Image>("progressFill").fillAmount);
         Assert.Empty(Engine.Exceptions);
     }
-
-    [Fact]
-    public void WishlistButtonHidesAndShowsWithTheMenuStep()
-    {
-        MenuScene.Start();
-        RectTransform button = MenuScene.alpha.Get<RectTransform>("wishlistRect");
-        MenuController.Instance.currentMenuStep = menuStep.GamePlay;
-        Engine.RunSeconds(0.5f);
-        Assert.Equal(new Vector2(0, -100), button.anchoredPosition);
-        MenuController.Instance.currentMenuStep = menuStep.LevelSelect;
-        Engine.RunSeconds(0.5f);
-        Assert.Equal(new Vector2(0, 10), button.anchoredPosition);
-        Assert.Equal(0f, MenuScene.alpha.Get<CanvasGroup>("wishlistCanvas").alpha);
-        Assert.Empty(Engine.Exceptions);
-    }
 }

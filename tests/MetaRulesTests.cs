@@ -114,6 +114,8 @@ public class MetaRulesTests
         Assert.StartsWith("1/", again.OnGetLevelSecretsInfo(0, 1));
         Assert.True(again.didSaveRobot(0, 1));
         Assert.True(again.isLevelAvailable(0, 1));
+        Assert.Equal(1, again.OnGetZoneCompletedLevels(0));
+        Assert.Equal(3, again.OnGetZoneTasksCompleted(0));
 
         // Clearing empties level 0's record; a reset reads the records again without doubling the list.
         again.OnClearProgress();

@@ -74,9 +74,9 @@ public class MovementTests
     }
 
     [Fact]
-    public void RunSmokeRampsOnTheGroundAndAHardLandingLeavesDustAndPlaysItsOwnSound()
+    public void RunSmokeRampsOnTheGroundAndAHardLandingLeavesDustPlaysItsOwnSoundAndReportsFallDown()
     {
-        Play.Level();
+        Play.Level(null, Play.Task(0, TaskType.FALL_DOWN, 1));
         PlayerAudio audio = Play.player.GetComponent<PlayerAudio>();
         AudioSource voice = audio.Get<AudioSource>("audioRandom"), idle = audio.Get<AudioSource>("audioMoveIdle");
         audio.Set("robotSounds", new List<RobotSounds> { new RobotSounds { type = RobotAudioType.FallDownHard, sound = new AudioClip("thud", 3f) } });
@@ -95,6 +95,7 @@ public class MovementTests
         Play.player.transform.position = new Vector3(0f, 0.1f, 0f);
         Run(1, 12f);
         Assert.True(smoke.rateOverTime.constant == 50f && !voice.isPlaying);
+        Assert.Equal(0f, Play.Slot(0).currentAmount);
         Run(30, 12f);
         Assert.Equal(0.5f, idle.volume);
         Run(1, 5f);
@@ -107,6 +108,7 @@ public class MovementTests
         GameObject dust = GameObject.Find("Dust(Clone)");
         Assert.True(dust.transform.parent == null && dust.transform.position == Play.player.transform.position && dust.GetComponent<ParticleSystem>().isPlaying);
         Assert.True(voice.isPlaying, "the thud");
+        Assert.Equal(-15f, Play.Slot(0).currentAmount);
         Engine.RunSeconds(1f);
         Assert.True(dust == null);
     }

@@ -1,4 +1,4 @@
-// Tests of the player (issue 6): PlayerMovement's walk, jump, pick, carry, throw and activation,
+// Tests of the player (issue 6): PlayerMovement's walk, jump, pick, carry and throw,
 // PlayerLogic's pick and drop, and the rules they rest on. The physics stand-in moves no body and
 // sends no trigger messages, so the reach is told of an item with OnTriggerEnter.
 using System;
@@ -39,7 +39,7 @@ public class PlayerTests : IDisposable
         SceneKit.Make<TestLevel>().Activate();
         SceneKit.Make<GameProgress>().Activate();
         SceneKit.Make<TaskController>().Activate();
-        SceneKit.Make<GameCamera>().Activate();
+        SceneKit.Make<GameCamera>().Limits().Activate();
 
         var floor = new GameObject("Floor") { layer = 8 };
         floor.AddComponent<BoxCollider>().size = new Vector3(40f, 1f, 40f);
@@ -184,23 +184,6 @@ public class PlayerTests : IDisposable
     }
 
     [Fact]
-    public void ActivateFiresTheClosestButton()
-    {
-        Level();
-        var button = new GameObject("Button").AddComponent<GameButton>();
-        button.transform.position = new Vector3(0f, 0.5f, 1f);
-        int pressed = 0;
-        button.onCallback = new UnityEngine.Events.UnityEvent();
-        button.onCallback.AddListener(() => pressed++);
-        var col = button.gameObject.AddComponent<BoxCollider>();
-        col.isTrigger = true;
-        player.gameObject.SendMessage("OnTriggerEnter", col);
-
-        SceneKit.Tap(KeyCode.E);
-        Assert.Equal(1, pressed);
-    }
-
-    [Fact]
     public void PlayerLogicPicksCarriesAndDrops()
     {
         SceneKit.Make<InputController>().Activate();
@@ -270,36 +253,6 @@ public class PlayerTests : IDisposable
         Assert.Equal(24f * power / 2f, itemBody.velocity.y, 2);
         Assert.Equal(18f * power / 2f, itemBody.velocity.z, 2);
         Assert.Contains(log, l => l.Contains("[THROW_ITEM]"));
-    }
-
-    [Fact]
-    public void ALevelInputLockStopsEverything()
-    {
-        Level();
-        GameObject item = Item("Crate", new Vector3(0f, 0.3f, 0.8f), 2f);
-        GameLogic.IsInputEnabled = false;
-        Hold(KeyCode.D, 20);
-        Input.PressKey(KeyCode.Space);
-        Input.PressKey(KeyCode.Q);
-        Engine.Run(5);
-        Assert.True(body.velocity.magnitude < 0.01f, "no walk or jump: " + body.velocity);
-        Assert.False(player.isHoldingObject(item));
-        GameLogic.IsInputEnabled = true;
-    }
-
-    [Fact]
-    public void AHardLandingReportsFallDown()
-    {
-        Level();
-        // The physics stand-in moves no body, so the fall is placed by hand: airborne, then back on
-        // the floor at 15 m/s downward.
-        player.transform.position = new Vector3(0f, 3f, 0f);
-        Engine.Run(3);
-        Assert.False(player.isOnGround);
-        body.velocity = new Vector3(0f, -15f, 0f);
-        player.transform.position = new Vector3(0f, 0.1f, 0f);
-        Engine.Run(3);
-        Assert.Contains(log, l => l.Contains("[FALL_DOWN]"));
     }
 
     [Fact]

@@ -58,7 +58,7 @@ static class PopupLevel
             var cell = UI<SettingButton>();
             menu.controlParts.Add(new GameSettings.ControlZones { mainIndex = row, subIndex = sub, func = func, selectImage = cell.selectImage = cell.gameObject.AddComponent<Image>() });
         }
-        SceneKit.Make<GameCamera>().Activate();
+        SceneKit.Make<GameCamera>().Limits().Activate();
         GameLogic.IsInputEnabled = true;
         menu.currentMenuStep = menuStep.GamePlay;
         Engine.Step();

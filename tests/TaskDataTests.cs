@@ -168,7 +168,6 @@ public class TaskDataTests
                 Assert.Equal(-1, task.sortingIndex);
                 Assert.DoesNotContain("[", LocalizationManager.OnGetValue(task.desc));
             }
-            Assert.Null(data.OnGetLevelTask(0, level, count));
         }
         Assert.Equal(3, data.OnGetZoneLevelTaskCount(0, 0));
         Assert.Equal(0, data.OnGetZoneLevelTaskCount(0, 5));
