@@ -1,26 +1,21 @@
-// Stand-in for the engine's physics (UnityEngine): bodies moved by velocity and gravity each fixed step, collider bounds, box/ray queries; no collisions.
+// Stand-in for the engine's physics (UnityEngine): bodies whose velocity forces change (nothing moves them but the game), collider bounds, box/ray queries on those bounds; no simulation, no collisions.
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
-    public enum QueryTriggerInteraction { UseGlobal = 0, Ignore = 1, Collide = 2 }
-    public enum RigidbodyInterpolation { None = 0, Interpolate = 1, Extrapolate = 2 }
-    public enum CollisionDetectionMode { Discrete = 0, Continuous = 1, ContinuousDynamic = 2, ContinuousSpeculative = 3 }
+    public enum QueryTriggerInteraction { UseGlobal = 0, Ignore = 1 }
+    public enum CollisionDetectionMode { Discrete = 0, ContinuousSpeculative = 3 }
     public enum ConfigurableJointMotion { Locked = 0, Limited = 1, Free = 2 }
 
     [Flags]
     public enum RigidbodyConstraints
     {
-        None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16,
-        FreezeRotationY = 32, FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
+        None = 0, FreezeRotation = 112
     }
 
-    public class PhysicMaterial : Object
-    {
-        public float dynamicFriction = 0.6f, staticFriction = 0.6f, bounciness;
-    }
+    public class PhysicMaterial : Object { }
 
     /// <summary>A body without a simulation: forces change its velocity; nothing moves it but the game.</summary>
     public class Rigidbody : Component
@@ -30,11 +25,9 @@ namespace UnityEngine
         Vector3 v, w;
         bool sleeping;
         public float mass = 1f, drag, angularDrag = 0.05f;
-        public bool useGravity = true, isKinematic, detectCollisions = true;
+        public bool useGravity = true, isKinematic;
         public RigidbodyConstraints constraints;
-        public RigidbodyInterpolation interpolation;
         public CollisionDetectionMode collisionDetectionMode;
-        public Vector3 centerOfMass;
         public bool freezeRotation
         {
             get => (constraints & RigidbodyConstraints.FreezeRotation) == RigidbodyConstraints.FreezeRotation;
@@ -45,7 +38,6 @@ namespace UnityEngine
 
         public void MovePosition(Vector3 position) { transform.position = position; }
         public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
-        public void Sleep() { v = w = Vector3.zero; sleeping = true; }
         public void WakeUp() { sleeping = false; }
         public bool IsSleeping() => sleeping;
 
@@ -62,11 +54,6 @@ namespace UnityEngine
         public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) { AddForce(transform.TransformDirection(force), mode); }
         public void AddRelativeForce(float x, float y, float z, ForceMode mode = ForceMode.Force) { AddRelativeForce(new Vector3(x, y, z), mode); }
         public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { angularVelocity += Change(torque, mode, mass); }
-        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force)
-        {
-            AddForce(force, mode);
-            AddTorque(Vector3.Cross(position - (transform.position + centerOfMass), force), mode);
-        }
         /// <summary>Pushes away from the centre (lowered by upwardsModifier), fading linearly to zero at the radius; radius 0 is full force everywhere.</summary>
         public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier = 0f, ForceMode mode = ForceMode.Force)
         {
@@ -180,7 +167,7 @@ namespace UnityEngine
 
     public struct SoftJointLimit
     {
-        public float limit, bounciness, contactDistance;
+        public float limit;
     }
 
     public class ConfigurableJoint : Joint
@@ -210,34 +197,25 @@ namespace UnityEngine
         public Vector3 relativeVelocity { get; set; }
         public Vector3 impulse { get; set; }
         public ContactPoint[] contacts { get; set; } = new ContactPoint[0];
-        public int contactCount => contacts.Length;
     }
 
     public struct RaycastHit
     {
         public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Collider collider { get; internal set; }
         public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
-        public Transform transform => collider != null ? collider.transform : null;
     }
 
     /// <summary>Queries answered from the bounds of the enabled colliders of active objects.</summary>
     public static class Physics
     {
-        public const int IgnoreRaycastLayer = 4, DefaultRaycastLayers = -5, AllLayers = -1;
+        public const int DefaultRaycastLayers = -5, AllLayers = -1;
         public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
-        static readonly HashSet<(Collider, Collider)> ignored = new HashSet<(Collider, Collider)>();
 
-        static void ResetState() { gravity = new Vector3(0f, -9.81f, 0f); ignored.Clear(); }
+        static void ResetState() { gravity = new Vector3(0f, -9.81f, 0f); }
 
-        public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true)
-        {
-            if (ignore) { ignored.Add((collider1, collider2)); ignored.Add((collider2, collider1)); }
-            else { ignored.Remove((collider1, collider2)); ignored.Remove((collider2, collider1)); }
-        }
-        public static bool GetIgnoreCollision(Collider collider1, Collider collider2) => ignored.Contains((collider1, collider2));
+        public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true) { }
         public static void RebuildBroadphaseRegions(Bounds worldBounds, int subdivisions) { }
 
         static List<Collider> Candidates(int layerMask, QueryTriggerInteraction q)
@@ -269,16 +247,6 @@ namespace UnityEngine
             return Candidates(layerMask, queryTriggerInteraction).FindAll(c => Overlaps(c, center - h, center + h)).ToArray();
         }
 
-        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return Candidates(layerMask, queryTriggerInteraction).FindAll(c =>
-            {
-                c.Box(out Vector3 a, out Vector3 b);
-                Vector3 p = new Vector3(Math.Clamp(position.x, a.x, b.x), Math.Clamp(position.y, a.y, b.y), Math.Clamp(position.z, a.z, b.z));
-                return (p - position).sqrMagnitude <= radius * radius;
-            }).ToArray();
-        }
-
         /// <summary>Slab test of a ray against a box grown by grow on each side; a ray starting inside misses (as the engine's rays do), a sweep starting inside hits at 0.</summary>
         static bool Cast(Collider c, Vector3 o, Vector3 d, float maxDistance, Vector3 grow, bool sweep, out RaycastHit hit)
         {
@@ -298,14 +266,7 @@ namespace UnityEngine
                 if (t2 < far) far = t2;
                 if (near > far) return false;
             }
-            if (axis < 0)
-            {
-                if (!sweep) return false;
-                hit.normal = -d;
-                return true;
-            }
-            float s = (axis == 0 ? d.x : axis == 1 ? d.y : d.z) > 0f ? -1f : 1f;
-            hit.normal = new Vector3(axis == 0 ? s : 0f, axis == 1 ? s : 0f, axis == 2 ? s : 0f);
+            if (axis < 0) return sweep;
             hit.distance = near;
             Vector3 p = o + d * near;
             hit.point = new Vector3(Math.Clamp(p.x, cmin.x, cmax.x), Math.Clamp(p.y, cmin.y, cmax.y), Math.Clamp(p.z, cmin.z, cmax.z));
@@ -327,11 +288,6 @@ namespace UnityEngine
             List<RaycastHit> hits = CastAll(origin, direction, maxDistance, Vector3.zero, false, layerMask, queryTriggerInteraction);
             hitInfo = hits.Count > 0 ? hits[0] : default;
             return hits.Count > 0;
-        }
-
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return CastAll(origin, direction, maxDistance, Vector3.zero, false, layerMask, queryTriggerInteraction).ToArray();
         }
 
         public static RaycastHit[] BoxCastAll(Vector3 center, Vector3 halfExtents, Vector3 direction, Quaternion orientation = default, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
