@@ -7,8 +7,6 @@ namespace Homebrew
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = false)]
     public class FoldoutAttribute : PropertyAttribute
     {
-        public string name;
-        public bool foldEverything;
-        public FoldoutAttribute(string name, bool foldEverything = false) { this.name = name; this.foldEverything = foldEverything; }
+        public FoldoutAttribute(string name, bool foldEverything = false) { }
     }
 }

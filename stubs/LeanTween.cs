@@ -28,7 +28,6 @@ public class LTBezierPath
 public class LTDescr
 {
     public int id;
-    public int uniqueId => id;
     internal Object owner;
     internal GameObject go;
     internal float time;

@@ -6,7 +6,7 @@ using UnityEngine;
 
 namespace Rewired
 {
-    public enum ControllerType { Keyboard = 0, Mouse = 1, Joystick = 2, Custom = 20 }
+    public enum ControllerType { Keyboard = 0, Joystick = 2 }
 
     public enum AxisRange { Full = 0, Positive = 1, Negative = 2 }
 
@@ -60,8 +60,6 @@ namespace Rewired
         internal abstract float GetValue(int elementId, bool previous);
         internal virtual bool IsAxis(int elementId) => false;
         internal abstract string ElementName(int elementId);
-        /// <summary>Called at the start of every frame: this frame's states become the previous ones.</summary>
-        internal abstract void Snapshot();
         /// <summary>An element pressed this frame and not the previous one; sign is the axis direction.</summary>
         internal abstract bool FindNewPress(InputMapper.Options options, out int elementId, out int sign);
         internal string SaveKey => "Rewired.Player0." + type + (type == ControllerType.Keyboard ? "" : "." + name);
@@ -94,7 +92,7 @@ namespace Rewired
             return sb.ToString();
         }
 
-        internal override void Snapshot()
+        internal void Snapshot()
         {
             var t = previous;
             previous = current;
@@ -159,7 +157,7 @@ namespace Rewired
 
         internal override string ElementName(int elementId) => elementId == 0 ? "Stick X" : elementId == 1 ? "Stick Y" : "Button " + elementId;
 
-        internal override void Snapshot()
+        internal void Snapshot()
         {
             previous = current;
             current = new Dictionary<int, float>(device);
@@ -216,15 +214,11 @@ namespace Rewired
     {
         internal readonly List<ActionElementMap> maps = new List<ActionElementMap>();
 
-        public int id { get; }
         public Controller controller { get; }
-        public ControllerType controllerType => controller.type;
         public bool enabled { get; set; } = true;
-        public IEnumerable<ActionElementMap> AllMaps => maps;
 
         internal ControllerMap(Controller controller)
         {
-            id = ReInput.nextMapId++;
             this.controller = controller;
         }
 
@@ -414,7 +408,7 @@ namespace Rewired
         internal static Keyboard keyboard = new Keyboard();
         internal static readonly List<Joystick> joysticks = new List<Joystick>();
         internal static Player player;
-        internal static int nextMapId, nextElementMapId;
+        internal static int nextElementMapId;
         static int nextJoystickId;
 
         public static PlayerHelper players { get; } = new PlayerHelper();
@@ -460,7 +454,7 @@ namespace Rewired
             keyboard = new Keyboard();
             joysticks.Clear();
             player = null;
-            nextMapId = nextElementMapId = nextJoystickId = 0;
+            nextElementMapId = nextJoystickId = 0;
             ControllerConnectedEvent = ControllerPreDisconnectEvent = ControllerDisconnectedEvent = null;
             InputMapper.listening.Clear();
         }
@@ -504,7 +498,7 @@ namespace Rewired
 
         public sealed class InputMappedEventData { public ActionElementMap actionElementMap; }
         public sealed class ConflictFoundEventData { public bool isProtected; public Action<ConflictResponse> responseCallback; }
-        public sealed class ErrorEventData { public string message; }
+        public sealed class ErrorEventData { }
         public sealed class StoppedEventData { }
         public sealed class CanceledEventData { }
         public sealed class StartedEventData { }
@@ -537,7 +531,7 @@ namespace Rewired
             Stop();
             if (context == null || context.controllerMap == null)
             {
-                ErrorEvent?.Invoke(new ErrorEventData { message = "No controller map to assign to" });
+                ErrorEvent?.Invoke(new ErrorEventData());
                 return false;
             }
             this.context = context;
@@ -582,7 +576,7 @@ namespace Rewired
             if (c.type == ControllerType.Joystick && !ReInput.joysticks.Contains((Joystick)c))
             {
                 End();
-                ErrorEvent?.Invoke(new ErrorEventData { message = "Controller disconnected" });
+                ErrorEvent?.Invoke(new ErrorEventData());
                 StoppedEvent?.Invoke(new StoppedEventData());
                 return;
             }
