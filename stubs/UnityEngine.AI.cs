@@ -8,9 +8,8 @@ namespace UnityEngine.AI
     {
         static NavMeshAgent() { Engine.Updated += Tick; }
 
-        public float speed = 3.5f, angularSpeed = 120f, acceleration = 8f, stoppingDistance;
+        public float speed = 3.5f, stoppingDistance;
         public bool updateRotation = true, isStopped;
-        public bool pathPending => false;
         public bool hasPath { get; private set; }
         public Vector3 velocity { get; private set; }
         Vector3 target, sim;
@@ -33,7 +32,6 @@ namespace UnityEngine.AI
             get => follow;
             set { Sim(); follow = value; if (value) transform.position = sim; }
         }
-        public bool Warp(Vector3 newPosition) { ResetPath(); nextPosition = newPosition; transform.position = newPosition; return true; }
 
         static void Tick()
         {

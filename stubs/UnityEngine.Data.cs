@@ -47,13 +47,10 @@ namespace UnityEngine
         static void Set(string key, object value) { P[key] = value; Save(); }
 
         public static int GetInt(string key, int defaultValue = 0) => Get(key, defaultValue);
-        public static float GetFloat(string key, float defaultValue = 0f) => Get(key, defaultValue);
         public static string GetString(string key, string defaultValue = "") => Get(key, defaultValue);
         public static void SetInt(string key, int value) => Set(key, value);
-        public static void SetFloat(string key, float value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value ?? "");
         public static bool HasKey(string key) => P.ContainsKey(key);
-        public static void DeleteKey(string key) { if (P.Remove(key)) Save(); }
         public static void DeleteAll() { P.Clear(); Save(); }
 
         public static void Save()
@@ -284,7 +281,6 @@ namespace UnityEngine
         }
 
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
-        public static bool isPlaying => true;
         public static int targetFrameRate { get; set; } = -1;
         public static bool QuitRequested { get; private set; }
         public static readonly List<string> OpenedUrls = new List<string>();
@@ -309,7 +305,6 @@ namespace UnityEngine
         public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text ?? ""); }
         internal TextAsset(byte[] bytes) { data = bytes; }
 
-        public byte[] bytes => data;
         public string text => new StreamReader(new MemoryStream(data), Encoding.UTF8, true).ReadToEnd();
     }
 
@@ -333,7 +328,6 @@ namespace UnityEngine
         public static void Log(object message) => Engine.Log(message?.ToString() ?? "Null");
         public static void LogWarning(object message) => Engine.Log("Warning: " + (message?.ToString() ?? "Null"));
         public static void LogError(object message) => Engine.Log("Error: " + (message?.ToString() ?? "Null"));
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f, bool depthTest = true) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f, bool depthTest = true) { }
     }

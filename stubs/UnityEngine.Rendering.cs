@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Rendering
 {
-    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
+    public enum ShadowCastingMode { Off, On }
 }
 
 namespace UnityEngine
@@ -127,16 +127,11 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        readonly Dictionary<string, float> floats = new Dictionary<string, float>();
-        readonly HashSet<string> triggers = new HashSet<string>();
-        public void SetTrigger(string name) => triggers.Add(name);
-        public void ResetTrigger(string name) => triggers.Remove(name);
-        public bool GetBool(string name) => triggers.Contains(name);
-        public void SetFloat(string name, float value) => floats[name] = value;
-        public float GetFloat(string name) => floats.TryGetValue(name, out float f) ? f : 0f;
+        public void SetTrigger(string name) { }
+        public void SetFloat(string name, float value) { }
     }
 
-    public enum ParticleSystemSimulationSpace { Local, World, Custom }
+    public enum ParticleSystemSimulationSpace { Local }
 
     public class ParticleSystem : Component
     {
@@ -152,7 +147,6 @@ namespace UnityEngine
         static ParticleSystem() { Engine.Updated += Tick; }
 
         public bool isPlaying => playing && !paused;
-        public bool isPaused => playing && paused;
         public bool isStopped => !playing;
 
         public void Play(bool withChildren = true)
@@ -197,10 +191,8 @@ namespace UnityEngine
 
         public struct MinMaxGradient
         {
-            public Color color;
-            public Gradient gradient;
-            public MinMaxGradient(Color color) { this.color = color; gradient = null; }
-            public MinMaxGradient(Gradient gradient) { color = Color.white; this.gradient = gradient; }
+            public MinMaxGradient(Color color) { }
+            public MinMaxGradient(Gradient gradient) { }
             public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
             public static implicit operator MinMaxGradient(Gradient gradient) => new MinMaxGradient(gradient);
         }

@@ -18,19 +18,17 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public struct Scene
     {
-        internal Scene(string name, int buildIndex) { this.name = name; this.buildIndex = buildIndex; }
+        internal Scene(string name) { this.name = name; }
         public string name { get; }
-        public int buildIndex { get; }
     }
 
     public static class SceneManager
     {
         const string DefaultStartScene = "mainMenu";
-        static readonly List<string> loadOrder = new List<string>();
         static readonly List<AsyncOperation> pending = new List<AsyncOperation>();
         static Scene active = Make(DefaultStartScene);
 
@@ -43,7 +41,6 @@ namespace UnityEngine.SceneManagement
         // Stand-in only: names the scene the program starts in (the active scene until a load).
         public static void SetStartScene(string sceneName)
         {
-            loadOrder.Clear();
             active = Make(sceneName);
         }
 
@@ -77,11 +74,7 @@ namespace UnityEngine.SceneManagement
                 }
         }
 
-        static Scene Make(string sceneName)
-        {
-            if (!loadOrder.Contains(sceneName)) loadOrder.Add(sceneName);
-            return new Scene(sceneName, loadOrder.IndexOf(sceneName));
-        }
+        static Scene Make(string sceneName) => new Scene(sceneName);
 
         static void ResetState()
         {
