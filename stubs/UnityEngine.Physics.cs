@@ -1,4 +1,4 @@
-// Stand-in for the engine's physics (UnityEngine): bodies whose velocity forces change (nothing moves them but the game), collider bounds, box/ray queries on those bounds; no simulation, no collisions.
+// Stand-in for the engine's physics (UnityEngine): forces change a body's velocity, but nothing moves a body except the game; collider bounds and box/ray queries against them; no simulation, no collisions.
 using System;
 using System.Collections.Generic;
 
