@@ -30,7 +30,7 @@ namespace UnityEngine.SceneManagement
     {
         const string DefaultStartScene = "mainMenu";
         static readonly List<AsyncOperation> pending = new List<AsyncOperation>();
-        static Scene active = Make(DefaultStartScene);
+        static Scene active = new Scene(DefaultStartScene);
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
 
@@ -41,7 +41,7 @@ namespace UnityEngine.SceneManagement
         // Stand-in only: names the scene the program starts in (the active scene until a load).
         public static void SetStartScene(string sceneName)
         {
-            active = Make(sceneName);
+            active = new Scene(sceneName);
         }
 
         // Loads at the next frame start, as the engine does at the end of the current frame.
@@ -62,7 +62,7 @@ namespace UnityEngine.SceneManagement
                 else if (op.allowSceneActivation)
                 {
                     pending.Remove(op);
-                    Scene scene = Make(op.sceneName);
+                    Scene scene = new Scene(op.sceneName);
                     if (op.mode == LoadSceneMode.Single)
                     {
                         Engine.UnloadScene();
@@ -73,8 +73,6 @@ namespace UnityEngine.SceneManagement
                     sceneLoaded?.Invoke(scene, op.mode);
                 }
         }
-
-        static Scene Make(string sceneName) => new Scene(sceneName);
 
         static void ResetState()
         {
