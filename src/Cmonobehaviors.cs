@@ -52,12 +52,12 @@ public class CCollider : MonoBehaviour
                 if (collision.relativeVelocity.sqrMagnitude < impactForceReq) { return; }
             } else
             {
-                // With some axes switched off, each counted axis is tested on its signed velocity
-                // component, and every counted axis must reach the threshold. A component of -3
-                // fails a threshold of 2.
-                if (countImpactX && collision.relativeVelocity.x < impactForceReq) { return; }
-                if (countImpactY && collision.relativeVelocity.y < impactForceReq) { return; }
-                if (countImpactZ && collision.relativeVelocity.z < impactForceReq) { return; }
+                // With some axes switched off, each counted axis is tested on the size of its
+                // velocity component, from either side, and every counted axis must reach the
+                // threshold. A component of -3 passes a threshold of 2.
+                if (countImpactX && Mathf.Abs(collision.relativeVelocity.x) < impactForceReq) { return; }
+                if (countImpactY && Mathf.Abs(collision.relativeVelocity.y) < impactForceReq) { return; }
+                if (countImpactZ && Mathf.Abs(collision.relativeVelocity.z) < impactForceReq) { return; }
             }
         }
         else
@@ -465,10 +465,12 @@ public class CTriggerSpec : MonoBehaviour
         if (ignoreAwakeObjects)
         {
             // Until the flag is cleared, every object touching the trigger is added to
-            // ignoreGameObjects for good, and no callbacks fire.
-            if (!ignoreGameObjects.Contains(other.attachedRigidbody.gameObject))
+            // ignoreGameObjects for good, and no callbacks fire. It is stored as the object the
+            // filter below checks.
+            GameObject awakeObject = ignoreHasRigidbody ? other.gameObject : other.attachedRigidbody.gameObject;
+            if (!ignoreGameObjects.Contains(awakeObject))
             {
-                ignoreGameObjects.Add(other.attachedRigidbody.gameObject);
+                ignoreGameObjects.Add(awakeObject);
             }
             return;
         }

@@ -25,6 +25,7 @@ public class DummyItem : MonoBehaviour
 
         if (!isDamaged)
         {
+            isDamaged = true;
             if(damagePuf != null)
             {
                 damagePuf.Play();

@@ -63,6 +63,14 @@ public class TargetSpotCounter : MonoBehaviour
             completedSprite.gameObject.SetActive(true);
             LeanTween.scale(completedSprite.gameObject, new Vector3(0.35f, 0.35f, 1), 0.25f).setEase(LeanTweenType.easeOutBack);
         }
+        else if (completedSprite.gameObject.activeSelf)
+        {
+            // Short again after completion, e.g. a box taken out: the tick goes and the number
+            // grows back, which OnSetLoadingState skips when no check was running.
+            completedSprite.gameObject.SetActive(false);
+            LeanTween.cancel(numberCounter.gameObject);
+            LeanTween.scale(numberCounter.gameObject, Vector3.one, 0.25f).setEase(LeanTweenType.easeOutBack);
+        }
     }
 
     public void OnSetLoadingState(bool active)

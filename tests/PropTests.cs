@@ -239,6 +239,13 @@ public class PropTests : IDisposable
         Assert.True(counter.Get<SpriteRenderer>("completedSprite").gameObject.activeSelf);
         Engine.RunSeconds(0.6f);
         Assert.Equal(new Color32(47, 146, 0, 255), (Color32)zone.zoneColor.material.color);
+
+        // A crate taken out again: the number comes back in place of the tick.
+        inner.SendMessage("OnTriggerExit", crateB);
+        Engine.RunSeconds(0.3f);
+        Assert.Equal("1", number.text);
+        Assert.Equal(Vector3.one, number.transform.localScale);
+        Assert.False(counter.Get<SpriteRenderer>("completedSprite").gameObject.activeSelf);
     }
 
     // ---- J32 Triggers ----
@@ -349,6 +356,16 @@ public class PropTests : IDisposable
         Engine.Run(2);
         foreach (var c in new[] { resting, thrown, other }) spec.SendMessage("OnTriggerEnter", c);
         Assert.Equal(new List<GameObject> { thrown.attachedRigidbody.gameObject }, seen);
+
+        // With ignoreHasRigidbody the colliders' own objects are kept, one without a body too.
+        var shelf = Parts.On<BoxCollider>("Shelf");
+        seen.Clear();
+        var byCollider = SceneKit.Make<CTriggerSpec>().Set("onCallbackObj", enter).Set("onCallback", new UnityEvent())
+            .Set("ignoreAwakeObjects", true).Set("ignoreHasRigidbody", true).Activate();
+        foreach (var c in new[] { resting, shelf }) byCollider.SendMessage("OnTriggerEnter", c);
+        Engine.Run(2);
+        foreach (var c in new[] { resting, shelf, thrown }) byCollider.SendMessage("OnTriggerEnter", c);
+        Assert.Equal(new List<GameObject> { thrown.gameObject }, seen);
     }
 
     [Fact]
@@ -380,6 +397,12 @@ public class PropTests : IDisposable
         col.SendMessage("OnCollisionEnter", Hit(ball, new Vector3(0.2f, 0f, 0f)));
         col.SendMessage("OnCollisionEnter", Hit(Parts.Item("Player", Vector3.up, "Player"), Vector3.zero));
         Assert.Equal(2, hits);
+
+        // With an axis left out, a hard hit from the negative side counts as well.
+        col.impactForceReq = 4f;
+        col.countImpactX = false;
+        col.SendMessage("OnCollisionEnter", Hit(ball, new Vector3(9f, -5f, -5f)));
+        Assert.Equal(3, hits);
     }
 
     [Fact]
