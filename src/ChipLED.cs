@@ -29,7 +29,7 @@ public class ChipLED : MonoBehaviour
 
         if (timeColor <= 0f)
         {
-            timeColor = Random.Range(2, 3);
+            timeColor = Random.Range(2f, 3f);
 
             // A repeat of the last index is bumped to the next one and wraps to 0. With 3 colours,
             // last 2 and a roll of 2, the result is 0.

@@ -520,6 +520,8 @@ public class CustomPC_2 : MonoBehaviour
 
 	public void OnStartPC()
 	{
+		// A start by power as well as by a press begins the new round with presses locking lights.
+		waitForRestart = false;
 		OnAudioSuccess();
 		holderGateDoors.SetActive(value: true);
 		spriteDisplayBacklight.color = displayColorCable;

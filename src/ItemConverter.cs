@@ -69,19 +69,19 @@ public class ItemConverter : MonoBehaviour
                     {
                         itemData.foundItems.Add(placedItem);
 
-                        // This stores distinct object names, not required names. Two objects with
-                        // the same name count once.
-                        if (!itemData.foundReqItems.Contains(placedItem.name))
+                        // This stores each required name found, once, so two objects matching the
+                        // same required name count once.
+                        if (!itemData.foundReqItems.Contains(requiredItem))
                         {
-                            itemData.foundReqItems.Add(placedItem.name);
+                            itemData.foundReqItems.Add(requiredItem);
                         }
                     }
                 }
             }
         }
 
-        // A recipe matches when its count of distinct matched names equals its count of required
-        // names. The first match in list order wins.
+        // A recipe matches when its count of distinct found required names equals its count of
+        // required names. The first match in list order wins.
         foreach (ItemCreateData itemData in listOfPossibleItems)
         {
             if (itemData.requiredItems.Count == itemData.foundReqItems.Count)
@@ -108,7 +108,11 @@ public class ItemConverter : MonoBehaviour
             {
                 itemPlaced.transform.position = centerOfCheck.position;
                 itemPlaced.gameObject.SetActive(true);
-                itemPlaced.attachedRigidbody.AddForce(new Vector3(0, 0, -25), ForceMode.Impulse);
+                // A collider without a rigidbody is put back but has nothing to push.
+                if (itemPlaced.attachedRigidbody != null)
+                {
+                    itemPlaced.attachedRigidbody.AddForce(new Vector3(0, 0, -25), ForceMode.Impulse);
+                }
                 yield return new WaitForSeconds(0.5f);
             }
 

@@ -49,9 +49,10 @@ public class Pipe : MonoBehaviour
         if (currentHitCollider != null)
         {
             // Releases the contact this beam was hitting, so switching off passes down a chain of
-            // pipes.
-            currentHitCollider.GetComponentInParent<PipeContact>().OnManageHit(false);
+            // pipes. The field is cleared first, so a loop of pipes that leads back here stops.
+            PipeContact hitContact = currentHitCollider.GetComponentInParent<PipeContact>();
             currentHitCollider = null;
+            hitContact.OnManageHit(false);
         }
     }
 

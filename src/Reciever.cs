@@ -156,7 +156,10 @@ public class Reciever : MonoBehaviour
                 // After completion, the signal alternates between offsets 0 and 0.75 every 0.8 to
                 // 2.2 seconds.
                 signalMatTimer = Random.Range(0.8f, 2.2f);
-                signalMat.SetTextureOffset("_MainTex", new Vector2(0f, signalMatVecY));
+                if (signalMat != null)
+                {
+                    signalMat.SetTextureOffset("_MainTex", new Vector2(0f, signalMatVecY));
+                }
                 signalMatVecY = signalMatVecY == 0.75f ? 0f : 0.75f ;
             }
 
@@ -181,13 +184,17 @@ public class Reciever : MonoBehaviour
 
     private void OnSetSignalState(int type)
     {
-        if (type == 0)//Error
+        // The signal object is optional, as in Awake.
+        if (signalMat != null)
         {
-            signalMat.SetTextureOffset("_MainTex", new Vector2(0f, 0.25f));
-        }
-        else if (type == 1)
-        {
-            signalMat.SetTextureOffset("_MainTex", new Vector2(0f, 0.5f));
+            if (type == 0)//Error
+            {
+                signalMat.SetTextureOffset("_MainTex", new Vector2(0f, 0.25f));
+            }
+            else if (type == 1)
+            {
+                signalMat.SetTextureOffset("_MainTex", new Vector2(0f, 0.5f));
+            }
         }
 
         if (updateMachine)

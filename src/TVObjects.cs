@@ -46,7 +46,8 @@ public class TVObjects : MonoBehaviour
         // Setup Codes
         foreach (activationCodes possibleCode in possibleActivationCodes)
         {
-
+            // Each code draws from a full pool of its own.
+            localLimits.Clear();
             for (int i = 0; i < iconList.Count; i++)
             {
                 localLimits.Add(i);

@@ -146,8 +146,10 @@ public class PuzzleTests : IDisposable
     }
 
     // ---- J23 Card station ----
-    [Fact]
-    public void WrongCardsReopenTheDoorsAndRightOnesOpenTheExit()
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void WrongCardsReopenTheDoorsAndRightOnesOpenTheExit(bool withSignal)
     {
         SceneKit.Make<GameCamera>().Activate();
         int completed = 0;
@@ -168,7 +170,7 @@ public class PuzzleTests : IDisposable
         rec.exitSpot = new Reciever.GateItem { gateL = Parts.Go("GateL"), gateR = Parts.Go("GateR"), openGateX = 2f };
         rec.exitBeam = Parts.Mesh(Parts.Go("Beam")).gameObject;
         rec.OnCompleteCallback = Parts.Event(() => completed++);
-        rec.signalOperator = Parts.Mesh(Parts.Go("Signal"), 2).gameObject;
+        rec.signalOperator = withSignal ? Parts.Mesh(Parts.Go("Signal"), 2).gameObject : null;
         var machine = Parts.Mesh(Parts.Go("Machine"), 3);
         var names = new[] { "freeze_pc_2_key_0", "freeze_pc_2_key_1", "freezer_pc_2_lcd" };
         for (int i = 0; i < 3; i++) machine.sharedMaterials[i].name = names[i];
@@ -266,6 +268,33 @@ public class PuzzleTests : IDisposable
         Assert.Equal(1, signals);
         Engine.RunSeconds(1.2f);
         Assert.Equal(2f, machine.Get<List<GameObject>>("sideDoors")[0].transform.localPosition.y, 3);
+    }
+
+    [Fact]
+    public void EachCodeShowsDifferentIcons()
+    {
+        var places = new List<SpriteRenderer>();
+        var displays = new List<DisplayTeleport>();
+        var codes = new List<TVObjects.activationCodes>();
+        for (int i = 0; i < 3; i++)
+        {
+            places.Add(Parts.On<SpriteRenderer>("Place" + i));
+            displays.Add(Display(i));
+        }
+        for (int c = 0; c < 4; c++)
+        {
+            var code = new TVObjects.activationCodes();
+            for (int i = 0; i < 3; i++)
+            {
+                code.listOfSprites.Add(Parts.On<SpriteRenderer>("Code" + i));
+                code.listOfSpritesExtra.Add(Parts.On<SpriteRenderer>("CodeExtra" + i));
+            }
+            codes.Add(code);
+        }
+        SceneKit.Make<TVObjects>().Set("iconList", Parts.Sprites(5)).Set("placeHolderList", places)
+            .Set("listOfTeleportDisplays", displays).Set("possibleActivationCodes", codes).Activate();
+        Engine.Step();
+        foreach (var code in codes) Assert.Equal(3, new HashSet<int>(code.indexOrderReq).Count);
     }
 
     [Fact]
@@ -557,6 +586,36 @@ public class PuzzleTests : IDisposable
         Assert.Contains(log, l => l.Contains("[TRIGGER_OBJ]"));
     }
 
+    [Fact]
+    public void TheConverterWantsEveryPartAndPutsBackWhatHasNoBody()
+    {
+        Parts.Tasks();
+        var prefab = Parts.Item("Robot", new Vector3(0f, 50f, 0f)).gameObject;
+        prefab.SetActive(false);
+        var center = Parts.Go("Center");
+        center.transform.localScale = new Vector3(2f, 2f, 2f);
+        var glass = Parts.Go("Glass");
+        var made = Parts.Go("Made").transform;
+        var converter = SceneKit.Make<ItemConverter>().Set("centerOfCheck", center.transform).Set("itemCreateParent", made)
+            .Set("glassToManage", glass).Set("converterMask", (LayerMask)~0);
+        converter.listOfPossibleItems.Add(new ItemCreateData { prefab = prefab, requiredItems = { "head", "body" } });
+        converter.Activate();
+
+        // Two heads and no body make nothing; a plate without a body is put back too.
+        var heads = new[] { Parts.Item("head_a", new Vector3(0.5f, 0f, 0f)), Parts.Item("head_b", new Vector3(-0.5f, 0f, 0f)) };
+        var plate = Parts.On<BoxCollider>("Plate");
+        converter.OnStartConverter();
+        Engine.RunSeconds(2f);
+        Assert.True(heads[0] != null && heads[1] != null);
+        Assert.Equal(0, made.childCount);
+        Assert.True(glass.activeSelf && plate.gameObject.activeSelf);
+
+        Parts.Item("body", Vector3.zero);
+        converter.OnStartConverter();
+        Engine.Run(3);
+        Assert.Equal(1, made.childCount);
+    }
+
     // ---- J28 Laser pipes ----
     static Pipe PipeAt(string name, Vector3 pos, out PipeContact a, out PipeContact b)
     {
@@ -607,5 +666,38 @@ public class PuzzleTests : IDisposable
         Assert.False(target.isHit);
         Assert.False(level.Get<bool>("doorHasPower"));
         Assert.False(p2.Get<LineRenderer>("laserLR").enabled);
+    }
+
+    /// <summary>A contact that fails the test, where a real one would overflow the stack, on a call chain that never ends.</summary>
+    class BoundedContact : PipeContact
+    {
+        public override void OnManageHit(bool value) { System.Runtime.CompilerServices.RuntimeHelpers.EnsureSufficientExecutionStack(); base.OnManageHit(value); }
+    }
+
+    [Fact]
+    public void SwitchingOffPipesThatFeedEachOtherEnds()
+    {
+        // P1 fires from z 0 along -z into P2's contact at z -3; P2 fires from x 1 along +z back into P1's contact.
+        Pipe Loop(string name, Vector3 hitAt, Vector3 fireFrom, float yaw, out PipeContact hit)
+        {
+            var pipe = SceneKit.Make<Pipe>(name);
+            hit = Parts.Go(name + "A", hitAt, pipe.transform).AddComponent<BoundedContact>().Set("mainPipe", pipe);
+            var spot = Parts.Go("Hit", hitAt, hit.transform);
+            spot.tag = "PipeContact";
+            spot.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 0.4f);
+            var from = Parts.Go(name + "B", fireFrom, pipe.transform);
+            from.transform.rotation = Quaternion.Euler(0f, yaw, 0f);
+            pipe.Set("laserLR", Parts.Line(name + "Line")).Set("contactA", hit.transform).Set("contactB", from.transform);
+            return pipe.Activate();
+        }
+        var p1 = Loop("P1", new Vector3(1f, 0f, 0f), Vector3.zero, 180f, out var a1);
+        var p2 = Loop("P2", new Vector3(0f, 0f, -3f), new Vector3(1f, 0f, -3f), 0f, out var a2);
+        a1.OnManageHit(true);
+        Engine.Run(3);
+        Assert.True(a2.isHit);
+
+        a1.OnManageHit(false);
+        Assert.False(a1.isHit || a2.isHit);
+        Assert.False(p1.Get<LineRenderer>("laserLR").enabled || p2.Get<LineRenderer>("laserLR").enabled);
     }
 }
