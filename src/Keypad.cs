@@ -103,6 +103,11 @@ public class Keypad : MonoBehaviour
             
             wallString += n;
         }
+
+        if (wallTextField != null)
+        {
+            wallTextField.SetText(wallString);
+        }
     }
 
     private void OnAssignDefaultCode()

@@ -51,12 +51,14 @@ public class Level_00_Anim : MonoBehaviour
     }
 
     /// <summary>
-    /// With skipIntro set, the scene jumps straight to the end of the intro on the first frame.
+    /// With skipIntro set, the scene jumps straight to the end of the intro on the first frame,
+    /// and the view goes to the game camera as shaft sound 5 would hand it over.
     /// </summary>
     private void Start()
     {
         if (skipIntro)
         {
+            GameCamera.Instance.GetComponent<Camera>().enabled = true;
             introCamera.SetActive(false);
             OnAnimationEnded();
         }

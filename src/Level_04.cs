@@ -439,8 +439,8 @@ public class Level_04 : Level_Base
             {
                 barrelToFollow = newCol.transform;
 
-                // The start point is set only here, so each jump adds its distance from where the
-                // ride began. Moving 4 units and then 8 from the start totals 12.
+                // The start point is set here and moved on at each jump, so each jump adds the
+                // step since the last one. Moving 4 units and then 4 more totals 8.
                 barrelLastVec = barrelToFollow.position;
 
                 updatedBarrel = true;
@@ -474,6 +474,7 @@ public class Level_04 : Level_Base
         }
 
         barrelDistance += Vector3.Distance(barrelLastVec, barrelToFollow.position);
+        barrelLastVec = barrelToFollow.position;
         barrelJumps++;
 
         // Both conditions must hold, e.g. 12 units over 3 jumps completes, but 12 units over 2

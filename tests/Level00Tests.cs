@@ -146,8 +146,12 @@ public class Level00Tests
     public void WithoutABallTheExitRefusesAndStaysBlockedWhileTheCupolaCycles()
     {
         Scene();
+        // The scene holds the game camera off until the intro hands it the view; a skipped intro hands it at once.
+        GameCamera.Instance.GetComponent<Camera>().enabled = false;
         anim.skipIntro = true;
         Engine.RunSeconds(2f);
+        Assert.True(GameCamera.Instance.GetComponent<Camera>().enabled);
+        Assert.False(anim.introCamera.activeSelf);
         GameObject ball = EnergyBall();
         level.OnCheckForEnergy(new GameObject("Box"));
         level.OnCheckForEnergy(ball);

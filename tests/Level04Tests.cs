@@ -116,6 +116,13 @@ public class Level04Tests
         Assert.False(Done(TaskType.TRIGGER_OBJ, TaskObjectType.Action_2), "two jumps of the new ride");
         level.OnBarrelRoll_Enter();
         Assert.False(Done(TaskType.TRIGGER_OBJ, TaskObjectType.Action_2), "three jumps but no distance from the new start");
+        // Each jump adds the step since the last one: 3 units at a time reach 10 at the fourth.
+        for (int i = 1; i <= 4; i++)
+        {
+            barrel.transform.position = new Vector3(6f + 3f * i, 0f, 0f);
+            level.OnBarrelRoll_Enter();
+            Assert.Equal(i == 4, Done(TaskType.TRIGGER_OBJ, TaskObjectType.Action_2));
+        }
 
         level.OnParkour_A();
         level.OnParkour_B();

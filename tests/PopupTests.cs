@@ -218,7 +218,10 @@ public class PopupTests
         PopupLevel.Start();
         MenuController menu = PopupLevel.menu;
         Keypad pad = Keypad(true);
+        var wall = new GameObject("Wall").AddComponent<TextMeshPro>();
+        pad.Set("wallTextField", wall);
         pad.OnAssignCustomCode(new List<int> { 3, 0, 7, 1 });
+        Assert.Equal("3071", wall.text);
         int calls = 0;
         pad.onCallback.AddListener(() => calls++);
         Engine.Step();
