@@ -138,7 +138,7 @@ public class Drone : MonoBehaviour
         else
         {
             // A destroyed suspect reads as a null target, which sends the drone back to patrol.
-            if(currentState == State.CHECK_SUSPECT)
+            if(currentState == State.CHECK_SUSPECT || currentState == State.MANAGE_SUSPECT)
                 OnPatrolZone();
             else
                 soundManager.OnMoveChar(Vector3.zero);
@@ -359,6 +359,7 @@ public class Drone : MonoBehaviour
         // The object may be destroyed during the waits above.
         if (intruderObject == null)
         {
+            isPickingIntruder = false;
             OnPatrolZone();
         }
         else
@@ -398,7 +399,8 @@ public class Drone : MonoBehaviour
                     yield return null;
                 }
             }else{
-                while (springPower < 200f)
+                // A destroyed object ends the ramp; the drone then flies to the spot and releases nothing.
+                while (springPower < 200f && intruderObject != null)
                 {
                     springPower += 1f;
 
@@ -436,10 +438,14 @@ public class Drone : MonoBehaviour
     {
         soundManager.OnPlayClip(soundCompleted);
 
-        intruderObject.tag = intruderTag;
+        // The carried object may have been destroyed on the way; then there is nothing to restore.
+        if (intruderObject != null)
+        {
+            intruderObject.tag = intruderTag;
         
-        intruderRB.drag = intruderDrag;
-        intruderRB.constraints = intruderRBC;
+            intruderRB.drag = intruderDrag;
+            intruderRB.constraints = intruderRBC;
+        }
 
         didManipulateIntruder = false;
         Destroy(intruderSJ);

@@ -96,4 +96,21 @@ public class DroneTests
         Assert.True(near.transform.Find("Parts").gameObject.activeSelf && !near.transform.Find("Whole").gameObject.activeSelf);
         Assert.True(beside.transform.Find("Whole").gameObject.activeSelf && below.transform.Find("Whole").gameObject.activeSelf);
     }
+
+    [Fact]
+    public void ASuspectDestroyedWhileTheDroneBrakesSendsItBackToPatrolAndItTakesTheNext()
+    {
+        Engine.RunSeconds(2.1f);
+        GameObject Box(string n, float x) { var b = new GameObject(n) { tag = "Int_box" }; b.AddComponent<Rigidbody>(); b.transform.position = new Vector3(x, 0.5f, 0f); return b; }
+        GameObject box = Box("Box", 1f), next = Box("Next", 6f);
+        drone.OnSafeZoneObjectEnter(box);
+        rb.velocity = new Vector3(100f, 0f, 0f);
+        Engine.Run(3);
+        Assert.Equal(Drone.State.MANAGE_SUSPECT, State);
+        Object.Destroy(box);
+        Engine.Run(3);
+        Assert.Equal(Drone.State.PATROL, State);
+        drone.OnSafeZoneObjectEnter(next);
+        Assert.True(State == Drone.State.CHECK_SUSPECT && Target == next.transform);
+    }
 }
