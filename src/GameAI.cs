@@ -315,12 +315,13 @@ public class GameAI : MonoBehaviour
 		}
 
 		// Polls every physics step while the player holds the target. A destroyed target ends the
-		// wait, and release retries the pick-up.
+		// wait as a failed pick-up; once the player lets go, the pick-up is tried again.
 		if (waitForPlayerDropObject)
         {
 			if(objectToPickUpAtDestination == null)
             {
 				waitForPlayerDropObject = false;
+				OnHandleObjectPickup(false);
 				return;
             }
 
@@ -356,6 +357,9 @@ public class GameAI : MonoBehaviour
 	public void OnWalkToSpot(Vector3 destination, Action<bool> onDestReached, Vector3? lookAtPoint = null, GameObject lookAtObject = null)
 	{
 		navMeshAgent.stoppingDistance = 0.1f;
+		// A walk without a look target must not turn toward the previous walk's one.
+		this.shouldLookAtDestination = false;
+		this.onMoveToDestinationLookAtObject = null;
 
 		if (lookAtPoint.HasValue || lookAtObject != null)
 		{
@@ -777,10 +781,12 @@ public class GameAI : MonoBehaviour
     }
 
 	/// <summary>
-	/// Unity calls this when a joint on this object breaks; the item is dropped with no throw.
+	/// Unity calls this when a joint on this object breaks; the item is dropped with no throw, and a
+	/// throw still counting down is called off.
 	/// </summary>
 	private void OnJointBreak(float breakForce)
 	{
+		throw_cooldown = 0f;
 		OnItem_Release(0f);
 	}
 

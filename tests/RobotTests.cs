@@ -76,7 +76,53 @@ public class RobotTests
         robot.OnFollowPlayer(player);
         Assert.Equal(new[] { RobotState.WORK, RobotState.WORK, RobotState.FOLLOW, RobotState.IDLE }, states);
     }
+    [Fact]
+    public void AWalkTurnsOnlyToItsOwnLookTarget()
+    {
+        var mark = new GameObject("Mark");
+        mark.transform.position = new Vector3(20f, 0f, 6f);
+        bool? reached = null;
+        void WalkTo(Vector3 spot, Vector3? point = null, GameObject look = null)
+        {
+            reached = null;
+            robot.OnWalkToSpot(spot, ok => reached = ok, point, look);
+            Walk(2.5f);
+            Assert.True(reached);
+        }
+        WalkTo(new Vector3(8f, 0f, 6f), null, mark);
+        Assert.True(Vector3.Angle(robot.transform.forward, Vector3.right) < 1f);
+        WalkTo(new Vector3(8f, 0f, 3f), new Vector3(8f, 0f, -20f));
+        Assert.True(Vector3.Angle(robot.transform.forward, Vector3.back) < 1f, "the point, not the last walk's object");
+        WalkTo(new Vector3(12f, 0f, 0f));
+        Assert.True(Vector3.Angle(robot.transform.forward, Vector3.back) < 1f, "no turn without a look target");
+    }
+
+    [Fact]
+    public void AHeldTargetDestroyedFailsThePickUpAndAJointBreakCallsOffTheThrow()
+    {
+        GameObject held = Play.Item<Transform>("Held", new Vector3(0f, 0.3f, 0.8f)).gameObject;
+        Play.Fetch();
+        bool? picked = null;
+        robot.OnTryToPickUpObject(held, ok => picked = ok);
+        Walk(3f);
+        Assert.True(picked == null && Play.player.isHoldingObject(held));
+        Object.Destroy(held);
+        Walk(0.1f);
+        Assert.False(picked);
+
+        Rigidbody ball = Play.Item<Rigidbody>("Ball", new Vector3(4f, 0.3f, -3f));
+        robot.OnTryToPickUpObject(ball.gameObject, ok => picked = ok);
+        Walk(4f);
+        Assert.True(picked);
+        robot.OnPrepeareThrow(1f, 1.5f);
+        Walk(0.5f);
+        robot.gameObject.SendMessage("OnJointBreak", 7000f);
+        Walk(1f);
+        Assert.Empty(Engine.Exceptions);
+        Assert.True(robot.GetComponent<FixedJoint>() == null && ball.velocity.y == 0f && !Play.Slot(0).isCompleted);
+    }
 }
+
 
 /// <summary>The action bubbles (J19): a scene trigger hands what enters to its ActionZone, which shows the first open action's icon over it.</summary>
 public class ActionBubbleTests
