@@ -42,6 +42,8 @@ public class SafePickCheck : MonoBehaviour
 		{
 			StopCoroutine(activeCoroutine);
 			activeCoroutine = null;
+			// The stopped check never reaches its own disable.
+			localCollider.enabled = false;
 		}
 		// Clearing it stops a stale contact from a cancelled check from being read by the next
 		// one.

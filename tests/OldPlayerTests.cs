@@ -59,6 +59,19 @@ public class OldPlayerTests
         Engine.RunSeconds(0.3f);
         Assert.False(checkBox.enabled);
         Assert.Equal(0.15f, item.transform.localPosition.z, 3);
+
+        // A drop while a check still waits for its physics steps turns its collider off too.
+        SceneKit.Tap(KeyCode.Q);
+        Assert.False(logic.isHoldingObject(item));
+        SceneKit.Tap(KeyCode.Q);
+        Input.PressKey(KeyCode.Q);
+        for (int i = 0; i < 60 && !checkBox.enabled; i++) Engine.Step();
+        Assert.True(checkBox.enabled && logic.isHoldingObject(item));
+        Input.ReleaseKey(KeyCode.Q);
+        Engine.Step();
+        Assert.False(logic.isHoldingObject(item));
+        Engine.RunSeconds(0.3f);
+        Assert.False(checkBox.enabled);
     }
 
     [Fact]
