@@ -477,10 +477,9 @@ public class TaskController : MonoBehaviour
         dummyTask.isVisible = true;
         dummyTask.holder.SetActive(true);
 
-        // The ID added is the list's current length, so the n-th assigned task gets n.
-        // OnShowTaskHint and OnTaskCompleted match these against TaskItem.taskID, so the two agree
-        // only while slot taskIDs run 0, 1, 2… in assignment order.
-        visibleTaskIDs.Add(visibleTaskIDs.Count);
+        // The slot's own ID is added, as OnShowTaskHint and OnTaskCompleted match these against
+        // TaskItem.taskID.
+        visibleTaskIDs.Add(dummyTask.taskID);
 
         allTasksCompleted.SetActive(false);
     }

@@ -137,4 +137,21 @@ public class TaskListTests
         Play.Hold(KeyCode.W, 10);
         Assert.True(Play.body.velocity.magnitude > 0.1f);
     }
+
+    [Fact]
+    public void ATaskLoadedIntoALaterSlotIsBrowsedAndCompletedByThatSlot()
+    {
+        TaskInfo late = Play.Task(0, TaskType.HIT_WALL, 1);
+        late.sortingIndex = 2;
+        Play.Level(null, late, Play.Task(1, TaskType.FALL_DOWN, 1));
+        TaskController tasks = TaskController.Instance;
+        bool Hint(int i) => Play.Slot(i).hintHolder.fadeIn;
+        SceneKit.Tap(KeyCode.Tab);
+        Assert.True(Hint(2) && !Hint(0) && !Hint(1));
+        SceneKit.Tap(KeyCode.RightArrow);
+        Assert.True(Hint(0) && !Hint(2));
+        tasks.OnCompletedTask(TaskType.HIT_WALL, 1f);
+        tasks.OnCompletedTask(TaskType.FALL_DOWN, 1f);
+        Assert.True(tasks.allTasksCompleted.activeSelf);
+    }
 }
