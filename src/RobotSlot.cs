@@ -162,6 +162,8 @@ public class RobotSlot : MonoBehaviour
 
     IEnumerator OnShowRobotUnlock() {
         robotUnlockging = true;
+        // The robot's state now, unless it changes during the blink.
+        robotStateAfterUnlock = assignedRobot.currentState;
         // Three off/on blinks of 0.15 s each, about 0.9 s in total, before the icon replaces the
         // unlock pass.
         for(int i=0; i<3;i++) {
