@@ -76,6 +76,7 @@ public class RobotTests
         robot.OnFollowPlayer(player);
         Assert.Equal(new[] { RobotState.WORK, RobotState.WORK, RobotState.FOLLOW, RobotState.IDLE }, states);
     }
+
     [Fact]
     public void AWalkTurnsOnlyToItsOwnLookTarget()
     {
@@ -122,7 +123,6 @@ public class RobotTests
         Assert.True(robot.GetComponent<FixedJoint>() == null && ball.velocity.y == 0f && !Play.Slot(0).isCompleted);
     }
 }
-
 
 /// <summary>The action bubbles (J19): a scene trigger hands what enters to its ActionZone, which shows the first open action's icon over it.</summary>
 public class ActionBubbleTests
