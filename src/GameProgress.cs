@@ -118,7 +118,7 @@ public class GameProgress : MonoBehaviour
 
     public void OnSaveProgress(int zoneID, int levelID, bool didComplete, int tasksCompleted = 0)
     {
-        LevelProgress prog = listOfLevels[levelID];
+        LevelProgress prog = OnGetLevel(zoneID, levelID);
 
         // The task count only ever increases. A replay that finishes fewer tasks keeps the best
         // count.
@@ -144,7 +144,7 @@ public class GameProgress : MonoBehaviour
     /// </summary>
     public void OnSaveSimple(int zoneID, int levelID)
     {
-        LevelProgress prog = listOfLevels[levelID];
+        LevelProgress prog = OnGetLevel(zoneID, levelID);
         PlayerPrefs.SetString("LvlData_Z" + zoneID + "L" + levelID, JsonUtility.ToJson(prog));
         PlayerPrefs.Save();
     }
@@ -217,7 +217,7 @@ public class GameProgress : MonoBehaviour
 
         for (int i = 0; i < listOfLevels.Count; i++)
         {
-            if (listOfLevels[i] != null && listOfLevels[i].ID == LevelID)
+            if (listOfLevels[i] != null && listOfLevels[i].ZoneID == zoneID && listOfLevels[i].ID == LevelID)
             {
                 temp = listOfLevels[i];
                 break;
@@ -384,12 +384,14 @@ public class GameProgress : MonoBehaviour
 
     public bool didSaveRobot(int zoneID, int levelID)
     {
-        if(zoneID + levelID >= listOfLevels.Count)
+        LevelProgress prog = OnGetLevel(zoneID, levelID);
+
+        if(prog == null)
         {
             return false;
         }
 
-        return listOfLevels[zoneID + levelID].isRobotSaved;
+        return prog.isRobotSaved;
     }
 
     /// <summary>
@@ -402,7 +404,7 @@ public class GameProgress : MonoBehaviour
 
     public void OnSaveRobot(int zoneID, int levelID)
     {
-        LevelProgress prog = listOfLevels[levelID];
+        LevelProgress prog = OnGetLevel(zoneID, levelID);
         prog.isRobotSaved = true;
         PlayerPrefs.SetString("LvlData_Z" + zoneID + "L" + levelID, JsonUtility.ToJson(prog));
         PlayerPrefs.Save();
