@@ -374,12 +374,18 @@ public class GameProgress : MonoBehaviour
     public void OnClearProgress()
     {
         Debug.LogError("All level progress cleared");
-        int zoneID = 0;
-        int levelID = 0;
-        // An empty string has length 0, so on the next load this key counts as having no saved
-        // record.
-        PlayerPrefs.SetString("LvlData_Z" + zoneID + "L" + levelID, "");
+        int zones = LevelDataManager.instance.OnGetZoneCount();
+        for (int zoneID = 0; zoneID < zones; zoneID++)
+        {
+            for (int levelID = 0; levelID < LevelDataManager.instance.OnGetZoneLevelCount(zoneID); levelID++)
+            {
+                // An empty string has length 0, so on the next load this key counts as having no
+                // saved record.
+                PlayerPrefs.SetString("LvlData_Z" + zoneID + "L" + levelID, "");
+            }
+        }
         PlayerPrefs.Save();
+        OnResetProgress();
     }
 
     public bool didSaveRobot(int zoneID, int levelID)

@@ -117,13 +117,13 @@ public class MetaRulesTests
         Assert.Equal(1, again.OnGetZoneCompletedLevels(0));
         Assert.Equal(3, again.OnGetZoneTasksCompleted(0));
 
-        // Clearing empties level 0's record; a reset reads the records again without doubling the list.
+        // Clearing empties every record; a reset reads the records again without doubling the list.
         again.OnClearProgress();
         again.OnResetProgress();
         Assert.Equal(levels, again.listOfLevels.Count);
         Assert.Equal(0, again.listOfLevels[0].compltedTasks);
         Assert.False(again.isLevelAvailable(0, 1));
-        Assert.True(again.didSaveRobot(0, 1));
+        Assert.False(again.didSaveRobot(0, 1));
         Assert.Empty(Engine.Exceptions);
     }
 
