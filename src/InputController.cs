@@ -139,9 +139,8 @@ public class InputController : MonoBehaviour
             {
                 for (int i = 0; i < Instance.playerA.controllers.Joysticks.Count; i++)
                 {
-                    // Matches by name, so when two joysticks share a name the first one in the
-                    // list is taken.
-                    if (Instance.playerA.controllers.Joysticks[i].name == Instance.controller.name)
+                    // Matches by id, so two joysticks that share a name are told apart.
+                    if (Instance.playerA.controllers.Joysticks[i].id == Instance.controller.id)
                     {
                         indexOfMap += i;
                         break;

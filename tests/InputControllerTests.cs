@@ -117,4 +117,18 @@ public class InputControllerTests
         Assert.Equal(0f, InputController.OnGetMovementValue(true));
         Assert.Empty(Engine.Exceptions);
     }
+
+    [Fact]
+    public void TwoIdenticalJoysticksAreCycledInTurn()
+    {
+        SceneKit.Fresh();
+        StartInput();
+        ReInput.ConnectJoystick("Pad");
+        ReInput.ConnectJoystick("Pad");
+
+        // From the first pad: the second, then the keyboard.
+        Assert.Equal("Pad", InputController.OnChangeMapController(true));
+        Assert.Equal("KEYBOARD", InputController.OnChangeMapController(true));
+        Assert.Empty(Engine.Exceptions);
+    }
 }
