@@ -50,15 +50,15 @@ public class SoundController : MonoBehaviour
 		float num3 = 9999f;
 		for (int i = 0; i < listOfActiveSounds.Count; i++)
 		{
-			if (num > 1 && num3 < num2)
-			{
-				return false;
-			}
 			if (listOfActiveSounds[i].clipName == soundName)
 			{
 				num3 = soundLength - listOfActiveSounds[i].timeLeft;
 				num++;
 			}
+		}
+		if (num > 1 && num3 < num2)
+		{
+			return false;
 		}
 		if (num > 5)
 		{

@@ -126,20 +126,18 @@ public class AudioTests
         var sounds = SceneKit.Make<SoundController>().Activate();
         Engine.Step();
 
-        // Close together: the fourth copy started within 0.4 s is refused.
-        Assert.True(sounds.CanPlaySound("hit", 10f));
+        // Close together: with two copies playing, a third started within 0.4 s of the newest is refused.
         Assert.True(sounds.CanPlaySound("hit", 10f));
         Assert.True(sounds.CanPlaySound("hit", 10f));
         Assert.False(sounds.CanPlaySound("hit", 10f));
         Assert.True(sounds.CanPlaySound("other", 10f));
 
         // Spread out: at most six copies at once; one ending frees a place.
-        Engine.RunSeconds(0.5f);
-        Assert.True(sounds.CanPlaySound("hit", 10f));
-        Engine.RunSeconds(0.5f);
-        Assert.True(sounds.CanPlaySound("hit", 10f));
-        Engine.RunSeconds(0.5f);
-        Assert.True(sounds.CanPlaySound("hit", 10f));
+        for (int i = 0; i < 4; i++)
+        {
+            Engine.RunSeconds(0.5f);
+            Assert.True(sounds.CanPlaySound("hit", 10f));
+        }
         Engine.RunSeconds(0.5f);
         Assert.False(sounds.CanPlaySound("hit", 10f));
         Engine.RunSeconds(9f);
