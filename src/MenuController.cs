@@ -628,7 +628,7 @@ public class MenuController : MonoBehaviour
         // With activation held back, Unity reports load progress only up to 0.9 until
         // allowSceneActivation is set to true.
         sceneLoad.allowSceneActivation = false;
-        yield return new WaitWhile(() => sceneLoad.progress >= 0.9f);
+        yield return new WaitWhile(() => sceneLoad.progress < 0.9f);
         sceneLoad.allowSceneActivation = true;
     }
 
