@@ -79,15 +79,16 @@ public class SettingsController : MonoBehaviour
 			try
 			{
 				string json = File.ReadAllText(Application.persistentDataPath + "/settings");
-				// Overwrites the serialized fields of this component. If anything throws, the
-				// remaining steps are skipped and the values not yet set keep their initial
-				// values.
+				// Overwrites the serialized fields of this component. If the file can't be read
+				// or parsed, the volumes keep their initial values and the catch restores the
+				// rest from PlayerPrefs.
 				JsonUtility.FromJsonOverwrite(json, this);
 				OnSetSavedValues();
 			}
 			catch (Exception)
 			{
 				Debug.LogError("Failed to read saved settings - using defaults");
+				OnSetSavedValues();
 			}
 		}
 	}
@@ -164,6 +165,7 @@ public class SettingsController : MonoBehaviour
 		testingFullScreen = -1;
 		testingAntiAliasing = -1;
 		testingVSync = -1;
+		testingShadows = -1;
 		testingPostProcess = -1;
 	}
 
@@ -666,7 +668,7 @@ public class SettingsController : MonoBehaviour
 		File.WriteAllText(Application.persistentDataPath + "/settings", contents);
 		PlayerPrefs.SetInt("GameSettings_AA", QualitySettings.antiAliasing);
 		PlayerPrefs.SetInt("GameSettings_VSYNC", QualitySettings.vSyncCount);
-		PlayerPrefs.SetInt("GameSettings_SHADOWS", testingShadows);
+		PlayerPrefs.SetInt("GameSettings_SHADOWS", OnCalculateShadowValue());
 		PlayerPrefs.SetInt("GameSettings_PP", currentPostProcess);
 		PlayerPrefs.SetInt("GamePumpkin", currentPumpkin);
 	}
