@@ -118,7 +118,7 @@ public class GameProgress : MonoBehaviour
 
     public void OnSaveProgress(int zoneID, int levelID, bool didComplete, int tasksCompleted = 0)
     {
-        LevelProgress prog = listOfLevels[levelID];
+        LevelProgress prog = OnGetLevel(zoneID, levelID);
 
         // The task count only ever increases. A replay that finishes fewer tasks keeps the best
         // count.
@@ -144,7 +144,7 @@ public class GameProgress : MonoBehaviour
     /// </summary>
     public void OnSaveSimple(int zoneID, int levelID)
     {
-        LevelProgress prog = listOfLevels[levelID];
+        LevelProgress prog = OnGetLevel(zoneID, levelID);
         PlayerPrefs.SetString("LvlData_Z" + zoneID + "L" + levelID, JsonUtility.ToJson(prog));
         PlayerPrefs.Save();
     }
@@ -217,7 +217,7 @@ public class GameProgress : MonoBehaviour
 
         for (int i = 0; i < listOfLevels.Count; i++)
         {
-            if (listOfLevels[i] != null && listOfLevels[i].ID == LevelID)
+            if (listOfLevels[i] != null && listOfLevels[i].ZoneID == zoneID && listOfLevels[i].ID == LevelID)
             {
                 temp = listOfLevels[i];
                 break;
@@ -374,22 +374,30 @@ public class GameProgress : MonoBehaviour
     public void OnClearProgress()
     {
         Debug.LogError("All level progress cleared");
-        int zoneID = 0;
-        int levelID = 0;
-        // An empty string has length 0, so on the next load this key counts as having no saved
-        // record.
-        PlayerPrefs.SetString("LvlData_Z" + zoneID + "L" + levelID, "");
+        int zones = LevelDataManager.instance.OnGetZoneCount();
+        for (int zoneID = 0; zoneID < zones; zoneID++)
+        {
+            for (int levelID = 0; levelID < LevelDataManager.instance.OnGetZoneLevelCount(zoneID); levelID++)
+            {
+                // An empty string has length 0, so on the next load this key counts as having no
+                // saved record.
+                PlayerPrefs.SetString("LvlData_Z" + zoneID + "L" + levelID, "");
+            }
+        }
         PlayerPrefs.Save();
+        OnResetProgress();
     }
 
     public bool didSaveRobot(int zoneID, int levelID)
     {
-        if(zoneID + levelID >= listOfLevels.Count)
+        LevelProgress prog = OnGetLevel(zoneID, levelID);
+
+        if(prog == null)
         {
             return false;
         }
 
-        return listOfLevels[zoneID + levelID].isRobotSaved;
+        return prog.isRobotSaved;
     }
 
     /// <summary>
@@ -402,7 +410,7 @@ public class GameProgress : MonoBehaviour
 
     public void OnSaveRobot(int zoneID, int levelID)
     {
-        LevelProgress prog = listOfLevels[levelID];
+        LevelProgress prog = OnGetLevel(zoneID, levelID);
         prog.isRobotSaved = true;
         PlayerPrefs.SetString("LvlData_Z" + zoneID + "L" + levelID, JsonUtility.ToJson(prog));
         PlayerPrefs.Save();
