@@ -228,12 +228,12 @@ public class GameAI : MonoBehaviour
 					}
 				}
 
-				// Arrival counts when the robot is within pick-up range of the target or the agent
-				// is within stoppingDistance + 0.064. The callback is cleared after its single
-				// call.
+				// Arrival counts when the robot is within pick-up range of the target or the agent,
+				// once its path is computed, is within stoppingDistance + 0.064. The callback is
+				// cleared after its single call.
 				if (checkDestinationCheck && 
 					(Vector3.Distance(follow_obj.transform.position, transform.position) < robotPickUpDistance ||
-					navMeshAgent.remainingDistance < (navMeshAgent.stoppingDistance + 0.064f)))
+					(navMeshAgent.hasPath && navMeshAgent.remainingDistance < (navMeshAgent.stoppingDistance + 0.064f))))
                 {
 					navMeshAgent.ResetPath();
 					checkDestinationCheck = false;
