@@ -549,20 +549,25 @@ public class PuzzleTests : IDisposable
         Assert.Equal(0f, holder.transform.localPosition.y, 3);
     }
 
-    [Fact]
-    public void TheConverterTurnsARecipeIntoItsItemAndReturnsTheRest()
+    /// <summary>A converter whose one recipe makes a robot of a head and a body.</summary>
+    static ItemConverter Converter(out GameObject glass)
     {
         Parts.Tasks();
         var prefab = Parts.Item("Robot", new Vector3(0f, 50f, 0f)).gameObject;
         prefab.SetActive(false);
         var center = Parts.Go("Center");
         center.transform.localScale = new Vector3(2f, 2f, 2f);
-        var glass = Parts.Go("Glass");
+        glass = Parts.Go("Glass");
         var converter = SceneKit.Make<ItemConverter>().Set("centerOfCheck", center.transform).Set("itemCreateParent", Parts.Go("Made").transform)
             .Set("glassToManage", glass).Set("converterMask", (LayerMask)~0);
         converter.listOfPossibleItems.Add(new ItemCreateData { prefab = prefab, requiredItems = { "head", "body" }, taskItem = "MainItem" });
-        converter.Activate();
+        return converter.Activate();
+    }
 
+    [Fact]
+    public void TheConverterTurnsARecipeIntoItsItemAndReturnsTheRest()
+    {
+        ItemConverter converter = Converter(out GameObject glass);
         var head = Parts.Item("head", new Vector3(0.5f, 0f, 0f));
         var stray = Parts.Item("wheel", new Vector3(-0.5f, 0f, 0f));
         converter.OnStartConverter();
@@ -589,18 +594,8 @@ public class PuzzleTests : IDisposable
     [Fact]
     public void TheConverterWantsEveryPartAndPutsBackWhatHasNoBody()
     {
-        Parts.Tasks();
-        var prefab = Parts.Item("Robot", new Vector3(0f, 50f, 0f)).gameObject;
-        prefab.SetActive(false);
-        var center = Parts.Go("Center");
-        center.transform.localScale = new Vector3(2f, 2f, 2f);
-        var glass = Parts.Go("Glass");
-        var made = Parts.Go("Made").transform;
-        var converter = SceneKit.Make<ItemConverter>().Set("centerOfCheck", center.transform).Set("itemCreateParent", made)
-            .Set("glassToManage", glass).Set("converterMask", (LayerMask)~0);
-        converter.listOfPossibleItems.Add(new ItemCreateData { prefab = prefab, requiredItems = { "head", "body" } });
-        converter.Activate();
-
+        ItemConverter converter = Converter(out GameObject glass);
+        var made = converter.Get<Transform>("itemCreateParent");
         // Two heads and no body make nothing; a plate without a body is put back too.
         var heads = new[] { Parts.Item("head_a", new Vector3(0.5f, 0f, 0f)), Parts.Item("head_b", new Vector3(-0.5f, 0f, 0f)) };
         var plate = Parts.On<BoxCollider>("Plate");
