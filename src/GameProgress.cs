@@ -75,7 +75,7 @@ public class GameProgress : MonoBehaviour
         string oneRecord = "";
         int zones = LevelDataManager.instance.OnGetZoneCount();
         int levels = 0;
-        LevelProgress zero;
+        LevelProgress levelProgress;
 
         for (int i = 0; i < zones; i++)
         {
@@ -84,7 +84,7 @@ public class GameProgress : MonoBehaviour
             for (int r = 0; r < levels; r++)
             {
                 //Record level data
-                zero = new LevelProgress(i, r);
+                levelProgress = new LevelProgress(i, r);
 
                 //Try get saved record
                 oneRecord = PlayerPrefs.GetString("LvlData_Z" + i + "L" + r);
@@ -94,10 +94,10 @@ public class GameProgress : MonoBehaviour
                 {
                     // A saved record replaces the fresh one entirely, so its ID and ZoneID come
                     // from the JSON.
-                    zero = JsonUtility.FromJson<LevelProgress>(oneRecord);
+                    levelProgress = JsonUtility.FromJson<LevelProgress>(oneRecord);
                 }
 
-                listOfLevels.Add(zero);
+                listOfLevels.Add(levelProgress);
             }
         }
 
@@ -309,7 +309,7 @@ public class GameProgress : MonoBehaviour
             return 0;
         }
 
-        return (int)Mathf.RoundToInt(((mainCompleted + sideCompleted) * 100) / totalTask);
+        return Mathf.RoundToInt(((mainCompleted + sideCompleted) * 100) / totalTask);
     }
 
     public string OnGetLevelSideTaskValue(int sideCompleted, int zoneID, int levelID)
