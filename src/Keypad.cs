@@ -83,25 +83,25 @@ public class Keypad : MonoBehaviour
 
     public void OnAssignCustomCode(List<int> values)
     {
-        int n = 0;
+        int digit = 0;
         string wallString = "";
 
         for (int i = 0; i < values.Count; i++)
         {
-            n = values[i];
+            digit = values[i];
             
             if (i == 0)
             {
                 // This appends to combination; with customCodeAssign off, Awake has already filled
                 // it with a random code.
-                combination += n;
+                combination += digit;
             }
             else
             {
-                combination += " " + n;
+                combination += " " + digit;
             }
             
-            wallString += n;
+            wallString += digit;
         }
 
         if (wallTextField != null)
@@ -112,23 +112,23 @@ public class Keypad : MonoBehaviour
 
     private void OnAssignDefaultCode()
     {
-        int n = 0;
+        int digit = 0;
         string wallString = "";
 
         for (int i = 0; i < maxSymbols; i++)
         {
             // Integer Random.Range excludes the upper bound, so each digit is 0 to 9.
-            n = Random.Range(0, 10);
+            digit = Random.Range(0, 10);
             if (i == 0)
             {
-                combination += n;
+                combination += digit;
             }
             else
             {
-                combination += " " + n;
+                combination += " " + digit;
             }
 
-            wallString += n;
+            wallString += digit;
         }
 
         if (wallTextField != null)
