@@ -18,12 +18,12 @@ public class PlayerOutfit : MonoBehaviour
 
 	public void OnRefreshOutfit()
 	{
-		bool flag = false;
+		bool pumpkinEnabled = false;
 		if (SettingsController.Instance)
 		{
-			flag = SettingsController.Instance.IsPumpkinEnabled();
+			pumpkinEnabled = SettingsController.Instance.IsPumpkinEnabled();
 		}
-		RobotHead.SetActive(!flag);
-		PumkinHead.SetActive(flag);
+		RobotHead.SetActive(!pumpkinEnabled);
+		PumkinHead.SetActive(pumpkinEnabled);
 	}
 }
