@@ -206,19 +206,19 @@ public class LocalizationManager : MonoBehaviour
 			}
 		}
 		TextAsset textAsset = Resources.Load<TextAsset>("Data/Localisation");
-		string[] array = textAsset.text.Split('\n');
-		for (int i = 1; i < array.Length; i++)
+		string[] lines = textAsset.text.Split('\n');
+		for (int i = 1; i < lines.Length; i++)
 		{
 			// Trim removes the '\r' that Windows line endings leave behind after Split('\n').
 			// Blank lines become empty keys and are skipped.
-			string text = array[i].Trim().Replace("<br>", "\n");
-			string[] array2 = text.Split(';');
-			if (!string.IsNullOrEmpty(array2[0]))
+			string line = lines[i].Trim().Replace("<br>", "\n");
+			string[] fields = line.Split(';');
+			if (!string.IsNullOrEmpty(fields[0]))
 			{
-				localizedText_ENG.Add(array2[0], (!string.IsNullOrEmpty(array2[1])) ? array2[1] : "");
-				localizedText_RU.Add(array2[0], (!string.IsNullOrEmpty(array2[2])) ? array2[2] : "");
-				localizedText_LV.Add(array2[0], (!string.IsNullOrEmpty(array2[6])) ? array2[6] : "");
-				localizedText_JP.Add(array2[0], (!string.IsNullOrEmpty(array2[7])) ? array2[7] : "");
+				localizedText_ENG.Add(fields[0], (!string.IsNullOrEmpty(fields[1])) ? fields[1] : "");
+				localizedText_RU.Add(fields[0], (!string.IsNullOrEmpty(fields[2])) ? fields[2] : "");
+				localizedText_LV.Add(fields[0], (!string.IsNullOrEmpty(fields[6])) ? fields[6] : "");
+				localizedText_JP.Add(fields[0], (!string.IsNullOrEmpty(fields[7])) ? fields[7] : "");
 			}
 		}
 	}
@@ -351,11 +351,11 @@ public class LocalizationManager : MonoBehaviour
 	/// </summary>
 	private LanguageFontSettings OnGetCurrentFontSetting(LanguageFontStyle fontStyle)
 	{
-		foreach (LanguageFontSettings listOfDatum in currentSettings.listOfData)
+		foreach (LanguageFontSettings fontSetting in currentSettings.listOfData)
 		{
-			if (listOfDatum.fontStyle == fontStyle)
+			if (fontSetting.fontStyle == fontStyle)
 			{
-				return listOfDatum;
+				return fontSetting;
 			}
 		}
 		return null;
