@@ -69,7 +69,7 @@ public class SettingsController : MonoBehaviour
 		// resolution index of the current screen.
 		if (!File.Exists(Application.persistentDataPath + "/settings"))
 		{
-			masterVolume = (musicVolume = (effectsVolume = 0));
+			masterVolume = musicVolume = effectsVolume = 0;
 			currentPostProcess = 1;
 			currentPumpkin = 0;
 			currentScreenResIndex = OnGetResIndex();
@@ -99,10 +99,10 @@ public class SettingsController : MonoBehaviour
 	/// </summary>
 	private int OnGetResIndex()
 	{
-		int num = Screen.resolutions.Length;
+		int count = Screen.resolutions.Length;
 		int width = Screen.width;
 		int height = Screen.height;
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < count; i++)
 		{
 			if (Screen.resolutions[i].width == width && Screen.resolutions[i].height == height)
 			{
@@ -385,14 +385,14 @@ public class SettingsController : MonoBehaviour
 	/// </summary>
 	public string OnGetResolution(bool increase)
 	{
-		int num = Screen.resolutions.Length;
+		int count = Screen.resolutions.Length;
 		if (testingScreenResIndex == -1)
 		{
 			testingScreenResIndex = currentScreenResIndex;
 		}
 		if (increase)
 		{
-			if (testingScreenResIndex + 1 >= num)
+			if (testingScreenResIndex + 1 >= count)
 			{
 				testingScreenResIndex = 0;
 			}
@@ -403,7 +403,7 @@ public class SettingsController : MonoBehaviour
 		}
 		else if (testingScreenResIndex - 1 < 0)
 		{
-			testingScreenResIndex = num - 1;
+			testingScreenResIndex = count - 1;
 		}
 		else
 		{
@@ -629,27 +629,27 @@ public class SettingsController : MonoBehaviour
 	/// </summary>
 	public float OnChangeSoundVolume(SoundVolumeType type, int value)
 	{
-		int num = 0;
+		int volume = 0;
 		if (type == SoundVolumeType.Master)
 		{
 			masterVolume = OnGetVolumeForSettingsByInput(value <= 0, masterVolume);
-			num = masterVolume;
-			AudioManager.instance.soundMixer.SetFloat("MasterVol", num);
+			volume = masterVolume;
+			AudioManager.instance.soundMixer.SetFloat("MasterVol", volume);
 		}
 		else if (type == SoundVolumeType.Music)
 		{
 			musicVolume = OnGetVolumeForSettingsByInput(value <= 0, musicVolume);
-			num = musicVolume;
-			AudioManager.instance.soundMixer.SetFloat("MusicVol", num);
+			volume = musicVolume;
+			AudioManager.instance.soundMixer.SetFloat("MusicVol", volume);
 		}
 		else if (type == SoundVolumeType.Effects)
 		{
 			effectsVolume = OnGetVolumeForSettingsByInput(value <= 0, effectsVolume);
-			num = effectsVolume;
-			AudioManager.instance.soundMixer.SetFloat("EffectsVol", num);
+			volume = effectsVolume;
+			AudioManager.instance.soundMixer.SetFloat("EffectsVol", volume);
 		}
 		Save();
-		return convertVolumeToPercentage(num);
+		return convertVolumeToPercentage(volume);
 	}
 
 	public void OnChangePostProcessValue(int value)
