@@ -45,22 +45,21 @@ public class SoundController : MonoBehaviour
 	/// </summary>
 	public bool CanPlaySound(string soundName, float soundLength)
 	{
-		int num = 0;
-		float num2 = 0.4f;
-		float num3 = 9999f;
+		int copies = 0;
+		float lastStartAgo = 9999f;
 		for (int i = 0; i < listOfActiveSounds.Count; i++)
 		{
 			if (listOfActiveSounds[i].clipName == soundName)
 			{
-				num3 = soundLength - listOfActiveSounds[i].timeLeft;
-				num++;
+				lastStartAgo = soundLength - listOfActiveSounds[i].timeLeft;
+				copies++;
 			}
 		}
-		if (num > 1 && num3 < num2)
+		if (copies > 1 && lastStartAgo < 0.4f)
 		{
 			return false;
 		}
-		if (num > 5)
+		if (copies > 5)
 		{
 			return false;
 		}
