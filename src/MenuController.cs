@@ -701,8 +701,8 @@ public class MenuController : MonoBehaviour
                 // subIndex 1 lowers the volume by one step and any other subIndex raises it.
                 // Without a SettingsController the field shows "0%". Only the first entry with a
                 // matching mainIndex is updated.
-                float _vol = (SettingsController.Instance != null) ? SettingsController.Instance.OnChangeSoundVolume((SoundVolumeType)index, (subIndex == 1) ? -1 : 1) : 0f;
-                control.textField.text = _vol + "%";
+                float volume = (SettingsController.Instance != null) ? SettingsController.Instance.OnChangeSoundVolume((SoundVolumeType)index, (subIndex == 1) ? -1 : 1) : 0f;
+                control.textField.text = volume + "%";
 
                 return;
             }
@@ -825,47 +825,47 @@ public class MenuController : MonoBehaviour
     /// </summary>
     void OnInputProces()
     {
-        bool _ended = false;
-        AxisRange _ar = AxisRange.Full;
-        string text = "";
+        bool ended = false;
+        AxisRange axisRange = AxisRange.Full;
+        string prompt = "";
 
         if (controlParts[currentInputProcessButtonIndex].func == KeyFunction.MoveHorizontal || controlParts[currentInputProcessButtonIndex].func == KeyFunction.MoveVertical)
         {
-            _ended = currentInputProcessIndex >= 2;
+            ended = currentInputProcessIndex >= 2;
             if (controlParts[currentInputProcessButtonIndex].func == KeyFunction.MoveHorizontal)
             {
                 // Horizontal binds the negative side first (LEFT), then positive (RIGHT). Vertical
                 // binds positive first (UP), then negative (DOWN). The prompt text below follows
                 // the same order.
-                _ar = currentInputProcessIndex == 0 ? AxisRange.Negative : AxisRange.Positive;
+                axisRange = currentInputProcessIndex == 0 ? AxisRange.Negative : AxisRange.Positive;
             }
             else
             {
-                _ar = currentInputProcessIndex == 0 ? AxisRange.Positive : AxisRange.Negative;
+                axisRange = currentInputProcessIndex == 0 ? AxisRange.Positive : AxisRange.Negative;
             }
 
             if (controlParts[currentInputProcessButtonIndex].func == KeyFunction.MoveHorizontal)
             {
-                text = currentInputProcessIndex == 0 ? LocalizationManager.OnGetValue("LEFT") : LocalizationManager.OnGetValue("RIGHT");
+                prompt = currentInputProcessIndex == 0 ? LocalizationManager.OnGetValue("LEFT") : LocalizationManager.OnGetValue("RIGHT");
             }
             else
             {
-                text = currentInputProcessIndex == 0 ? LocalizationManager.OnGetValue("UP") : LocalizationManager.OnGetValue("DOWN");
+                prompt = currentInputProcessIndex == 0 ? LocalizationManager.OnGetValue("UP") : LocalizationManager.OnGetValue("DOWN");
             }
         }
         else
         {
-            _ended = currentInputProcessIndex >= 1;
-            text = LocalizationManager.OnGetValue(controlParts[currentInputProcessButtonIndex].func.ToString().ToUpper());
+            ended = currentInputProcessIndex >= 1;
+            prompt = LocalizationManager.OnGetValue(controlParts[currentInputProcessButtonIndex].func.ToString().ToUpper());
         }
 
-        if (_ended)
+        if (ended)
         {
             OnInputChangeCompleted();
         }
         else
         {
-            assignButtonName.SetText(text);
+            assignButtonName.SetText(prompt);
 
 
             // The index stays -1 when this function has fewer mapIDs than the current step.
@@ -875,7 +875,7 @@ public class MenuController : MonoBehaviour
                 index = controlParts[currentInputProcessButtonIndex].mapID[currentInputProcessIndex];
             }
 
-            InputController.OnChangeInput((int)controlParts[currentInputProcessButtonIndex].func, index, _ar, OnInputProces);
+            InputController.OnChangeInput((int)controlParts[currentInputProcessButtonIndex].func, index, axisRange, OnInputProces);
             currentInputProcessIndex += 1;
         }
     }
@@ -1071,10 +1071,10 @@ public class MenuController : MonoBehaviour
         PopupBackground.SetActive(true);
         LeanTween.alpha(PopupBackground.GetComponent<RectTransform>(), globalBackgroundAlpha, 0.25f).setIgnoreTimeScale(true);
 
-        TimeSpan _timeSpan = TimeSpan.FromSeconds(time);
+        TimeSpan timeSpan = TimeSpan.FromSeconds(time);
         // Prints minutes, seconds and milliseconds. For example, 75.25 s gives "01:15:250". The
         // millisecond field runs 0-999, so D2 only pads values below 10.
-        completedTotalTimeText.text = string.Format("{0:D2}:{1:D2}:{2:D2}", _timeSpan.Minutes, _timeSpan.Seconds, _timeSpan.Milliseconds);
+        completedTotalTimeText.text = string.Format("{0:D2}:{1:D2}:{2:D2}", timeSpan.Minutes, timeSpan.Seconds, timeSpan.Milliseconds);
         completedOverallText.text = GameProgress.Instance.OnGetLevelCompletedProcentFromTasks(mainTasksCompleted, sideTasksCompleted, currentZoneIndex, currentLevelIndex);
         completedSideTaskText.text = GameProgress.Instance.OnGetLevelSideTaskValue(sideTasksCompleted, currentZoneIndex, currentLevelIndex);
         completedSpecialText.text = GameProgress.Instance.OnGetLevelSecretsInfo(currentZoneIndex, currentLevelIndex);
@@ -1095,7 +1095,7 @@ public class MenuController : MonoBehaviour
         {
             sizeMid.x = value;
             completedMidHolder.sizeDelta = sizeMid;
-        }, 0, 1280, (0.5f)).setEase(LeanTweenType.easeInSine).setDelay(0.4f);
+        }, 0, 1280, 0.5f).setEase(LeanTweenType.easeInSine).setDelay(0.4f);
 
         completedBottomHolder.anchoredPosition = new Vector2(0, -160);
         LeanTween.move(completedBottomHolder, Vector3.zero, 0.4f).setEase(LeanTweenType.easeOutBack).setDelay(1f);
