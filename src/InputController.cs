@@ -112,16 +112,16 @@ public class InputController : MonoBehaviour
 
     public static string OnChangeMapController(bool next)
     {
-        string tempName = "";
+        string deviceName = "";
 
         // This is the highest valid slot: -1, plus one for a keyboard, plus the joystick count. A
         // keyboard and 2 joysticks give 2, so the slots are 0..2. With no devices it stays at -1.
-        int joyCount = -1;
+        int lastSlot = -1;
         bool hasKeyboard = Instance.playerA.controllers.hasKeyboard;
-        joyCount += hasKeyboard ? 1 : 0;
-        joyCount += Instance.playerA.controllers.joystickCount;
+        lastSlot += hasKeyboard ? 1 : 0;
+        lastSlot += Instance.playerA.controllers.joystickCount;
 
-        if (joyCount < 0)
+        if (lastSlot < 0)
         {
             return "ERROR - NO DEVICES";
         }
@@ -155,9 +155,9 @@ public class InputController : MonoBehaviour
 
         if (indexOfMap < 0)
         {
-            indexOfMap = joyCount;
+            indexOfMap = lastSlot;
         }
-        else if (indexOfMap > joyCount)
+        else if (indexOfMap > lastSlot)
         {
             indexOfMap = 0;
         }
@@ -165,40 +165,40 @@ public class InputController : MonoBehaviour
         if (indexOfMap == 0 && hasKeyboard)
         {
             Instance.selectedControllerType = ControllerType.Keyboard;
-            tempName = "KEYBOARD";
+            deviceName = "KEYBOARD";
         }
         else
         {
             Instance.selectedControllerType = ControllerType.Joystick;
 
-            int selectedController = indexOfMap;
+            int joystickIndex = indexOfMap;
 
             if (hasKeyboard){
                 // Removes the keyboard slot to get the index into the joystick list.
-                selectedController--;
+                joystickIndex--;
             }
 
-            if (selectedController > Instance.playerA.controllers.joystickCount)
+            if (joystickIndex > Instance.playerA.controllers.joystickCount)
             {
-                tempName = "ERROR - CONTROLLER COUNT";
+                deviceName = "ERROR - CONTROLLER COUNT";
             }
             else
             {
-                Instance.selectedControllerId = Instance.playerA.controllers.Joysticks[selectedController].id;
-                var tempControl = Instance.playerA.controllers.GetController(ControllerType.Joystick, Instance.selectedControllerId);
+                Instance.selectedControllerId = Instance.playerA.controllers.Joysticks[joystickIndex].id;
+                var joystick = Instance.playerA.controllers.GetController(ControllerType.Joystick, Instance.selectedControllerId);
 
-                if (tempControl != null)
+                if (joystick != null)
                 {
-                    tempName = tempControl.name;
+                    deviceName = joystick.name;
                 }
                 else
                 {
-                    tempName = "ERROR - NO CONTROLLER";
+                    deviceName = "ERROR - NO CONTROLLER";
                 }
             }
         }
 
-        return tempName;
+        return deviceName;
     }
 
     public static bool hasAnyControllerAttached
@@ -349,11 +349,11 @@ public class InputController : MonoBehaviour
 
     void OnCheckLastConnected(ControllerStatusChangedEventArgs args)
     {
-        int _oldControllerType = PlayerPrefs.GetInt("LastControllerType", -1);
+        int lastControllerType = PlayerPrefs.GetInt("LastControllerType", -1);
 
         // Takes over the joystick only when the last saved type was a joystick or nothing was
         // saved yet (-1). A saved keyboard choice leaves the selection alone.
-        if (_oldControllerType == (int)ControllerType.Joystick || _oldControllerType == -1)
+        if (lastControllerType == (int)ControllerType.Joystick || lastControllerType == -1)
         {
             //if Controller is joystick
             selectedControllerType = ControllerType.Joystick;
@@ -527,7 +527,7 @@ public class InputController : MonoBehaviour
 
     public string OnGetKeyForFunc(int index, KeyFunction func)
     {
-        string firstLetter = " ";
+        string keyName = " ";
 
         for (int i = 0; i < assignedKeys.Count; i++)
         {
@@ -535,18 +535,18 @@ public class InputController : MonoBehaviour
             {
                 if (assignedKeys[i].axisName != "")
                 {
-                    firstLetter = assignedKeys[i].axisName;
+                    keyName = assignedKeys[i].axisName;
                     break;
                 }
                 else
                 {
-                    firstLetter = assignedKeys[i].key.ToString();
+                    keyName = assignedKeys[i].key.ToString();
                     break;
                 }
             }
         }
 
-        return firstLetter;
+        return keyName;
     }
 
     // Called when navigation X pressed
@@ -659,13 +659,13 @@ public class InputController : MonoBehaviour
     {
         // Reads the selected controller's map, whether keyboard or joystick. It returns the first
         // element shown for the given axis range.
-        IList<ActionElementMap> keyboardMap = Instance.controllerMap.ElementMapsWithAction((int)value);
+        IList<ActionElementMap> elementMaps = Instance.controllerMap.ElementMapsWithAction((int)value);
 
-        for (int i = 0; i < keyboardMap.Count; i++)
+        for (int i = 0; i < elementMaps.Count; i++)
         {
-            if (keyboardMap[i].ShowInField(axisValue))
+            if (elementMaps[i].ShowInField(axisValue))
             {
-                return keyboardMap[i].elementIdentifierName;
+                return elementMaps[i].elementIdentifierName;
             }
         }
 
@@ -674,13 +674,13 @@ public class InputController : MonoBehaviour
 
     public static int OnGetInputAssignedID(KeyFunction value, AxisRange axisValue = AxisRange.Full)
     {
-        IList<ActionElementMap> keyboardMap = Instance.controllerMap.ElementMapsWithAction((int)value);
+        IList<ActionElementMap> elementMaps = Instance.controllerMap.ElementMapsWithAction((int)value);
 
-        for (int i = 0; i < keyboardMap.Count; i++)
+        for (int i = 0; i < elementMaps.Count; i++)
         {
-            if (keyboardMap[i].ShowInField(axisValue))
+            if (elementMaps[i].ShowInField(axisValue))
             {
-                return keyboardMap[i].elementIdentifierId;
+                return elementMaps[i].elementIdentifierId;
             }
         }
 
