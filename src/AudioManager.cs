@@ -97,7 +97,7 @@ public class AudioManager : MonoBehaviour
         {
             // Integer Random.Range excludes the upper bound, so any matching entry can be picked
             // with equal chance.
-            int i = Random.Range(0, possibleList.Count);
+            int picked = Random.Range(0, possibleList.Count);
 
             for (int k = 0; k < possibleSoundSources.Count; k++)
             {
@@ -105,9 +105,9 @@ public class AudioManager : MonoBehaviour
                 {
                     didFindValidSource = true;
 
-                    possibleSoundSources[k].clip = possibleList[i].clip;
-                    possibleSoundSources[k].volume = volume == 0 ? possibleList[i].volume : volume;
-                    possibleSoundSources[k].pitch = Random.Range(possibleList[i].pitch.x, possibleList[i].pitch.y);
+                    possibleSoundSources[k].clip = possibleList[picked].clip;
+                    possibleSoundSources[k].volume = volume == 0 ? possibleList[picked].volume : volume;
+                    possibleSoundSources[k].pitch = Random.Range(possibleList[picked].pitch.x, possibleList[picked].pitch.y);
                     possibleSoundSources[k].Play();
 
                     break;
@@ -116,7 +116,7 @@ public class AudioManager : MonoBehaviour
 			
 			if (!didFindValidSource)
 			{
-				backupSource.PlayOneShot(possibleList[i].clip, volume == 0 ? possibleList[i].volume : volume);
+				backupSource.PlayOneShot(possibleList[picked].clip, volume == 0 ? possibleList[picked].volume : volume);
 			}
 		}
     }
