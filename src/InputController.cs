@@ -574,7 +574,7 @@ public class InputController : MonoBehaviour
         {
             // Reads the negative direction of action id 0. Right reads the positive direction of
             // MoveHorizontal.
-            return Instance.playerA.GetNegativeButtonDown(0);
+            return Instance.playerA.GetNegativeButtonDown((int)KeyFunction.MoveHorizontal);
         }
     }
 
@@ -601,7 +601,7 @@ public class InputController : MonoBehaviour
     {
         get
         {
-            return Instance.playerA.GetNegativeButtonDown(1);
+            return Instance.playerA.GetNegativeButtonDown((int)KeyFunction.MoveVertical);
         }
     }
 
