@@ -146,12 +146,12 @@ public class MenuMain : MonoBehaviour
     /// </summary>
     public void OnSelectMainButton(int index, int subIndex=-1)
     {
-        foreach(SimpleButton iButton in mainButtonList)
+        foreach(SimpleButton button in mainButtonList)
         {
-            if(iButton.mainIndex == index)
-                iButton.colorFadeIn = true;
+            if(button.mainIndex == index)
+                button.colorFadeIn = true;
             else
-                iButton.colorFadeIn = false;
+                button.colorFadeIn = false;
         }
         mainButtonValue = index;
     }
