@@ -89,8 +89,7 @@ public class CameraWallSwitch : MonoBehaviour
 			{
 				// Uses localScale as the full box size, so half of it is the half-extent. The box
 				// is axis-aligned and ignores the transform's rotation.
-				Collider[] array = Physics.OverlapBox(item.position, item.localScale * 0.5f);
-				foreach (Collider collider in array)
+				foreach (Collider collider in Physics.OverlapBox(item.position, item.localScale * 0.5f))
 				{
 					MeshRenderer meshRenderer = collider.GetComponent<MeshRenderer>();
 					if (meshRenderer == null)
@@ -101,16 +100,16 @@ public class CameraWallSwitch : MonoBehaviour
 					// renderer reached through several colliders or boxes.
 					if (meshRenderer != null && meshRenderer.enabled)
 					{
-						bool flag = false;
-						foreach (WallFadeData item2 in listOfSpaceItemsB)
+						bool alreadyListed = false;
+						foreach (WallFadeData spaceItem in listOfSpaceItemsB)
 						{
-							if (item2.target == meshRenderer)
+							if (spaceItem.target == meshRenderer)
 							{
-								flag = true;
+								alreadyListed = true;
 								break;
 							}
 						}
-						if (!flag)
+						if (!alreadyListed)
 						{
 							listOfSpaceItemsB.Add(new WallFadeData(meshRenderer));
 						}
@@ -129,13 +128,13 @@ public class CameraWallSwitch : MonoBehaviour
 			// current alpha lets a reversed fade continue from where it stopped.
 			LeanTween.cancel(item.gameObject);
 			Color baseColor = item.color;
-			float num = baseColor.a;
-			float value2 = (visible ? 1f : 0f);
+			float startAlpha = baseColor.a;
+			float endAlpha = (visible ? 1f : 0f);
 			LeanTween.value(item.gameObject, delegate(float value)
 			{
 				baseColor.a = value;
 				item.color = baseColor;
-			}, num, value2, 0.5f);
+			}, startAlpha, endAlpha, 0.5f);
 		}
 	}
 
@@ -145,11 +144,11 @@ public class CameraWallSwitch : MonoBehaviour
 	/// </summary>
 	private WallMaterialData OnManageMaterial(MeshRenderer wallToCheck)
 	{
-		foreach (WallMaterialData listOfMaterial in listOfMaterials)
+		foreach (WallMaterialData storedData in listOfMaterials)
 		{
-			if (listOfMaterial.wall == wallToCheck)
+			if (storedData.wall == wallToCheck)
 			{
-				return listOfMaterial;
+				return storedData;
 			}
 		}
 		listOfMaterials.Add(new WallMaterialData(wallToCheck, wallToCheck.sharedMaterials));
@@ -194,8 +193,8 @@ public class CameraWallSwitch : MonoBehaviour
 			}
 			// The start alpha comes from the first material, so each renderer needs at least one.
 			Color baseColor = materials[0].GetColor("_Color");
-			float num = baseColor.a;
-			float value3 = (visible ? 1f : 0f);
+			float startAlpha = baseColor.a;
+			float endAlpha = (visible ? 1f : 0f);
 			LeanTween.value(item.target.gameObject, delegate(float value)
 			{
 				baseColor.a = value;
@@ -204,7 +203,7 @@ public class CameraWallSwitch : MonoBehaviour
 					materials[j].SetColor("_Color", baseColor);
 				}
 				item.target.materials = materials;
-			}, num, value3, 0.5f).setOnComplete(() =>
+			}, startAlpha, endAlpha, 0.5f).setOnComplete(() =>
 			{
 				if (visible)
 				{

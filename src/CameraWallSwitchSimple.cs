@@ -43,8 +43,7 @@ public class CameraWallSwitchSimple : MonoBehaviour
 			listOfSpaceItems.Clear();
 			foreach (Transform item in listOfSpace)
 			{
-				Collider[] array = Physics.OverlapBox(item.position, item.localScale * 0.5f);
-				foreach (Collider collider in array)
+				foreach (Collider collider in Physics.OverlapBox(item.position, item.localScale * 0.5f))
 				{
 					MeshRenderer meshRenderer = collider.GetComponent<MeshRenderer>();
 					if (meshRenderer == null)
@@ -53,16 +52,16 @@ public class CameraWallSwitchSimple : MonoBehaviour
 					}
 					if (meshRenderer != null && meshRenderer.enabled)
 					{
-						bool flag = false;
-						foreach (WallFadeData listOfSpaceItem in listOfSpaceItems)
+						bool alreadyListed = false;
+						foreach (WallFadeData spaceItem in listOfSpaceItems)
 						{
-							if (listOfSpaceItem.target == meshRenderer)
+							if (spaceItem.target == meshRenderer)
 							{
-								flag = true;
+								alreadyListed = true;
 								break;
 							}
 						}
-						if (!flag)
+						if (!alreadyListed)
 						{
 							listOfSpaceItems.Add(new WallFadeData(meshRenderer));
 						}
@@ -79,23 +78,23 @@ public class CameraWallSwitchSimple : MonoBehaviour
 		{
 			LeanTween.cancel(item.gameObject);
 			Color baseColor = item.color;
-			float num = baseColor.a;
-			float value2 = (visible ? 1f : 0f);
+			float startAlpha = baseColor.a;
+			float endAlpha = (visible ? 1f : 0f);
 			LeanTween.value(item.gameObject, delegate(float value)
 			{
 				baseColor.a = value;
 				item.color = baseColor;
-			}, num, value2, 0.5f);
+			}, startAlpha, endAlpha, 0.5f);
 		}
 	}
 
 	private WallMaterialData OnManageMaterial(MeshRenderer wallToCheck)
 	{
-		foreach (WallMaterialData listOfMaterial in listOfMaterials)
+		foreach (WallMaterialData storedData in listOfMaterials)
 		{
-			if (listOfMaterial.wall == wallToCheck)
+			if (storedData.wall == wallToCheck)
 			{
-				return listOfMaterial;
+				return storedData;
 			}
 		}
 		listOfMaterials.Add(new WallMaterialData(wallToCheck, wallToCheck.sharedMaterials));
