@@ -46,38 +46,38 @@ public class PlayerParticles : MonoBehaviour
 
 	public void OnCollision(Collision collision)
 	{
-		int num = 0;
-		float num2 = 0f;
+		int hitStrength = 0;
+		float hitSpeed = 0f;
 		// A substring test, so any tag containing "Wall" counts.
 		if (collision.gameObject.tag.Contains("Wall"))
 		{
-			num2 = collision.relativeVelocity.magnitude;
+			hitSpeed = collision.relativeVelocity.magnitude;
 			// A hit with upward relative speed of 5 or more is ignored entirely, including the
 			// task report.
 			if (!(collision.relativeVelocity.y >= 5f))
 			{
-				if (num2 >= 17f)
+				if (hitSpeed >= 17f)
 				{
-					num = 6;
+					hitStrength = 6;
 					baseAudio.OnPlayRobotSound(RobotAudioType.HitWallHard);
 					// Random.Range with int bounds excludes the maximum. Each list needs at least
 					// one entry, or the index is out of range.
 					listOfParticles_High[UnityEngine.Random.Range(0, listOfParticles_High.Count)].Play();
 				}
-				else if (num2 >= 10f)
+				else if (hitSpeed >= 10f)
 				{
-					num = 4;
+					hitStrength = 4;
 					baseAudio.OnPlayRobotSound(RobotAudioType.HitWallMed);
 					listOfParticles_Med[UnityEngine.Random.Range(0, listOfParticles_Med.Count)].Play();
 				}
-				else if (num2 >= 5f)
+				else if (hitSpeed >= 5f)
 				{
-					num = 2;
+					hitStrength = 2;
 					baseAudio.OnPlayRobotSound(RobotAudioType.HitWallSoft);
 					listOfParticles_Low[UnityEngine.Random.Range(0, listOfParticles_Low.Count)].Play();
 				}
 				// Still reported when the speed is under 5, with strength 0.
-				TaskController.Instance.OnCompletedTask(TaskType.HIT_WALL, num, TaskObjectType.None);
+				TaskController.Instance.OnCompletedTask(TaskType.HIT_WALL, hitStrength, TaskObjectType.None);
 			}
 		}
 	}
@@ -86,11 +86,11 @@ public class PlayerParticles : MonoBehaviour
 	{
 		// Spawned under the parent, then detached below so the dust stays at the impact point
 		// while the player moves on. Destroyed after 1 second.
-		GameObject gameObject = UnityEngine.Object.Instantiate(hitGroundHardParticle, base.transform.parent);
-		gameObject.transform.position = groundHitTransform.position;
-		gameObject.GetComponent<ParticleSystem>().Play();
-		gameObject.transform.parent = null;
-		UnityEngine.Object.Destroy(gameObject, 1f);
+		GameObject dust = UnityEngine.Object.Instantiate(hitGroundHardParticle, base.transform.parent);
+		dust.transform.position = groundHitTransform.position;
+		dust.GetComponent<ParticleSystem>().Play();
+		dust.transform.parent = null;
+		UnityEngine.Object.Destroy(dust, 1f);
 		baseAudio.OnPlayRobotSound(RobotAudioType.FallDownHard);
 	}
 
