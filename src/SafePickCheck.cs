@@ -57,18 +57,18 @@ public class SafePickCheck : MonoBehaviour
 		// the contacts are read.
 		yield return new WaitForFixedUpdate();
 		yield return new WaitForFixedUpdate();
-		// Separation is negative when overlapping. Starting at 0 ignores gaps, so num ends as the
-		// deepest penetration, or 0 with no contact.
-		float num = 0f;
+		// Separation is negative when overlapping. Starting at 0 ignores gaps, so deepestSeparation
+		// ends as the deepest penetration, or 0 with no contact.
+		float deepestSeparation = 0f;
 		if (activeCollision != null)
 		{
 			ContactPoint[] contacts = activeCollision.contacts;
 			for (int i = 0; i < contacts.Length; i++)
 			{
 				ContactPoint contactPoint = contacts[i];
-				if (contactPoint.separation < num)
+				if (contactPoint.separation < deepestSeparation)
 				{
-					num = contactPoint.separation;
+					deepestSeparation = contactPoint.separation;
 				}
 			}
 		}
@@ -76,7 +76,7 @@ public class SafePickCheck : MonoBehaviour
 		if (hostLogic != null)
 		{
 			// For example, contacts at -0.02 and -0.15 report 0.15.
-			hostLogic.OnSafeCheckCompleted(Mathf.Abs(num));
+			hostLogic.OnSafeCheckCompleted(Mathf.Abs(deepestSeparation));
 		}
 		activeCoroutine = null;
 	}
