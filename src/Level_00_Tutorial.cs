@@ -55,9 +55,9 @@ public class Level_00_Tutorial : MonoBehaviour
 		{
 			Instance = this;
 
-			foreach (TutorialActionButton step in tutorialActionList)
+			foreach (TutorialActionButton button in tutorialActionList)
 			{
-				step.OnSetStartState();
+				button.OnSetStartState();
 			}
 
 			followKey.transform.localScale = Vector3.zero;
@@ -74,25 +74,25 @@ public class Level_00_Tutorial : MonoBehaviour
 		if (currentStep < TutorialStep.JumpCompleted)
 			return;
 
-		ItemBase itm = obj.GetComponent<ItemBase>();
-		string intText;
+		ItemBase item = obj.GetComponent<ItemBase>();
+		string hintText;
 		// A highlighted object without ItemBase gets the pick-up hint. Buttons get the activate
 		// hint.
-		if (itm == null)
+		if (item == null)
 		{
 			if (DoNeedToLearnStep(TutorialStepToLearn.ItemPick))
 			{
-				intText = LocalizationManager.OnGetValue("PICK_BALL_UP");
-				OnSetObjectToFollow(GameLogic.Instance.OnGetMainPlayer.gameObject, KeyFunction.PickDrop, intText);
+				hintText = LocalizationManager.OnGetValue("PICK_BALL_UP");
+				OnSetObjectToFollow(GameLogic.Instance.OnGetMainPlayer.gameObject, KeyFunction.PickDrop, hintText);
 			}
 		} else
 		{
-			if(itm.itemType == ItemType.Button)
+			if(item.itemType == ItemType.Button)
 			{
 				if (DoNeedToLearnStep(TutorialStepToLearn.ItemActivate))
 				{
-					intText = LocalizationManager.OnGetValue("ACTIVATE");
-					OnSetObjectToFollow(GameLogic.Instance.OnGetMainPlayer.gameObject, KeyFunction.Activate, intText);
+					hintText = LocalizationManager.OnGetValue("ACTIVATE");
+					OnSetObjectToFollow(GameLogic.Instance.OnGetMainPlayer.gameObject, KeyFunction.Activate, hintText);
 				}
 			}
 		}
@@ -115,8 +115,8 @@ public class Level_00_Tutorial : MonoBehaviour
 
 		if (DoNeedToLearnStep(TutorialStepToLearn.ItemDrop))
 		{
-			string intText = LocalizationManager.OnGetValue("THROW_BALL_AWAY");
-			OnSetObjectToFollow(GameLogic.Instance.OnGetMainPlayer.gameObject, KeyFunction.PickDrop, intText);
+			string hintText = LocalizationManager.OnGetValue("THROW_BALL_AWAY");
+			OnSetObjectToFollow(GameLogic.Instance.OnGetMainPlayer.gameObject, KeyFunction.PickDrop, hintText);
 		}
 	}
 
@@ -150,11 +150,11 @@ public class Level_00_Tutorial : MonoBehaviour
 
 	void Update()
 	{
-		foreach(TutorialActionButton step in tutorialActionList)
+		foreach(TutorialActionButton button in tutorialActionList)
 		{
-			if (!step.isCompleted && step.isActive)
+			if (!button.isCompleted && button.isActive)
 			{
-				step.OnUpdate();
+				button.OnUpdate();
 			}
 		}
 
@@ -172,8 +172,7 @@ public class Level_00_Tutorial : MonoBehaviour
 		if (Debug.isDebugBuild) Debug.Log("<b>Do Tutorial Step </b>[ " + step + " ]");
 
 		// The int is not range-checked. A value with no matching branch only changes currentStep.
-		TutorialStep dStep = (TutorialStep)step;
-		OnShowTutorialStep(dStep);
+		OnShowTutorialStep((TutorialStep)step);
 	}
 
 	public void OnShowTutorialStep(TutorialStep step)
@@ -193,11 +192,11 @@ public class Level_00_Tutorial : MonoBehaviour
 		}
 		else if (step == TutorialStep.JumpCompleted)
 		{
-			foreach(TutorialActionButton step2 in tutorialActionList)
+			foreach(TutorialActionButton button in tutorialActionList)
 			{
-				if(step2.assignedKeyFunction == KeyFunction.Jump)
+				if(button.assignedKeyFunction == KeyFunction.Jump)
 				{
-					step2.forceRemove = true;
+					button.forceRemove = true;
 					break;
 				}
 			}
@@ -212,13 +211,13 @@ public class Level_00_Tutorial : MonoBehaviour
 	{
 		// The buttons appear one after another, 0.15 apart: the first at 0, the second at 0.15,
 		// the third at 0.3.
-		float cdC = 0.008f;
+		float timerSpeed = 0.008f;
 		float spacer = 0.0f;
 		foreach (TutorialActionButton btn in tutorialActionList)
 		{
 			if (values.Contains(btn.assignedKeyFunction))
 			{
-				btn.customTimerSpeed = cdC;
+				btn.customTimerSpeed = timerSpeed;
 				btn.OnInitButton(spacer, true);
 				spacer += 0.15f;
 			}
