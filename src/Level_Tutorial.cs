@@ -179,10 +179,10 @@ public class Level_Tutorial : MonoBehaviour
             }
             else
             {
-                string str = LocalizationManager.OnGetValue(tutorialData.hintString);
+                string hint = LocalizationManager.OnGetValue(tutorialData.hintString);
 
                 // The bubble is attached to the player, not to the tutorial object.
-                OnSetObjectToFollow(GameLogic.Instance.OnGetMainPlayer.gameObject, tutorialData.keyToDoAction, str);
+                OnSetObjectToFollow(GameLogic.Instance.OnGetMainPlayer.gameObject, tutorialData.keyToDoAction, hint);
             }
         }
     }
