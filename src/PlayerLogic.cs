@@ -411,24 +411,24 @@ public class PlayerLogic : MonoBehaviour
         float tmpTimeHold = timeHoldingThrow;
         if (tmpTimeHold > 0.3f)
         {
-            tmpTimeHold = Mathf.Clamp(tmpTimeHold * 1f, 0f, 2f);
-            Vector3 force = ((GameObject) bodyRotate.gameObject).transform.forward * (tmpTimeHold * 18);
+            tmpTimeHold = Mathf.Clamp(tmpTimeHold, 0f, 2f);
+            Vector3 force = bodyRotate.gameObject.transform.forward * (tmpTimeHold * 18);
             // Names are matched by substring, so this order decides which rule wins. Example at 1
             // s hold: chair goes 2 forward and 6 up, remote 16 and 24, items under mass 1.5 go 8
             // and 10, others 18 and 24.
             if(objectInHands.name.Contains("PickableChair"))
             {
-                force = ((GameObject)bodyRotate.gameObject).transform.forward * (tmpTimeHold * 2f);
+                force = bodyRotate.gameObject.transform.forward * (tmpTimeHold * 2f);
                 force.y = tmpTimeHold * 6;
             }
             else if (objectInHands.name.Contains("little_remote"))
             {
-                force = ((GameObject)bodyRotate.gameObject).transform.forward * (tmpTimeHold * 16f);
+                force = bodyRotate.gameObject.transform.forward * (tmpTimeHold * 16f);
                 force.y = tmpTimeHold * 24f;
             }
             else if(maxRBMass < 1.5f)
             {
-                force = ((GameObject)bodyRotate.gameObject).transform.forward * (tmpTimeHold * 8f);
+                force = bodyRotate.gameObject.transform.forward * (tmpTimeHold * 8f);
                 force.y = tmpTimeHold * 10;
             }
             else
@@ -619,7 +619,7 @@ public class PlayerLogic : MonoBehaviour
         GameCamera.Instance.OnShakeCamera(0.1f, 0.2f, 0f);
         TaskController.Instance.OnCompletedTask(TaskType.FALL_DOWN, value);
         
-        GameObject hitPart = Instantiate(hitGroundHardParticle, transform.parent) as GameObject;
+        GameObject hitPart = Instantiate(hitGroundHardParticle, transform.parent);
         hitPart.transform.position = transform.position;
         hitPart.GetComponent<ParticleSystem>().Play();
         Destroy(hitPart, 1.0f);
