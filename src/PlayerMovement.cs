@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Random = UnityEngine.Random;
-using EasingFunction = LeanTweenType;
 
 public class PlayerMovement : MonoBehaviour
 {
@@ -165,7 +164,7 @@ public class PlayerMovement : MonoBehaviour
         {
             jumpFlipActive = true;
 
-            LeanTween.rotateAroundLocal(bodyRotationOffset, Vector3.right, 360f, 0.75f).setEase(EasingFunction.easeOutSine).setOnComplete(() =>
+            LeanTween.rotateAroundLocal(bodyRotationOffset, Vector3.right, 360f, 0.75f).setEase(LeanTweenType.easeOutSine).setOnComplete(() =>
             {
 
                 jumpFlipActive = false;
@@ -572,7 +571,7 @@ public class PlayerMovement : MonoBehaviour
                 LeanTween.moveLocalY(bodyJumpSpring, -0.075f, 0.05f).setOnComplete(() =>
                 {
 
-                    LeanTween.moveLocalY(bodyJumpSpring, 0f, 0.15f).setEase(EasingFunction.easeOutSine);
+                    LeanTween.moveLocalY(bodyJumpSpring, 0f, 0.15f).setEase(LeanTweenType.easeOutSine);
 
                 });
 
