@@ -363,7 +363,7 @@ public class PlayerMovement : MonoBehaviour
                 {
                     // Counts seconds held. Release treats 0.3 s or less as a plain drop and clamps
                     // the power to 2.
-                    timeHoldingThrow += Time.deltaTime * 1;
+                    timeHoldingThrow += Time.deltaTime;
                     OnUpdateTrajectory();
                 }
 
@@ -699,18 +699,18 @@ public class PlayerMovement : MonoBehaviour
         safeHolderBase.rotation = objectData.transform.parent.rotation;
         safeHolderBase.position = objectHolderFocus.position;
 
-        Vector3 pos1 = safeHolderBase.localPosition;
-        Vector3 pos2 = pos1;
+        Vector3 holderLocalPos = safeHolderBase.localPosition;
+        Vector3 startLocalPos = holderLocalPos;
 
-        pos2.x = 0f;
-        pos2.z = 0f;
+        startLocalPos.x = 0f;
+        startLocalPos.z = 0f;
 
         // Starts the holder on the robot's local x/z centre line and slides it out to its real
         // local position over 0.086 s.
-        safeHolderBase.localPosition = pos2;
+        safeHolderBase.localPosition = startLocalPos;
 
         LeanTween.cancel(safeHolderBase.gameObject);
-        LeanTween.moveLocal(safeHolderBase.gameObject, pos1, 0.086f);
+        LeanTween.moveLocal(safeHolderBase.gameObject, holderLocalPos, 0.086f);
 
     }
 
@@ -754,7 +754,7 @@ public class PlayerMovement : MonoBehaviour
         Vector3 p0 = Vector3.zero;
         // Tracks the smallest local z. If the mesh has no vertices, it stays at 999 and the point
         // is placed 999.05 away.
-        float num = 999f;
+        float minLocalZ = 999f;
 
         for (int i = 0; i < listOfPoints.Count; i++)
         {
@@ -765,17 +765,17 @@ public class PlayerMovement : MonoBehaviour
 
             Vector3 localPoint = objectHolderBack.InverseTransformPoint(p0);
 
-            if (localPoint.z < num)
+            if (localPoint.z < minLocalZ)
             {
 
-                num = localPoint.z;
+                minLocalZ = localPoint.z;
 
             }
 
         }
 
         Vector3 throwVector = objectHolderFront.position - objectHolderBack.position;
-        Vector3 movePoint = objectHolderBack.position + (throwVector.normalized * (Mathf.Abs(num) + 0.05f));
+        Vector3 movePoint = objectHolderBack.position + (throwVector.normalized * (Mathf.Abs(minLocalZ) + 0.05f));
 
         moveOBJ = movePoint - vDist;
 
@@ -893,7 +893,7 @@ public class PlayerMovement : MonoBehaviour
         {
             // Example: holding 1.2 s on an item of mass 3 or more gives an impulse of 21.6 forward
             // and 28.8 up. Items under 1.5 mass get 9.6 forward and 12 up instead.
-            throwPower = Mathf.Clamp(throwPower * 1f, 0f, 2f);
+            throwPower = Mathf.Clamp(throwPower, 0f, 2f);
             TaskController.Instance.OnCompletedTask(TaskType.THROW_ITEM, throwPower);
 
             Vector3 throwDir = objectHolderFocus.forward * (throwPower * 18);
@@ -1028,52 +1028,52 @@ public class PlayerMovement : MonoBehaviour
     private void OnUpdateTrajectory()
     {
 
-        float masss = itemHands_Mass;
-        float dragg = itemHands_Drag;
-        float throww = timeHoldingThrow;
+        float mass = itemHands_Mass;
+        float drag = itemHands_Drag;
+        float throwPower = timeHoldingThrow;
 
         // The preview starts past the same 0.3 s threshold and uses the same clamp as release,
         // with the saved mass and drag and zero starting velocity.
-        if (throww > 0.3f)
+        if (throwPower > 0.3f)
         {
-            throww = Mathf.Clamp(throww * 1f, 0f, 2f);
+            throwPower = Mathf.Clamp(throwPower, 0f, 2f);
 
-            Vector3 trajectoryForce = objectHolderFocus.forward * (throww * 18f);
+            Vector3 trajectoryForce = objectHolderFocus.forward * (throwPower * 18f);
 
             if (objectInHands.name.Contains("Office_Chair"))
             {
 
-                trajectoryForce = objectHolderFocus.forward * (throww * 2f);
-                trajectoryForce.y = throww * 6;
+                trajectoryForce = objectHolderFocus.forward * (throwPower * 2f);
+                trajectoryForce.y = throwPower * 6;
 
             }
             else if (objectInHands.name.Contains("little_remote"))
             {
 
-                trajectoryForce = objectHolderFocus.forward * (throww * 16f);
-                trajectoryForce.y = throww * 24f;
+                trajectoryForce = objectHolderFocus.forward * (throwPower * 16f);
+                trajectoryForce.y = throwPower * 24f;
 
             }
             else
             {
 
-                if (masss < 1.5f)
+                if (mass < 1.5f)
                 {
 
-                    trajectoryForce = objectHolderFocus.forward * (throww * 8f);
-                    trajectoryForce.y = throww * 10;
+                    trajectoryForce = objectHolderFocus.forward * (throwPower * 8f);
+                    trajectoryForce.y = throwPower * 10;
 
                 }
                 else
                 {
 
-                    trajectoryForce.y = throww * 24f;
+                    trajectoryForce.y = throwPower * 24f;
 
                 }
 
             }
 
-            var listPoints = Trajectory.GetTrajectory(Vector3.zero, dragg, masss,
+            var listPoints = Trajectory.GetTrajectory(Vector3.zero, drag, mass,
             objectInHands.transform.position, trajectoryForce, ForceMode.Impulse, out var _, throwTrajectoryLayer, 1f, false, trajectorySphereRadius);
 
             if (throwTrajectoryLine != null)
@@ -1113,10 +1113,10 @@ public class PlayerMovement : MonoBehaviour
         Vector3 direction = transform.position - swingTarget.position;
         // Zero when the direction is perpendicular to that axis. With swingTarget straight above
         // the body, both angles are 0 and the robot stands upright, while yaw is kept.
-        float angle = (90f - Vector3.Angle(direction, swingToTarget.forward));
-        float angle2 = (90f - Vector3.Angle(direction, swingToTarget.right));
+        float forwardTilt = (90f - Vector3.Angle(direction, swingToTarget.forward));
+        float sideTilt = (90f - Vector3.Angle(direction, swingToTarget.right));
 
-        baseRB.MoveRotation(Quaternion.Euler(-angle, baseRB.rotation.eulerAngles.y, angle2));
+        baseRB.MoveRotation(Quaternion.Euler(-forwardTilt, baseRB.rotation.eulerAngles.y, sideTilt));
 
         if (swingRobotFeature)
         {
@@ -1203,7 +1203,7 @@ public class PlayerMovement : MonoBehaviour
         else
         {
 
-            float a = 0f;
+            float turnAmount = 0f;
 
             if (lastRotationDir == 1)
             {
@@ -1211,14 +1211,14 @@ public class PlayerMovement : MonoBehaviour
                 if (transform.localEulerAngles.y >= lastRotateAngle)
                 {
 
-                    a = transform.localEulerAngles.y - lastRotateAngle;
+                    turnAmount = transform.localEulerAngles.y - lastRotateAngle;
 
                 }
                 else if (transform.localEulerAngles.y <= (lastRotateAngle - 180f))
                 {
 
                     // Handles the wrap past 360. Example: going from 350 to 10 adds 20.
-                    a = transform.localEulerAngles.y + 360f - lastRotateAngle;
+                    turnAmount = transform.localEulerAngles.y + 360f - lastRotateAngle;
 
                 }
                 else
@@ -1237,13 +1237,13 @@ public class PlayerMovement : MonoBehaviour
                 if (transform.localEulerAngles.y <= lastRotateAngle)
                 {
 
-                    a = lastRotateAngle - transform.localEulerAngles.y;
+                    turnAmount = lastRotateAngle - transform.localEulerAngles.y;
 
                 }
                 else if (transform.localEulerAngles.y >= (lastRotateAngle + 180f))
                 {
 
-                    a = lastRotateAngle + 360f - transform.localEulerAngles.y;
+                    turnAmount = lastRotateAngle + 360f - transform.localEulerAngles.y;
 
                 }
                 else
@@ -1257,7 +1257,7 @@ public class PlayerMovement : MonoBehaviour
 
             }
 
-            currentRotationAmount += a;
+            currentRotationAmount += turnAmount;
 
             if (currentRotationAmount >= 360f)
             {
