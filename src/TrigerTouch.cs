@@ -69,11 +69,11 @@ public class TrigerTouch : MonoBehaviour
     /// </summary>
     private void OnCompletedTask(TaskType type)
     {
-        foreach (var variable in _tasksData)
+        foreach (var taskData in _tasksData)
         {
-            if (variable.Type == type && !variable.isCompleted)
+            if (taskData.Type == type && !taskData.isCompleted)
             {
-                variable.isCompleted = true;
+                taskData.isCompleted = true;
                 break;
             }
         }
@@ -90,10 +90,10 @@ public class TrigerTouch : MonoBehaviour
             if(passObjectsTrough > 0)
             {
                 // Example: 5 waiting, 2 passed and passObjectsTrough 3 give "2/3".
-                var target = (totalObjectsToPass - waitingObjects.Count) + "/" + passObjectsTrough;
+                var progress = (totalObjectsToPass - waitingObjects.Count) + "/" + passObjectsTrough;
                 if (OnProgressChange != null)
                 {
-                    OnProgressChange(target);
+                    OnProgressChange(progress);
                 }
             }
 
