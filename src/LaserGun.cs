@@ -198,12 +198,12 @@ public class LaserGun : ItemBase
                 // Every listed spot gets OnFixSpot(0.5f) each frame, whatever the frame time. With
                 // several spots, the last one in the list decides the beam end and the particle
                 // state.
-                foreach (GameObject obj in listOfFixObjects)
+                foreach (GameObject spot in listOfFixObjects)
                 {
-                    if (obj.GetComponent<FixSpot>().OnFixSpot(0.5f))
+                    if (spot.GetComponent<FixSpot>().OnFixSpot(0.5f))
                     {
-                        laserLine.SetPosition(1, obj.transform.position);
-                        contactParticle.transform.position = obj.transform.position;
+                        laserLine.SetPosition(1, spot.transform.position);
+                        contactParticle.transform.position = spot.transform.position;
                         OnManageFixParticle(true);
                     }
                     else
