@@ -279,7 +279,7 @@ public class TaskController : MonoBehaviour
     {
         for (int i = 0; i < availableTaskItems.Count; i++)
         {
-            availableTaskItems[i].hintHolder.fadeIn = availableTaskItems[i].taskID == taskID ? true : false;
+            availableTaskItems[i].hintHolder.fadeIn = availableTaskItems[i].taskID == taskID;
         }
 
         currentTaskIndex = visibleTaskIDs.IndexOf(taskID);
