@@ -339,9 +339,9 @@ public class GameAI : MonoBehaviour
 	{
 		var _target = targetSpot;
 		_target.y = 0;
-		var _forward = this.transform.position;
-		_forward.y = 0;
-		Vector3 dirVector = _target - _forward;
+		var _source = this.transform.position;
+		_source.y = 0;
+		Vector3 dirVector = _target - _source;
 		robotTargetRotation = Quaternion.LookRotation(dirVector);
 		robotStartRotation = this.transform.rotation;
 		rotationTime = 1f;
@@ -414,7 +414,7 @@ public class GameAI : MonoBehaviour
 		checkDestinationCheck = true;
 	}
 
-	public void OnFollowPlayer(GameObject obj)
+	public void OnFollowPlayer(GameObject target)
 	{
 		if (isRobotBussy)
 			return;
@@ -424,7 +424,7 @@ public class GameAI : MonoBehaviour
 			navMeshAgent.stoppingDistance = 4f;
 			// Toggle: passing the object already followed stops following. The call is ignored
 			// while busy or locked.
-			follow_obj = follow_obj != obj ? obj : null;
+			follow_obj = follow_obj != target ? target : null;
 		}
 	}
 	
@@ -441,41 +441,41 @@ public class GameAI : MonoBehaviour
 
 
 
-	public void OnTriggerInPath(Collider obj)
+	public void OnTriggerInPath(Collider other)
 	{
 		if (Debug.isDebugBuild)
-			Debug.Log("Something is in the way! [" + obj.tag + "]");
+			Debug.Log("Something is in the way! [" + other.tag + "]");
 		// Only Player-tagged colliders are tracked, each at most once.
-		if (obj.CompareTag("Player") && !objectsInPath.Contains(obj.gameObject))
-			objectsInPath.Add(obj.gameObject);
+		if (other.CompareTag("Player") && !objectsInPath.Contains(other.gameObject))
+			objectsInPath.Add(other.gameObject);
 	}
 
-	public void OnTriggerOutOfPath(Collider obj)
+	public void OnTriggerOutOfPath(Collider other)
 	{
 		if (Debug.isDebugBuild)
-			Debug.Log("Something got out of the way! [" + obj.tag + "]");
-		if (objectsInPath.Contains(obj.gameObject))
-			objectsInPath.Remove(obj.gameObject);
+			Debug.Log("Something got out of the way! [" + other.tag + "]");
+		if (objectsInPath.Contains(other.gameObject))
+			objectsInPath.Remove(other.gameObject);
 	}
 
 	[SerializeField]
 	private InteractGameObjectEvent onCallbackPickupZone;
 
-	public void OnPickUpZoneEnter(GameObject obj)
+	public void OnPickUpZoneEnter(GameObject other)
 	{
 		if (Debug.isDebugBuild)
-			Debug.Log("Something is in the way! [" + obj.tag + "]");
+			Debug.Log("Something is in the way! [" + other.tag + "]");
 
-		onCallbackPickupZone?.Invoke(obj);
+		onCallbackPickupZone?.Invoke(other);
 	}
 
-	public void OnPickUpZoneExit(GameObject obj)
+	public void OnPickUpZoneExit(GameObject other)
 	{
 		if (Debug.isDebugBuild)
-			Debug.Log("Something went away! [" + obj.tag + "]");
+			Debug.Log("Something went away! [" + other.tag + "]");
 
 		// Leaving the zone cancels only a pick-up that is waiting for the player to let go.
-		if(obj == objectToPickUpAtDestination && waitForPlayerDropObject)
+		if(other == objectToPickUpAtDestination && waitForPlayerDropObject)
         {
 			tryPickUpObject = false;
 			waitForPlayerDropObject = false;
@@ -489,7 +489,7 @@ public class GameAI : MonoBehaviour
 	private bool tryPickUpObject = false;
 	private GameObject objectToPickUpAtDestination;
 	private bool waitForPlayerDropObject = false;
-	public void OnTryToPickUpObject(GameObject obj, Action<bool> onPickedUp)
+	public void OnTryToPickUpObject(GameObject target, Action<bool> onPickedUp)
 	{
 		// A second request while one is pending is dropped, and its callback is never invoked.
 		if (tryPickUpObject)
@@ -497,8 +497,8 @@ public class GameAI : MonoBehaviour
 
 		tryPickUpObject = true;
 		callbackOnObjectPickUp = onPickedUp;
-		objectToPickUpAtDestination = obj;
-		OnWalkToObject(obj, OnDestinationPickUp);
+		objectToPickUpAtDestination = target;
+		OnWalkToObject(target, OnDestinationPickUp);
 	}
 
 	
@@ -661,16 +661,16 @@ public class GameAI : MonoBehaviour
 		safeHolderBase.rotation = objectData.transform.parent.rotation;
 		safeHolderBase.position = objectHolderFocus.position;
 
-		var tmp_Default = safeHolderBase.localPosition;
-		var tmp_New = tmp_Default;
-		tmp_New.x = 0;
-		tmp_New.z = 0;
+		var focusLocalPosition = safeHolderBase.localPosition;
+		var startLocalPosition = focusLocalPosition;
+		startLocalPosition.x = 0;
+		startLocalPosition.z = 0;
 		// Starts on the robot's local vertical axis and slides to the focus over 0.086 s. The
 		// tween is cancelled first so two pick-ups never animate at once.
-		safeHolderBase.localPosition = tmp_New;
+		safeHolderBase.localPosition = startLocalPosition;
 
 		LeanTween.cancel(safeHolderBase.gameObject);
-		LeanTween.moveLocal(safeHolderBase.gameObject, tmp_Default, 0.086f);
+		LeanTween.moveLocal(safeHolderBase.gameObject, focusLocalPosition, 0.086f);
 	}
 
 	[Header("Item Pick")]
@@ -712,9 +712,9 @@ public class GameAI : MonoBehaviour
 			{
 				// Progress grows at 2 / pickup distance per second; a 1 m gap reaches 1 after 0.5
 				// s. Each step lerps from the current position, so the approach also eases.
-				float dist = ((Time.fixedTime - itemPick_Start) * 2) / itemPick_Dist;
-				itemInHandRB.MovePosition(Vector3.Lerp(itemInHandRB.transform.position, objectHolderFocus.position, dist));
-				if (dist >= 1)
+				float progress = ((Time.fixedTime - itemPick_Start) * 2) / itemPick_Dist;
+				itemInHandRB.MovePosition(Vector3.Lerp(itemInHandRB.transform.position, objectHolderFocus.position, progress));
+				if (progress >= 1)
 				{
 					itemPickCompleted = true;
 				}
@@ -808,7 +808,7 @@ public class GameAI : MonoBehaviour
 		// an item under mass 1.5: forward 12, up 15 impulse.
 		if (throwPower > 0.3f)
 		{
-			throwPower = Mathf.Clamp(throwPower * 1.0f, 0f, 2f);
+			throwPower = Mathf.Clamp(throwPower, 0f, 2f);
 			TaskController.Instance.OnCompletedTask(TaskType.THROW_ITEM, throwPower);
 
 			Vector3 throwForceVector = this.objectHolderFocus.forward * (throwPower * 18f);
@@ -893,10 +893,10 @@ public class GameAI : MonoBehaviour
 	{
 		swingTarget.rotation = swingToTarget.rotation = Quaternion.Euler(0,  transform.rotation.eulerAngles.y, 0);
 		
-		Vector3 tmpVector = transform.position;
-		tmpVector.y += 3f;
+		Vector3 anchorPosition = transform.position;
+		anchorPosition.y += 3f;
 		
-		swingToTarget.position = tmpVector;
+		swingToTarget.position = anchorPosition;
 
 		Vector3 directionHelper = transform.position - swingTarget.position;
 
