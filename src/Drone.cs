@@ -201,11 +201,11 @@ public class Drone : MonoBehaviour
                 return;
             }
 
-            Vector3 intruderVel = RB.velocity;
-            intruderVel.y = 0;
+            Vector3 horizontalVelocity = RB.velocity;
+            horizontalVelocity.y = 0;
 
             // Damps horizontal speed. The pickup starts once the speed falls below 1.5.
-            RB.AddForce(-intruderVel * 20f, ForceMode.Acceleration);
+            RB.AddForce(-horizontalVelocity * 20f, ForceMode.Acceleration);
 
             if(RB.velocity.magnitude < 1.5f){
                 StartCoroutine(coroutineRemoveIntruder = OnRemoveIntruder());
@@ -224,14 +224,14 @@ public class Drone : MonoBehaviour
                     if (timeStuckInPlace >= 3f)
                     {
                         var intersections = Physics.OverlapBox(transform.position, new Vector3(1.5f, 0.25f, 1.5f));
-                        BreakableItem breakie = null;
+                        BreakableItem breakable = null;
                         foreach (Collider intersect in intersections)
                         {
-                            breakie = intersect.GetComponentInParent<BreakableItem>();
+                            breakable = intersect.GetComponentInParent<BreakableItem>();
 
-                            if (breakie != null)
+                            if (breakable != null)
                             {
-                                breakie.OnForceBreak();
+                                breakable.OnForceBreak();
                             }
                         }
 
@@ -268,22 +268,22 @@ public class Drone : MonoBehaviour
         }
     }
 
-    public void OnSafeZoneObjectEnter(GameObject gameObject){
-        if(listOfSafeZoneObjects.Contains(gameObject)) return;
+    public void OnSafeZoneObjectEnter(GameObject other){
+        if(listOfSafeZoneObjects.Contains(other)) return;
 
         // Carried objects are set to Untagged, so they cannot re-enter the list while being
         // carried.
-        if(gameObject.CompareTag("Untagged")) return;
+        if(other.CompareTag("Untagged")) return;
 
-        listOfSafeZoneObjects.Add(gameObject);
+        listOfSafeZoneObjects.Add(other);
         OnCheckIntruder();
     }
 
-    public void OnSafeZoneObjectExit(GameObject gameObject){
-        listOfSafeZoneObjects.Remove(gameObject);
+    public void OnSafeZoneObjectExit(GameObject other){
+        listOfSafeZoneObjects.Remove(other);
 
         // Leaving the zone cancels only the approach; braking or carrying continues.
-        if(currentState == State.CHECK_SUSPECT && gameObject == intruderObject){
+        if(currentState == State.CHECK_SUSPECT && other == intruderObject){
             OnPatrolZone();
         }
     }
@@ -383,7 +383,7 @@ public class Drone : MonoBehaviour
             intruderRB =  intruderObject.GetComponent<Rigidbody>();
             // The original drag and constraints are saved for the restore in OnReleaseIntruder.
             intruderDrag = intruderRB.drag;
-            intruderRBC = intruderRB.constraints;
+            intruderConstraints = intruderRB.constraints;
 
             intruderRB.drag = 1;
             intruderRB.constraints = RigidbodyConstraints.FreezeRotation;
@@ -414,14 +414,14 @@ public class Drone : MonoBehaviour
             }
 
             isPickingIntruder = false;
-            var dist = 99999f;
+            var nearestDistance = 99999f;
             // The nearest release spot by 3D distance becomes the target. Arriving there triggers
             // the release through Slide.
             foreach (var item in listOfReleaseSpots)
             {
-                var distCurr = Vector3.Distance(item.position, transform.position);
-                if(dist > distCurr){
-                    dist = distCurr;
+                var spotDistance = Vector3.Distance(item.position, transform.position);
+                if(nearestDistance > spotDistance){
+                    nearestDistance = spotDistance;
                     targetToReach = item;
                 }
             }
@@ -444,7 +444,7 @@ public class Drone : MonoBehaviour
             intruderObject.tag = intruderTag;
         
             intruderRB.drag = intruderDrag;
-            intruderRB.constraints = intruderRBC;
+            intruderRB.constraints = intruderConstraints;
         }
 
         didManipulateIntruder = false;
@@ -489,7 +489,7 @@ public class Drone : MonoBehaviour
     SpringJoint intruderSJ;
 
     Rigidbody intruderRB;
-    RigidbodyConstraints intruderRBC;
+    RigidbodyConstraints intruderConstraints;
     float intruderDrag;
 
     bool isDestroyed;
