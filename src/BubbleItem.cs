@@ -11,7 +11,7 @@ public class BubbleItem : MonoBehaviour
 
     [Space]
     [SerializeField] ParticleSystem holderParticle;
-    LTDescr holderKeyParticle_1;
+    LTDescr particleRestartCall;
     
     GameObject followObject;
     Vector3 offsetToFollow = new Vector3(0, 0, 0);
@@ -30,9 +30,9 @@ public class BubbleItem : MonoBehaviour
         }
     }
 
-    public void OnAssign(GameObject obj, Sprite icon, Vector3 offset)
+    public void OnAssign(GameObject target, Sprite icon, Vector3 offset)
     {
-        followObject = obj;
+        followObject = target;
         offsetToFollow = offset;
         holderIcon.sprite = icon;
 
@@ -56,12 +56,12 @@ public class BubbleItem : MonoBehaviour
         followObject = null;
 
         holderParticle.Stop();
-        if(holderKeyParticle_1 != null){
-            LeanTween.cancel(holderKeyParticle_1.id);
-            holderKeyParticle_1 = null;
+        if(particleRestartCall != null){
+            LeanTween.cancel(particleRestartCall.id);
+            particleRestartCall = null;
         }
-        holderKeyParticle_1   =   LeanTween.delayedCall(0.15f, () =>{
-            holderKeyParticle_1 = null;
+        particleRestartCall   =   LeanTween.delayedCall(0.15f, () =>{
+            particleRestartCall = null;
             holderParticle.Play();
         });
 

@@ -31,13 +31,13 @@ public class TrustZone : MonoBehaviour
     public void OnSetZoneState(ZoneType zoneType, float size = 2)
     {
         Color targetColor = Color.white;
-        float anim = 0;
+        float fadeTime = 0;
 
         OnStopParticles();
 
         if (zoneType == ZoneType.Leave)
         {
-            anim = 0.2f;
+            fadeTime = 0.2f;
             ParticleLeave.Play();
             targetColor = ColorZoneLeave;
             animLines.SetFloat("speed", 1f);
@@ -45,21 +45,21 @@ public class TrustZone : MonoBehaviour
         }
         else if (zoneType == ZoneType.Process)
         {
-            anim = 0.3f;
+            fadeTime = 0.3f;
             ParticleProcess.Play();
             targetColor = ColorZoneProcess;
             animLines.SetFloat("speed", 0.5f);
         }
         else if (zoneType == ZoneType.Welcome)
         {
-            anim = 0.1f;
+            fadeTime = 0.1f;
             ParticleWelcome.Play();
             targetColor = ColorZoneWelcome;
             animLines.SetFloat("speed", -0.5f);
         }
         else
         {
-            anim = 0.1f;
+            fadeTime = 0.1f;
             size = 0;
             animLines.SetFloat("speed", 0f);
         }
@@ -72,7 +72,7 @@ public class TrustZone : MonoBehaviour
             Color startColor = line.color;
             LeanTween.value(line.gameObject, (Color valueColor) => {
                 line.color = valueColor;
-            }, startColor, targetColor, anim);
+            }, startColor, targetColor, fadeTime);
         }
 
         LeanTween.cancel(ZoneBase.gameObject);
