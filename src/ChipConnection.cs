@@ -7,7 +7,7 @@ using UnityEngine;
 public class ChipConnection : MonoBehaviour
 {
 
-    private Vector3 positionVec = Vector3.zero;
+    private Vector3 pullTarget = Vector3.zero;
 
     private Rigidbody currentActive;
     private ChipLED currentLED;
@@ -32,7 +32,7 @@ public class ChipConnection : MonoBehaviour
     private void Awake()
     {
         // The pull target is captured once. The release distance uses the current transform.
-        positionVec = transform.position;
+        pullTarget = transform.position;
         GameLogic.Instance.OnGetMainPlayer.OnItemPicked += OnPlayerPickedItem;
     }
 
@@ -126,11 +126,11 @@ public class ChipConnection : MonoBehaviour
         currentActive.drag = 10f;
     }
 
-    private void OnManageLCD(int correctItem)
+    private void OnManageLCD(int result)
     {
-        spriteCorrect.SetActive(correctItem == 1);
-        spriteWrong.SetActive(correctItem == 2);
-        spriteWait.SetActive(correctItem == 0);
+        spriteCorrect.SetActive(result == 1);
+        spriteWrong.SetActive(result == 2);
+        spriteWait.SetActive(result == 0);
     }
 
     private void OnManageParticles(bool itemActive)
@@ -149,18 +149,18 @@ public class ChipConnection : MonoBehaviour
             if(currentActive.angularVelocity.magnitude > 0f)
                 currentActive.angularVelocity = Vector3.Slerp(currentActive.angularVelocity, Vector3.zero, Time.fixedDeltaTime * 2f);
 
-            var cdis = Vector3.Distance(currentActive.transform.position, transform.position);
-            Vector3 forceDir = positionVec - currentActive.transform.position;
+            var distance = Vector3.Distance(currentActive.transform.position, transform.position);
+            Vector3 forceDir = pullTarget - currentActive.transform.position;
 
             if (forceDir.magnitude > 0.1f)
             {
                 // Acceleration is offset × (1.5 − distance) × 76. For example, at 0.5 away that is
                 // 0.5 × 1.0 × 76 = 38. Within 0.1 no force is applied.
-                currentActive.AddForce(forceDir * ((breakDistance - cdis) * 76f), ForceMode.Acceleration);
+                currentActive.AddForce(forceDir * ((breakDistance - distance) * 76f), ForceMode.Acceleration);
             }
 
-            // Same value as breakDistance. Past it the chip is let go.
-            if (cdis > 1.5f)
+            // Past breakDistance the chip is let go.
+            if (distance > breakDistance)
             {
                 OnReleaseItem();
             }

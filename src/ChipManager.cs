@@ -27,7 +27,7 @@ public class ChipManager : MonoBehaviour
 
     private void Awake()
     {
-        var randomHolding = 0;
+        var nameIndex = 0;
         var visualIndex = 0;
 
         var itemNames = new List<string>();
@@ -41,14 +41,14 @@ public class ChipManager : MonoBehaviour
         {
             // Names are drawn without replacement, so there must be at least as many chips as
             // holders.
-            randomHolding = Random.Range(0, itemNames.Count);
-            listOfChipHolders[i].OnSetAcceptValue(itemNames[randomHolding]);
+            nameIndex = Random.Range(0, itemNames.Count);
+            listOfChipHolders[i].OnSetAcceptValue(itemNames[nameIndex]);
 
             // Holder 1 gets no visual sprite, so visualIndex only advances for the other holders
             // and there is one fewer visual renderer than holders.
             if(i != 1)
             {
-                switch (itemNames[randomHolding])
+                switch (itemNames[nameIndex])
                 {
                     case "chipA": listOfVisualSpriteRenders[visualIndex].sprite = listOfVisualSprites[0]; break;
                     case "chipB": listOfVisualSpriteRenders[visualIndex].sprite = listOfVisualSprites[1]; break;
@@ -61,7 +61,7 @@ public class ChipManager : MonoBehaviour
                 visualIndex++;
             }
 
-            switch (itemNames[randomHolding])
+            switch (itemNames[nameIndex])
             {
                 case "chipA": listOfWallRenderSprites[i].sprite = listOfWallVisualSprites[0]; break;
                 case "chipB": listOfWallRenderSprites[i].sprite = listOfWallVisualSprites[1]; break;
@@ -69,7 +69,7 @@ public class ChipManager : MonoBehaviour
                 case "chipD": listOfWallRenderSprites[i].sprite = listOfWallVisualSprites[3]; break;
             }
 
-            itemNames.RemoveAt(randomHolding);
+            itemNames.RemoveAt(nameIndex);
         }
     }
 
