@@ -117,13 +117,13 @@ public class Reciever : MonoBehaviour
         // Drawing from a copy and removing each pick means no two slots require the same card.
         // possibleItems must have at least as many entries as itemsToFill.
         List<CardItems> tempList = new List<CardItems>(possibleItems);
-        int rand = 0;     
+        int cardIndex = 0;     
         foreach (var item in itemsToFill)
         {
-            rand = Random.Range(0, tempList.Count);
-            item.itemNameReq = tempList[rand].value;  
-            item.cardToShow.GetComponent<MeshRenderer>().material = tempList[rand].mat;
-            tempList.RemoveAt(rand);
+            cardIndex = Random.Range(0, tempList.Count);
+            item.itemNameReq = tempList[cardIndex].value;  
+            item.cardToShow.GetComponent<MeshRenderer>().material = tempList[cardIndex].mat;
+            tempList.RemoveAt(cardIndex);
         }
     }
 
@@ -280,7 +280,7 @@ public class Reciever : MonoBehaviour
     }
     private void OnOperateDoors(bool top, bool open, float extraDelay = 0f)
     {
-        float nextDelay = 0f + extraDelay;
+        float nextDelay = extraDelay;
         for (int i = 0; i < itemsToFill.Count; i++)
         {
             if (top)
@@ -325,9 +325,9 @@ public class Reciever : MonoBehaviour
             itemCorrect = false;
             // checkVector is a half extent and the box is axis-aligned. Any collider whose name
             // contains the required value counts as a match.
-            foreach (var box in Physics.OverlapBox(itemsToFill[i].center.position + itemsToFill[i].offsetFromCenter, itemsToFill[i].checkVector, Quaternion.identity, itemsToFill[i].checkMask))
+            foreach (var hit in Physics.OverlapBox(itemsToFill[i].center.position + itemsToFill[i].offsetFromCenter, itemsToFill[i].checkVector, Quaternion.identity, itemsToFill[i].checkMask))
             {
-                if (box.name.Contains(itemsToFill[i].itemNameReq))
+                if (hit.name.Contains(itemsToFill[i].itemNameReq))
                 {
                     itemCorrect = true;
                     break;
