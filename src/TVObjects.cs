@@ -40,49 +40,49 @@ public class TVObjects : MonoBehaviour
     /// </summary>
     void Start()
     {
-        List<int> localLimits = new List<int>();
-        int currentCreatedIcon = 0;
+        List<int> iconPool = new List<int>();
+        int iconIndex = 0;
 
         // Setup Codes
         foreach (activationCodes possibleCode in possibleActivationCodes)
         {
             // Each code draws from a full pool of its own.
-            localLimits.Clear();
+            iconPool.Clear();
             for (int i = 0; i < iconList.Count; i++)
             {
-                localLimits.Add(i);
+                iconPool.Add(i);
             }
 
             possibleCode.indexOrderReq = new List<int>();
 
             for (int i = 0; i < placeHolderList.Count; i++)
             {
-                currentCreatedIcon = localLimits[(Random.Range(0, localLimits.Count))];
+                iconIndex = iconPool[Random.Range(0, iconPool.Count)];
                 // Removes the drawn entry so the same draw is not repeated within the pool.
-                localLimits.RemoveAt(localLimits.IndexOf(currentCreatedIcon));
+                iconPool.RemoveAt(iconPool.IndexOf(iconIndex));
 
 
-                possibleCode.indexOrderReq.Add(currentCreatedIcon);
-                possibleCode.listOfSprites[i].sprite = iconList[currentCreatedIcon];
-                possibleCode.listOfSpritesExtra[i].sprite = iconList[currentCreatedIcon];
+                possibleCode.indexOrderReq.Add(iconIndex);
+                possibleCode.listOfSprites[i].sprite = iconList[iconIndex];
+                possibleCode.listOfSpritesExtra[i].sprite = iconList[iconIndex];
             }
         }
 
-        List<int> limitInputs = new List<int>();
+        List<int> inputPool = new List<int>();
         for (int i = 0; i < maxInputs; i++)
         {
-            limitInputs.Add(i);
+            inputPool.Add(i);
         }
 
         // Starts the inputs as a shuffle of 0..maxInputs-1. For example, 3 inputs may give 2, 0,
         // 1. The displays and placeholders need at least maxInputs entries.
         for (int i = 0; i < maxInputs; i++)
         {
-            int random = Random.Range(0, limitInputs.Count);
-            currentMachineIndex.Add(limitInputs[random]);
-            OnUpdateTV(i, limitInputs[random]);
-            listOfTeleportDisplays[i].OnSetStartIcon(iconList[limitInputs[random]]);
-            limitInputs.RemoveAt(random);
+            int poolIndex = Random.Range(0, inputPool.Count);
+            currentMachineIndex.Add(inputPool[poolIndex]);
+            OnUpdateTV(i, inputPool[poolIndex]);
+            listOfTeleportDisplays[i].OnSetStartIcon(iconList[inputPool[poolIndex]]);
+            inputPool.RemoveAt(poolIndex);
         }
     }
     public void OnShowError()
