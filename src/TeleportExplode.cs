@@ -22,11 +22,11 @@ public class TeleportExplode : MonoBehaviour
     /// </summary>
     public void OnBlowTeleport()
     {
-        foreach (var variable in listOutlineFade)
+        foreach (var outline in listOutlineFade)
         {
-            variable.color = colStartOutline;
-            LeanTween.cancel(variable.gameObject);
-            LeanTween.color(variable.gameObject, colEndOutline, 0.4f + 0.24f);
+            outline.color = colStartOutline;
+            LeanTween.cancel(outline.gameObject);
+            LeanTween.color(outline.gameObject, colEndOutline, 0.4f + 0.24f);
         }
 
         baseLight.color = colStartBase;

@@ -44,11 +44,11 @@ public class TeleportMachineSmall : MonoBehaviour
     {
         Vector3 targetPos = Vector3.zero;
 
-        foreach (var variable in sideDoors)
+        foreach (var door in sideDoors)
         {
-            targetPos = variable.transform.localPosition;
+            targetPos = door.transform.localPosition;
             targetPos.y = positionOpenY;
-            variable.transform.localPosition = targetPos;
+            door.transform.localPosition = targetPos;
         }
     }
 
@@ -89,13 +89,13 @@ public class TeleportMachineSmall : MonoBehaviour
 
     private void OnMoveDoors(float tragetY)
     {
-        foreach (var variable in sideDoors)
+        foreach (var door in sideDoors)
         {
             // The running slide is cancelled so a new move replaces it instead of competing with
             // it.
-            LeanTween.cancel(variable);
+            LeanTween.cancel(door);
 
-            LeanTween.moveLocalY(variable, tragetY, 1f).setEase(LeanTweenType.easeInOutSine);
+            LeanTween.moveLocalY(door, tragetY, 1f).setEase(LeanTweenType.easeInOutSine);
         }
     }
 
@@ -103,9 +103,9 @@ public class TeleportMachineSmall : MonoBehaviour
     {
         // Half extents of 0.4 make a 0.8-unit cube. An empty box passes.
         Collider[] detected = Physics.OverlapBox(objectCheckPoint.position, Vector3.one * 0.4f);
-        foreach (var variable in detected)
+        foreach (var hit in detected)
         {
-            if(variable.tag != "Int_metal")
+            if(hit.tag != "Int_metal")
             {
                 return false;
             }
@@ -146,11 +146,11 @@ public class TeleportMachineSmall : MonoBehaviour
     IEnumerator TeleportItem(int targetID)
     {
         TeleportSpot targetSpot = null;
-        foreach (var variable in listOfTarget)
+        foreach (var spot in listOfTarget)
         {
-            if(variable.id == targetID)
+            if(spot.id == targetID)
             {
-                targetSpot = variable;
+                targetSpot = spot;
                 break;
             }
         }
@@ -162,23 +162,23 @@ public class TeleportMachineSmall : MonoBehaviour
 
         List<Rigidbody> foundTargets = new List<Rigidbody>();
         Collider[] detected = Physics.OverlapBox(objectCheckPoint.position, Vector3.one * 0.4f);
-        foreach (var variable in detected)
+        foreach (var hit in detected)
         {
-            if(variable.attachedRigidbody == null)
+            if(hit.attachedRigidbody == null)
             {
                 continue;
             }
 
             // Bodies tagged Player are never moved. A body with several colliders is still moved
             // only once.
-            if(variable.attachedRigidbody.CompareTag("Player"))
+            if(hit.attachedRigidbody.CompareTag("Player"))
             {
                 continue;
             }
 
-            if(foundTargets.Contains(variable.attachedRigidbody) == false)
+            if(foundTargets.Contains(hit.attachedRigidbody) == false)
             {
-                foundTargets.Add(variable.attachedRigidbody);
+                foundTargets.Add(hit.attachedRigidbody);
             }
         }
 
@@ -191,14 +191,14 @@ public class TeleportMachineSmall : MonoBehaviour
         // comes back on.
         targetSpot.teleportCollider.enabled = false;
 
-        foreach (var variable in foundTargets)
+        foreach (var body in foundTargets)
         {
-            variable.isKinematic = true;
-            variable.position = targetSpot.target.position;
-            variable.isKinematic = false;
+            body.isKinematic = true;
+            body.position = targetSpot.target.position;
+            body.isKinematic = false;
             // A velocity change ignores mass, so every moved body leaves with the same pushForce
             // speed.
-            variable.AddForce(targetSpot.pushForce, ForceMode.VelocityChange);
+            body.AddForce(targetSpot.pushForce, ForceMode.VelocityChange);
         }
 
         if(targetSpot.targetFeedback != null)
