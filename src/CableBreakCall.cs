@@ -41,12 +41,12 @@ public class CableBreakCall : MonoBehaviour
         newJoint.angularXMotion = ConfigurableJointMotion.Limited;
         newJoint.angularYMotion = ConfigurableJointMotion.Limited;
         newJoint.angularZMotion = ConfigurableJointMotion.Limited;
-        var softJoin = newJoint.linearLimit;
+        var linearLimit = newJoint.linearLimit;
         // The end may move up to 0.3 units from the anchor. Angular axes keep the joint's default
         // limits.
-        softJoin.limit = 0.3f;
+        linearLimit.limit = 0.3f;
         
-        newJoint.linearLimit = softJoin;
+        newJoint.linearLimit = linearLimit;
 
 
     }
