@@ -171,17 +171,17 @@ public class CustomPC_2 : MonoBehaviour
 		{
 			light.obj.GetComponent<MeshRenderer>().materials[1].color = doorClosed;
 		}
-		foreach (PCLight light2 in lightList_2)
+		foreach (PCLight light in lightList_2)
 		{
-			light2.obj.GetComponent<MeshRenderer>().materials[1].color = doorClosed;
+			light.obj.GetComponent<MeshRenderer>().materials[1].color = doorClosed;
 		}
-		foreach (PCLight light3 in lightList_3)
+		foreach (PCLight light in lightList_3)
 		{
-			light3.obj.GetComponent<MeshRenderer>().materials[1].color = doorClosed;
+			light.obj.GetComponent<MeshRenderer>().materials[1].color = doorClosed;
 		}
-		foreach (PCLight light4 in lightList_4)
+		foreach (PCLight light in lightList_4)
 		{
-			light4.obj.GetComponent<MeshRenderer>().materials[1].color = doorClosed;
+			light.obj.GetComponent<MeshRenderer>().materials[1].color = doorClosed;
 		}
 	}
 
@@ -203,9 +203,9 @@ public class CustomPC_2 : MonoBehaviour
 		LeanTween.cancel(holderStatus);
 		if (hasError)
 		{
-			LeanTween.value(holderStatus, delegate(float obj)
+			LeanTween.value(holderStatus, delegate(float alpha)
 			{
-				currentStatusColor.a = obj;
+				currentStatusColor.a = alpha;
 				errorMaterial.color = currentStatusColor;
 			}, 1f, 0f, 1f).setEase(LeanTweenType.easeOutQuad).setLoopPingPong();
 		}
@@ -278,9 +278,9 @@ public class CustomPC_2 : MonoBehaviour
 			OnManageWarningScreen(enable: false);
 		}
 		// For example, 43 of 86 gives 0.5. The 0.01 floor keeps the bar from scaling to zero.
-		float num = Mathf.Clamp((float)currentPower / (float)requiredPower, 0.01f, 1f);
+		float barScale = Mathf.Clamp((float)currentPower / (float)requiredPower, 0.01f, 1f);
 		LeanTween.cancel(holderPowerBar);
-		LeanTween.scaleY(holderPowerBar, num, 1f).setEase(LeanTweenType.easeOutSine);
+		LeanTween.scaleY(holderPowerBar, barScale, 1f).setEase(LeanTweenType.easeOutSine);
 	}
 
 	private void OnManageWarningScreen(bool enable)
@@ -298,7 +298,7 @@ public class CustomPC_2 : MonoBehaviour
 				spriteDisplayBacklight.color = color;
 			}, displayColorCable, displayColorWarning, 0.5f).setEase(LeanTweenType.easeInOutQuad).setLoopPingPong()
 				.setOnCompleteOnRepeat(isOn: true)
-				.setOnComplete((Action)OnAudioError);
+				.setOnComplete(OnAudioError);
 		}
 	}
 
