@@ -41,7 +41,7 @@ public class NumberMachine : MonoBehaviour
         }
     }
     private int currentVisualNumber = 0;
-    private float currentVisualCountNumber = 0f;
+    private float visualStep = 0f;
 
     [SerializeField]
     private TextMeshPro textValueScreen = null;
@@ -198,12 +198,12 @@ public class NumberMachine : MonoBehaviour
         {
             // Step by a tenth of the remaining gap, never less than 1, e.g. 0 to 50 moves 5 then
             // shrinks. The step never passes the target, so the loop settles exactly.
-            currentVisualCountNumber = ((float)currentNumber - (float)currentVisualNumber) / 10f;
-            if (currentVisualCountNumber < 0f && currentVisualCountNumber > -1f)
-                currentVisualCountNumber = -1f;
-            else if (currentVisualCountNumber > 0f && currentVisualCountNumber < 1f)
-                currentVisualCountNumber = 1f;
-            currentVisualNumber += Mathf.CeilToInt(currentVisualCountNumber);
+            visualStep = ((float)currentNumber - (float)currentVisualNumber) / 10f;
+            if (visualStep < 0f && visualStep > -1f)
+                visualStep = -1f;
+            else if (visualStep > 0f && visualStep < 1f)
+                visualStep = 1f;
+            currentVisualNumber += Mathf.CeilToInt(visualStep);
             // During cooldown the screen keeps showing "---".
             if (!waitForColldown)
             {
@@ -221,7 +221,7 @@ public class NumberMachine : MonoBehaviour
         }
 
         // Input unlocks only after the display has reached 0 and OnReleaseSteam has set its flag.
-        if (waitForColldown && currentVisualNumber == (int)currentNumber && steamReleaseCompleted)
+        if (waitForColldown && currentVisualNumber == currentNumber && steamReleaseCompleted)
         {
             waitForColldown = false;
             textValueScreen.text = currentVisualNumber.ToString();
@@ -230,7 +230,7 @@ public class NumberMachine : MonoBehaviour
         if (transformVent != null)
         {
             // The vent turns at 3 degrees per second per counter point.
-            transformVent.Rotate(Vector3.up * Time.deltaTime * (float)currentNumber * 3, Space.World);
+            transformVent.Rotate(Vector3.up * Time.deltaTime * currentNumber * 3, Space.World);
         }
     }
 
