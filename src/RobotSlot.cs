@@ -123,21 +123,21 @@ public class RobotSlot : MonoBehaviour
         // The number of hidden blocks follows the percentage. For example, with 20 blocks, 35%
         // gives round(7) = 7 hidden. Random blocks are moved between the two lists until the
         // hidden count matches.
-        int shouldBeVisible = Mathf.RoundToInt(totalBlocks * percentage / 100f);
+        int shouldBeHidden = Mathf.RoundToInt(totalBlocks * percentage / 100f);
         int delta = 0;
-        bool shouldMinus = false;
-        if (shouldBeVisible > listOfHidenBlocks.Count) {
-            shouldMinus = false;
-            delta = shouldBeVisible - listOfHidenBlocks.Count;
+        bool shouldReveal = false;
+        if (shouldBeHidden > listOfHidenBlocks.Count) {
+            shouldReveal = false;
+            delta = shouldBeHidden - listOfHidenBlocks.Count;
         }
-        else if (shouldBeVisible < listOfHidenBlocks.Count) {
-            shouldMinus = true;
-            delta = listOfHidenBlocks.Count - shouldBeVisible;
+        else if (shouldBeHidden < listOfHidenBlocks.Count) {
+            shouldReveal = true;
+            delta = listOfHidenBlocks.Count - shouldBeHidden;
         }
 
         int rndIndex = 0;
         for (int i = 0; i < delta; i++) {
-            if (shouldMinus) {
+            if (shouldReveal) {
                 rndIndex = Random.Range(0, listOfHidenBlocks.Count);
                 listOfHidenBlocks[rndIndex].SetActive(true);
                 listOfVisibleBlocks.Add(listOfHidenBlocks[rndIndex]);
