@@ -31,11 +31,11 @@ public class DeskTop : MonoBehaviour
 	{
 		if (!breaking)
 		{
-			Rigidbody component = other.GetComponent<Rigidbody>();
+			Rigidbody itemBody = other.GetComponent<Rigidbody>();
 			// Each rigidbody is counted once, however many of its colliders enter.
-			if (!(component == null) && !listOfItems.Contains(component))
+			if (itemBody != null && !listOfItems.Contains(itemBody))
 			{
-				listOfItems.Add(component);
+				listOfItems.Add(itemBody);
 				OnCalculateMass();
 			}
 		}
@@ -43,16 +43,16 @@ public class DeskTop : MonoBehaviour
 
 	private void OnCalculateMass()
 	{
-		float num = 0f;
-		foreach (Rigidbody listOfItem in listOfItems)
+		float weight = 0f;
+		foreach (Rigidbody item in listOfItems)
 		{
 			// Destroyed items stay in the list as null and are skipped.
-			if (listOfItem != null)
+			if (item != null)
 			{
-				num += listOfItem.mass;
+				weight += item.mass;
 			}
 		}
-		totalWeight = num;
+		totalWeight = weight;
 		// A countdown is started only when none is running, and dropped only when the weight falls
 		// below the limit.
 		if (totalWeight >= maxWeightHold && randomBreakTime < 0f)
@@ -69,10 +69,10 @@ public class DeskTop : MonoBehaviour
 	{
 		if (!breaking)
 		{
-			Rigidbody component = other.GetComponent<Rigidbody>();
-			if (!(component == null))
+			Rigidbody itemBody = other.GetComponent<Rigidbody>();
+			if (itemBody != null)
 			{
-				listOfItems.Remove(component);
+				listOfItems.Remove(itemBody);
 				OnCalculateMass();
 			}
 		}
@@ -96,7 +96,7 @@ public class DeskTop : MonoBehaviour
 	private void OnDrawGizmos()
 	{
 		Gizmos.color = Color.yellow;
-		Vector3 position = base.transform.position;
+		Vector3 position = transform.position;
 		position.y--;
 		Gizmos.DrawSphere(position, 0.2f);
 	}
@@ -107,7 +107,7 @@ public class DeskTop : MonoBehaviour
 		float force = 12f;
 		float up = 6f;
 		float radius = 0f;
-		Vector3 position = base.transform.position;
+		Vector3 position = transform.position;
 		// World height -1, below the desk. With radius 0 the full force applies regardless of
 		// distance.
 		position.y = -1f;
@@ -124,20 +124,20 @@ public class DeskTop : MonoBehaviour
 				attachedJoint.gameObject.tag = "Int_default";
 				attachedJoint.gameObject.AddComponent<Stick>();
 			}
-			BreakCheck component = attachedJoint.GetComponent<BreakCheck>();
-			if (component != null)
+			BreakCheck breakCheck = attachedJoint.GetComponent<BreakCheck>();
+			if (breakCheck != null)
 			{
-				component.OnClear();
+				breakCheck.OnClear();
 			}
 			else
 			{
 				// Destroy takes effect at the end of the frame, so the joint's gameObject and
 				// Rigidbody are still reachable below.
-				Object.Destroy(attachedJoint);
+				Destroy(attachedJoint);
 			}
 			attachedJoint.gameObject.GetComponent<Rigidbody>().AddExplosionForce(force, position, up, radius, ForceMode.Impulse);
 		}
-		if ((bool)breakSound)
+		if (breakSound)
 		{
 			breakSound.Play();
 		}
@@ -145,6 +145,6 @@ public class DeskTop : MonoBehaviour
 		{
 			TaskController.Instance.OnCompletedTask(TaskType.BREAK_ITEM, 1f, TaskObjectType.Desk);
 		}
-		base.enabled = false;
+		enabled = false;
 	}
 }
