@@ -32,8 +32,8 @@ public class DestroyInside : MonoBehaviour
 	public void OnDestroyNotNeeded()
 	{
 		// Taken before the list is cleared below.
-		bool flag = objInside.Count > 0;
-		float num = 0f;
+		bool hadItems = objInside.Count > 0;
+		float delay = 0f;
 		Rigidbody rigidbody = null;
 		for (int i = 0; i < objInside.Count; i++)
 		{
@@ -46,17 +46,17 @@ public class DestroyInside : MonoBehaviour
 			}
 			// Local copy for the callback, because the list is cleared before the tweens finish.
 			GameObject objToDestroy = objInside[i];
-			LeanTween.scale(objInside[i], Vector3.zero, 0.2f).setEase(LeanTweenType.easeInBack).setDelay(num)
+			LeanTween.scale(objInside[i], Vector3.zero, 0.2f).setEase(LeanTweenType.easeInBack).setDelay(delay)
 				.setOnComplete((Action)delegate
 				{
 					UnityEngine.Object.Destroy(objToDestroy);
 				});
 			// Staggered: the third item starts at 0.2 s and is gone at 0.4 s.
-			num += 0.1f;
+			delay += 0.1f;
 		}
 		TaskController.Instance.OnCompletedTask(TaskType.BlowItemsAny, objInside.Count, TaskObjectType.None);
 		objInside.Clear();
-		if (flag)
+		if (hadItems)
 		{
 			failSound.Play();
 			failLight.enabled = true;
