@@ -130,8 +130,8 @@ public class ItemConverter : MonoBehaviour
 
             yield return new WaitForEndOfFrame();
 
-            GameObject obj = Instantiate(targetItem.prefab, centerOfCheck.position, Quaternion.identity, itemCreateParent);
-            obj.GetComponent<Rigidbody>().AddForce(new Vector3(0, 0, -25), ForceMode.Impulse);
+            GameObject createdItem = Instantiate(targetItem.prefab, centerOfCheck.position, Quaternion.identity, itemCreateParent);
+            createdItem.GetComponent<Rigidbody>().AddForce(new Vector3(0, 0, -25), ForceMode.Impulse);
 
             glassToManage.SetActive(false);
             yield return new WaitForSeconds(2.0f);
