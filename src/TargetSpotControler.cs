@@ -203,9 +203,9 @@ public class TargetSpotControler : MonoBehaviour
         // without counting, and the counter stops waiting.
         if(currentTimeCountdown > 0)
         {
-            foreach (var variable in activeObjectsInZone)
+            foreach (var insideObject in activeObjectsInZone)
             {
-                if (variable.gameObject == obj)
+                if (insideObject.gameObject == obj)
                 {
                     currentTimeCountdown = -1;
                     if (targetCounter != null)
@@ -261,11 +261,11 @@ public class TargetSpotControler : MonoBehaviour
         // completion.
         int activeInsideObj = activeObjectsInZone.Count;
 
-        foreach (var variable in activeObjectsInZone)
+        foreach (var insideObject in activeObjectsInZone)
         {
-            foreach (var outsideVariable in activeOutsideObjects)
+            foreach (var outsideObject in activeOutsideObjects)
             {
-                if(outsideVariable == variable)
+                if(outsideObject == insideObject)
                 {
                     activeInsideObj--;
                     break;
