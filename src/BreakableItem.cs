@@ -121,9 +121,8 @@ public class BreakableItem : MonoBehaviour
 
         if (shouldForce)
         {
-            var forceVelocity = velocity;
             // VelocityChange ignores the mass of the body being pushed.
-            rb.AddForce(forceVelocity, ForceMode.VelocityChange);
+            rb.AddForce(velocity, ForceMode.VelocityChange);
         }
 
         OnBreakCallback?.Invoke();
