@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 using TMPro;
 using UnityEngine;
 
@@ -132,7 +131,7 @@ public class DisplayLCD : MonoBehaviour
         {
             // The texture scrolls down at BSODSpeed heights per second. After one full height it
             // wraps to 0 and picks a new speed from 0.2 to 1.2. At speed 1.0, one wrap takes 1 s.
-            BSODVec.y = BSODVec.y -= Time.deltaTime * BSODSpeed;
+            BSODVec.y -= Time.deltaTime * BSODSpeed;
             if (BSODVec.y <= -1)
             {
                 BSODVec.y = 0.0f;
