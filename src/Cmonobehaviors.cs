@@ -93,7 +93,7 @@ public class CCollider : MonoBehaviour
         if (ShowAdvanced && features.kinematicObjects.Count > 0) {
             foreach (var item in features.kinematicObjects)
             {
-                if (item != null) { item.isKinematic = false; ; }
+                if (item != null) { item.isKinematic = false; }
             }
         }
     }
@@ -664,7 +664,7 @@ public class GameButton : ItemBase
             LeanTween.value(buttonObj, (Vector3 value) =>
             {
                 buttonObj.transform.localEulerAngles = value;
-            }, startRotation, finishRotation, rotateAnimTime).setEase(LeanTweenType.easeOutSine); ;                        
+            }, startRotation, finishRotation, rotateAnimTime).setEase(LeanTweenType.easeOutSine);                        
         }
         // Wait until we cant press it
         yield return new WaitForSeconds(1f);
@@ -801,7 +801,7 @@ public class TutorialActionButton : MonoBehaviour
         LeanTween.scale(gameObject, Vector3.one, .3f).setEase(LeanTweenType.easeOutBack).setDelay(delayForShow).setOnComplete(() => {
             // isActive becomes true only after the delay plus the 0.3 s scale-up.
             isActive = true;
-        }); ;
+        });
         LeanTween.moveLocalY(gameObject, 3.5f, .3f).setEase(LeanTweenType.easeOutBack).setDelay(delayForShow);
         if (externalVisual != null)
         {
