@@ -95,7 +95,7 @@ public class PCKeyboard : MonoBehaviour
             int rand = UnityEngine.Random.Range(0, randomShots.Count);
             int index = randomShots[rand];
             randomShots.RemoveAt(rand);
-            currentVec2 = possibleImages[index];
+            currentKeyboardVec = possibleImages[index];
             if (randomShots.Count == 0)
             {
                 prevItem = index;
@@ -112,13 +112,13 @@ public class PCKeyboard : MonoBehaviour
                 prevItem = -1;
             }
 
-            keyboardMat.SetTextureOffset("_MainTex", currentVec2);
+            keyboardMat.SetTextureOffset("_MainTex", currentKeyboardVec);
         }
     }
 
 
-    private int lastPossibleIndex = 0;
-    private Vector2 currentVec2 = Vector2.zero;
+    private int lineImageIndex = 0;
+    private Vector2 currentKeyboardVec = Vector2.zero;
     private void Update()
     {
         if (progressBarFill)
@@ -162,22 +162,22 @@ public class PCKeyboard : MonoBehaviour
             if (madAction)
             {
                 cooldown = 0.1f;
-                currentVec2 = lineImages[lastPossibleIndex];
-                lastPossibleIndex++;
+                currentKeyboardVec = lineImages[lineImageIndex];
+                lineImageIndex++;
                 // Wrap so the line images loop.
-                if (lastPossibleIndex > lineImages.Count - 1)
+                if (lineImageIndex > lineImages.Count - 1)
                 {
-                    lastPossibleIndex = 0;
+                    lineImageIndex = 0;
                 }
             }
             else
             {
                 // Idle mode shows a random image every 0.5 to 2 seconds.
                 cooldown = UnityEngine.Random.Range(0.5f, 2f);
-                currentVec2 = possibleImages[UnityEngine.Random.Range(0, possibleImages.Count)];
+                currentKeyboardVec = possibleImages[UnityEngine.Random.Range(0, possibleImages.Count)];
             }
 
-            keyboardMat.SetTextureOffset("_MainTex", currentVec2);
+            keyboardMat.SetTextureOffset("_MainTex", currentKeyboardVec);
         }
 
 
