@@ -41,8 +41,8 @@ public class FireSpot : MonoBehaviour
                 // Each blend starts from the last goal, so scale and color never jump. Scale is
                 // 0.4 to 0.6 in x and y, with z fixed at 1.
                 startScale = goalScale;
-                float rand = Random.Range(0.4f, 0.6f);
-                goalScale = new Vector3(rand, rand, 1f);
+                float size = Random.Range(0.4f, 0.6f);
+                goalScale = new Vector3(size, size, 1f);
 
                 StartColor = GoalColor;
                 GoalColor = grad.Evaluate(Random.Range(0, 1f));
@@ -55,8 +55,8 @@ public class FireSpot : MonoBehaviour
         currentProgres = 0;
         startScale = fireBase.localScale;
 
-        float rand = Random.Range(0.4f, 0.6f);
-        goalScale = new Vector3(rand, rand, 1f);
+        float size = Random.Range(0.4f, 0.6f);
+        goalScale = new Vector3(size, size, 1f);
 
         StartColor = fireBaseSprite.color;
         GoalColor = grad.Evaluate(Random.Range(0, 1f));
