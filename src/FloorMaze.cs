@@ -60,7 +60,7 @@ public class FloorMaze : MonoBehaviour
         yield return new WaitForEndOfFrame();
 
         List<Rigidbody> rigList = new List<Rigidbody>();
-        int countValue = 0;
+        int matchCount = 0;
         foreach (var item in listOfPlacesToCheck)
         {
             // The box is centered on itemToCheck, with half extents of half its local scale. It is
@@ -71,7 +71,7 @@ public class FloorMaze : MonoBehaviour
             {
                 if (coll.name.Contains(item.itemNameToMatch))
                 {
-                    countValue++;
+                    matchCount++;
                 }
 
                 // Every collider found is added, whether or not it matches.
@@ -81,7 +81,7 @@ public class FloorMaze : MonoBehaviour
 
         // Success needs exactly one match and one collider per slot. With 3 slots and 3 matches, a
         // stray fourth collider still fails the check.
-        if (countValue == listOfPlacesToCheck.Count && rigList.Count == listOfPlacesToCheck.Count)
+        if (matchCount == listOfPlacesToCheck.Count && rigList.Count == listOfPlacesToCheck.Count)
         {
             OnActivateMaze();
         }
