@@ -279,7 +279,7 @@ public partial class Level_Base : MonoBehaviour
         int totalTask = taskMain + taskSub;
         int totalCount = TaskController.Instance.OnGetTotalTaskCount();
 
-        int cC = TaskController.Instance.OnGetCollectedSecretCount();
+        int secretCount = TaskController.Instance.OnGetCollectedSecretCount();
 
         // Save progress...
         GameProgress.Instance.OnSaveProgress(MenuController.Instance.currentZoneIndex,
@@ -301,7 +301,7 @@ public partial class Level_Base : MonoBehaviour
                 { "MainTasks", taskMain },
                 { "SubTasks", taskSub },
 
-                { "Specials", cC },
+                { "Specials", secretCount },
 
                 { "TimeTotal", GameLogic.Instance.totalTimeInLevel },
             });
@@ -313,18 +313,18 @@ public partial class Level_Base : MonoBehaviour
     {
         // Unlocks only the first locked step with this stepToLearn, so duplicate entries need
         // separate calls.
-        foreach (var o in listOfTutorialSteps)
+        foreach (var step in listOfTutorialSteps)
         {
-            if (!o.canBeActivated && o.stepToLearn == unlockStep)
+            if (!step.canBeActivated && step.stepToLearn == unlockStep)
             {
-                o.canBeActivated = true;
+                step.canBeActivated = true;
 
                 // Run highlighting in case when player stands close to object...
-                if (o.highlightObject != null && GameLogic.Instance.OnGetMainPlayer.ClosestObject)
+                if (step.highlightObject != null && GameLogic.Instance.OnGetMainPlayer.ClosestObject)
                 {
                     // The highlight event will not fire again while the player stays put, so it is
                     // replayed here for an object already closest.
-                    if (o.highlightObject == GameLogic.Instance.OnGetMainPlayer.ClosestObject)
+                    if (step.highlightObject == GameLogic.Instance.OnGetMainPlayer.ClosestObject)
                     {
                         OnObjectHighlight(GameLogic.Instance.OnGetMainPlayer.ClosestObject);
                     }
@@ -344,15 +344,15 @@ public partial class Level_Base : MonoBehaviour
     {
         bool isResult = false;
 
-        foreach (var o in listOfTutorialSteps)
+        foreach (var step in listOfTutorialSteps)
         {
-            if (o.canBeActivated)
+            if (step.canBeActivated)
             {
                 if (tutorialActionType == TutorialActionType.Highlight)
                 {
-                    if (o.highlightObject != null)
+                    if (step.highlightObject != null)
                     {
-                        if (obj == o.highlightObject)
+                        if (obj == step.highlightObject)
                         {
                             isResult = true;
                         }
@@ -362,9 +362,9 @@ public partial class Level_Base : MonoBehaviour
                 {
                     if (tutorialActionType == TutorialActionType.Dehighlight)
                     {
-                        if (o.dehighlightObject != null)
+                        if (step.dehighlightObject != null)
                         {
-                            if (obj == o.dehighlightObject)
+                            if (obj == step.dehighlightObject)
                             {
                                 isResult = true;
                             }
@@ -372,7 +372,7 @@ public partial class Level_Base : MonoBehaviour
                     }
                     else
                     {
-                        if (o.stepAction == tutorialActionType)
+                        if (step.stepAction == tutorialActionType)
                         {
                             isResult = true;
                         }
@@ -381,7 +381,7 @@ public partial class Level_Base : MonoBehaviour
 
                 if (isResult)
                 {
-                    Level_Tutorial.Instance.OnCheckTutorial(o, tutorialActionType);
+                    Level_Tutorial.Instance.OnCheckTutorial(step, tutorialActionType);
                     break;
                 }
             }
