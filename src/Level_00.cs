@@ -314,10 +314,10 @@ public class Level_00 : Level_Base
 
         // The lights fade from start to complete colour over 0.75 s after a 0.7 s delay. The extra
         // light is always kept at half the main colour.
-        LeanTween.value(gameObject, (Color obj) =>
+        LeanTween.value(gameObject, (Color color) =>
         {
-            RoomLight.color = obj;
-            RoomLightExtra.color = obj * 0.5f;
+            RoomLight.color = color;
+            RoomLightExtra.color = color * 0.5f;
         }, RoomStartLight, RoomCompleteLight, 0.75f).setEase(LeanTweenType.easeInOutSine).setOnComplete(OnShowIntroMovement).setDelay(0.7f);
 
         didIntroComplete = true;
@@ -417,14 +417,14 @@ public class Level_00 : Level_Base
         fusionMat.SetColor("_EmissionColor", ballStartEmission);
         energyBall.GetComponent<Renderer>().material = fusionMat;
 
-        LeanTween.value(energyBall, (val) =>
+        LeanTween.value(energyBall, (color) =>
         {
-            fusionMat.SetColor("_Color", val);
+            fusionMat.SetColor("_Color", color);
         }, ballStartColor, ballFusionColor, 0.5f);
 
-        LeanTween.value(energyBall, (val) =>
+        LeanTween.value(energyBall, (color) =>
         {
-            fusionMat.SetColor("_EmissionColor", val);
+            fusionMat.SetColor("_EmissionColor", color);
         }, ballStartEmission, ballFusionEmission, 0.5f);
 
         LeanTween.move(energyBall, new Vector3(21.639f, 2.2f, 1.672f), 0.5f).setEase(LeanTweenType.easeInOutSine);
@@ -432,14 +432,14 @@ public class Level_00 : Level_Base
 
 
         Light ballLight = energyBall.GetComponentInChildren<Light>();
-        LeanTween.value(energyBall, (val) =>
+        LeanTween.value(energyBall, (color) =>
         {
-            ballLight.color = val;
+            ballLight.color = color;
         }, ballLightColor, ballFusionLightColor, 0.5f);
 
-        LeanTween.value(energyBall, (val) =>
+        LeanTween.value(energyBall, (range) =>
         {
-            ballLight.range = val;
+            ballLight.range = range;
         }, 6f, 4f, 0.5f);
 
         // Waits for all 0.5 s tweens on the ball: colours, light, move and rotation. The ping-pong
@@ -630,25 +630,25 @@ public class Level_00 : Level_Base
 
         AudioManager.instance.OnPlaySound(SoundType.ComputerButton);
 
-        Color current;
-        Color last;
+        Color fromColor;
+        Color toColor;
 
         if (lightsAreOn)
         {
-            current = RoomCompleteLight;
-            last = RoomStartLight;
+            fromColor = RoomCompleteLight;
+            toColor = RoomStartLight;
         }
         else
         {
-            current = RoomStartLight;
-            last = RoomCompleteLight;
+            fromColor = RoomStartLight;
+            toColor = RoomCompleteLight;
         }
         lightsAreOn = !lightsAreOn;
 
-        LeanTween.value(gameObject, (Color obj) =>
+        LeanTween.value(gameObject, (Color color) =>
         {
-            RoomLight.color = obj;
-            RoomLightExtra.color = obj * 0.5f;
-        }, current, last, 0.2f).setEase(LeanTweenType.easeInOutSine).setOnComplete(()=> lightSwitchActive = false);
+            RoomLight.color = color;
+            RoomLightExtra.color = color * 0.5f;
+        }, fromColor, toColor, 0.2f).setEase(LeanTweenType.easeInOutSine).setOnComplete(()=> lightSwitchActive = false);
     }
 }
