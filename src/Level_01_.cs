@@ -169,11 +169,11 @@ public class Level_01_ : Level_Base
     /// two targets on each call alternates the ends every 0.5 s. Only LeanTween.cancel on the
     /// object stops it.
     /// </summary>
-    void OnIndicatorMoveBack(object obj)
+    void OnIndicatorMoveBack(object args)
     {
-        object[] objArr = obj as object[];
-        LeanTween.move((GameObject)objArr[0], (Vector3)objArr[1], 0.5f).setEase(LeanTweenType.easeInOutSine)
-                .setOnComplete(OnIndicatorMoveBack, new object[]{objArr[0], objArr[2], objArr[1]});
+        object[] bounceArgs = args as object[];
+        LeanTween.move((GameObject)bounceArgs[0], (Vector3)bounceArgs[1], 0.5f).setEase(LeanTweenType.easeInOutSine)
+                .setOnComplete(OnIndicatorMoveBack, new object[]{bounceArgs[0], bounceArgs[2], bounceArgs[1]});
     }
 
     public void OnHideIndicator(int type)
@@ -267,7 +267,7 @@ public class Level_01_ : Level_Base
         yield return new WaitForSeconds(0.3f);
 
         // One tween drives both lights, so they always share a colour.
-        LeanTween.value(gameObject, (Color obj) => Light_1.color = Light_2.color = obj, Color.black, Color.white, 1f).setEase(LeanTweenType.easeInOutSine);
+        LeanTween.value(gameObject, (Color color) => Light_1.color = Light_2.color = color, Color.black, Color.white, 1f).setEase(LeanTweenType.easeInOutSine);
 
         yield return new WaitForSeconds(0.25f);
 
