@@ -260,27 +260,27 @@ public class Level_02 : Level_Base {
         // This needs a second material slot. .materials gives instanced copies, so the colour
         // stays on this renderer.
         laserTargetMaterial = laserTargetRenderer.materials[1];
-        OnManageTargetLaser(false);
+        OnSetLaserTargetColor(false);
     }
-    void OnManageTargetLaser(bool power) {
+    void OnSetLaserTargetColor(bool power) {
         laserTargetMaterial.color = power? laserTarget_OK : laserTarget_FAIL;
     }
 
-    public void OnManageLaserTarget(bool value) {
-        doorHasPower = value;
+    public void OnManageLaserTarget(bool hasPower) {
+        doorHasPower = hasPower;
         // Clearing both end flags restarts the movement in the new direction from wherever the
         // door is now.
         doorTopReached = false;
         doorBottomReached = false;
         // The sign is released only on the first power-on and is never held again.
-        if (!doorSignDroped && value) {
+        if (!doorSignDroped && hasPower) {
             doorSignDroped = true;
             robotHelpSignHoldPoint.isKinematic = false;
         }
         // Calling again while powered does not restart the open sound.
-        if (value) { if (!audioMetalDoorOpen.isPlaying) { audioMetalDoorOpen.Play(); } }
+        if (hasPower) { if (!audioMetalDoorOpen.isPlaying) { audioMetalDoorOpen.Play(); } }
         else { audioMetalDoorOpen.Stop(); }
-        OnManageTargetLaser(value);
+        OnSetLaserTargetColor(hasPower);
     }
     void OnUpdateLaserTarget() {
         // Until the sign drops, the door bumps it every 3 to 8 seconds, the first time after 5.
@@ -462,17 +462,17 @@ public class Level_02 : Level_Base {
         for (int x = 0; x < listOfGlassDamage.Count; x++) {
             if (listOfGlassDamage[x].obj == obj) { OnDoDamageToGlass(x, Mathf.Abs(power)); break; }
         }
-        int dmgGlass = 0;
+        int damagedPanes = 0;
         // Every pane is recounted on each hit. The big glass breaks once 11 panes are past 16
         // damage.
-        foreach (GlassBreakData d in listOfGlassDamage) {
-            if (d.damage > maxGlassPartDamage) { dmgGlass++; }
+        foreach (GlassBreakData pane in listOfGlassDamage) {
+            if (pane.damage > maxGlassPartDamage) { damagedPanes++; }
         }
-        if (dmgGlass >= breakPointForGlass) { OnBreakGlassBig(); }
+        if (damagedPanes >= breakPointForGlass) { OnBreakGlassBig(); }
     }
     void OnBreakGlassBig() {
         if (glassBigBroken) { return; } glassBigBroken = true;
-        foreach (GlassBreakData d in listOfGlassDamage) { d.obj.SetActive(false); }
+        foreach (GlassBreakData pane in listOfGlassDamage) { pane.obj.SetActive(false); }
         audioBigGlassBreak.Play();
         particleBigGlass.SetActive(true);
         holderBigGlass.SetActive(false);
@@ -593,8 +593,8 @@ public class Level_02 : Level_Base {
             // and only with the robot's own rigidbody inside.
             Collider[] hits = Physics.OverlapBox(robotSaveSpot.position, new Vector3(1.5f, 1.5f, 1.5f));
             bool hasRobot = false;
-            foreach (Collider h in hits) {
-                if (h.attachedRigidbody != null && h.attachedRigidbody == robotToSave.AttachedRB) {
+            foreach (Collider hitCollider in hits) {
+                if (hitCollider.attachedRigidbody != null && hitCollider.attachedRigidbody == robotToSave.AttachedRB) {
                     hasRobot = true; break;
                 }
             }
@@ -689,11 +689,11 @@ public class Level_02 : Level_Base {
 
     void OnSafeCheckGateSpot() {
         // This sweeps a 1-unit box 2 units up from the gate centre.
-        RaycastHit[] r = Physics.BoxCastAll(safeCheck_GateOpenCenter.position, Vector3.one * 0.5f, Vector3.up, Quaternion.identity, 2f);
-        foreach (RaycastHit h in r) {
-            if (h.rigidbody != null && !h.rigidbody.tag.Contains("Int_metal")) {
+        RaycastHit[] hits = Physics.BoxCastAll(safeCheck_GateOpenCenter.position, Vector3.one * 0.5f, Vector3.up, Quaternion.identity, 2f);
+        foreach (RaycastHit hit in hits) {
+            if (hit.rigidbody != null && !hit.rigidbody.tag.Contains("Int_metal")) {
                 // Just make sure we arent deleting physObjects, if not a metal intact switch/button
-                Destroy(h.rigidbody.gameObject); 
+                Destroy(hit.rigidbody.gameObject); 
             }
         }
         // After blowing up gate check for robot help
@@ -716,8 +716,8 @@ public class Level_02 : Level_Base {
             robotToSave.OnTryToPickUpObject(obj, OnHelp_RobotPickedObject);
         }
     }
-    void OnHelp_RobotPickedObject(bool value) {
-        if (value) {
+    void OnHelp_RobotPickedObject(bool picked) {
+        if (picked) {
             help_GateState = 2;
             BubbleController.Instance.OnManageBubble(robotToSave.gameObject, false);
             robotToSave.OnWalkToSpot(help_ThrowFromSpot, OnHelp_RobotReachedThrowSpot, help_ThrowLookAtSpot);
@@ -725,8 +725,8 @@ public class Level_02 : Level_Base {
             onResetHelpGate();
         }
     }
-    void OnHelp_RobotReachedThrowSpot(bool value) {
-        if (value) {
+    void OnHelp_RobotReachedThrowSpot(bool reached) {
+        if (reached) {
             help_GateState = 3;
             robotToSave.OnPrepeareThrow(1f, help_ThrowForce);
             help_RobotAction.OnEnableAction(false);
@@ -746,10 +746,10 @@ public class Level_02 : Level_Base {
     void OnSafeCheckRobotHelp() {
         // A distance of zero makes this an overlap test of a 3.5-unit cube. The name check uses
         // fixed text, not help_ObjectName.
-        RaycastHit[] r = Physics.BoxCastAll(help_RobotBallTargetCollider.position, new Vector3(1.75f, 1.75f, 1.75f), Vector3.up, Quaternion.identity, 0f);
+        RaycastHit[] hits = Physics.BoxCastAll(help_RobotBallTargetCollider.position, new Vector3(1.75f, 1.75f, 1.75f), Vector3.up, Quaternion.identity, 0f);
         bool hasBox = false;
-        foreach (RaycastHit h in r) {
-            if (h.rigidbody != null && h.rigidbody.name.Contains("Item_Circle_Box")) { hasBox = true; break; }
+        foreach (RaycastHit hit in hits) {
+            if (hit.rigidbody != null && hit.rigidbody.name.Contains("Item_Circle_Box")) { hasBox = true; break; }
         }
         if (!hasBox) {
             onResetHelpGate();
