@@ -301,10 +301,10 @@ public class Level_03 : Level_Base {
             NBA_SecretItem.useGravity = true;
 
             // The blast origin sits 1 unit ahead of the item on +z, so it is pushed toward -z.
-            Vector3 startPos = NBA_SecretItem.transform.position;
-            startPos.z = startPos.z + 1f;
+            Vector3 blastOrigin = NBA_SecretItem.transform.position;
+            blastOrigin.z = blastOrigin.z + 1f;
 
-            NBA_SecretItem.AddExplosionForce(25f, startPos, 10f, 0f, ForceMode.Impulse);
+            NBA_SecretItem.AddExplosionForce(25f, blastOrigin, 10f, 0f, ForceMode.Impulse);
         }
 
         GameCamera.Instance.OnShakeCamera(0.1f, 0.3f, 0f);
@@ -556,25 +556,25 @@ public class Level_03 : Level_Base {
         // Only the first 4 boxes form the code; any further boxes show decoy digits. Range(0,10)
         // gives 0–9. Example: boxes 3,7,0,9,5 give code [3,7,0,9]. With fewer than 4 boxes the
         // code is shorter.
-        List<int> intList = new List<int>(4);
-        int curInt = 0;
+        List<int> code = new List<int>(4);
+        int digit = 0;
 
         //Set code list for keypad
         for(int i=0; i< listOfKeypadBoxes.Count; i++) {
-            curInt = UnityEngine.Random.Range(0,10);
+            digit = UnityEngine.Random.Range(0,10);
 
             //if the list is less than 4
             //it will give the code key
             if(i < 4) {
-                intList.Add(curInt);
+                code.Add(digit);
             }
 
             //Show random # for keypad button boxes
-            listOfKeypadBoxes[i].text = curInt.ToString();
+            listOfKeypadBoxes[i].text = digit.ToString();
         }
 
         //Set keypad code
-        topLobbyKeypad.OnAssignCustomCode(intList);
+        topLobbyKeypad.OnAssignCustomCode(code);
     }
 
     #endregion // Lobby
@@ -624,21 +624,21 @@ public class Level_03 : Level_Base {
     /// <summary>
     /// Manage the laser door to close/open.
     /// </summary>
-    /// <param name="value"></param>
-    private void OnManageSmallRoomDoor(bool value) {
+    /// <param name="active"></param>
+    private void OnManageSmallRoomDoor(bool active) {
         // Fading from the current alpha lets a reversed change continue smoothly. The cancel stops
         // an earlier fade from overwriting this one. The collider switches at once, not at the end
         // of the fade.
         float currentDoorAlpha = expRoomDoorB.material.GetFloat("_Alpha");
 
         LeanTween.cancel(expRoomDoorB.gameObject);
-        expRoomDoorColliderB.enabled = value;
+        expRoomDoorColliderB.enabled = active;
 
 
         // 0.36 is the visible alpha when the door is active; 0 hides it.
-        LeanTween.value(expRoomDoorB.gameObject, (float v) => {
-            expRoomDoorB.material.SetFloat("_Alpha", v);
-        }, currentDoorAlpha, value? 0.36f : 0f , 0.3f).setEase(LeanTweenType.easeOutSine);
+        LeanTween.value(expRoomDoorB.gameObject, (float alpha) => {
+            expRoomDoorB.material.SetFloat("_Alpha", alpha);
+        }, currentDoorAlpha, active? 0.36f : 0f , 0.3f).setEase(LeanTweenType.easeOutSine);
     }
 
 
