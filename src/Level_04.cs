@@ -312,9 +312,9 @@ public class Level_04 : Level_Base
         // closes the door without another one-second wait.
         for (int i = 10; i >= 0; i--)
         {
-            foreach (var c in listOfTextCounters)
+            foreach (var counter in listOfTextCounters)
             {
-                c.text = i.ToString();
+                counter.text = i.ToString();
             }
 
             if(i == 0)
@@ -331,9 +331,9 @@ public class Level_04 : Level_Base
         // cannot be reactivated before the counters are blank.
         yield return new WaitForSeconds(1f);
 
-        foreach (var c in listOfTextCounters)
+        foreach (var counter in listOfTextCounters)
         {
-            c.text = string.Empty;
+            counter.text = string.Empty;
         }
 
         exitDoorProcessing = false;
@@ -370,11 +370,11 @@ public class Level_04 : Level_Base
         }
     }
 
-    private void OnManageBarrelGates(bool value)
+    private void OnManageBarrelGates(bool active)
     {
-        foreach (var e in barrelRoomGates)
+        foreach (var gate in barrelRoomGates)
         {
-            e.SetActive(value);
+            gate.SetActive(active);
         }
     }
 
@@ -550,11 +550,11 @@ public class Level_04 : Level_Base
 
         if (parkourTouchedList.Count >= parkourReqTouches)
         {
-            OnCompeteParkourTask();
+            OnCompleteParkourTask();
         }
     }
 
-    private void OnCompeteParkourTask()
+    private void OnCompleteParkourTask()
     {
         parkourCompleted = true;
 
