@@ -37,13 +37,13 @@ public class Level_00_Anim : MonoBehaviour
 
 
     /// <summary>
-    /// value must be a valid index into startSoundsForShaft. Index 5 also hands the view from the
+    /// soundIndex must be a valid index into startSoundsForShaft. Index 5 also hands the view from the
     /// intro camera to the game camera.
     /// </summary>
-    public void OnStartSound(Int32 value)
+    public void OnStartSound(Int32 soundIndex)
 	{
-        startSoundsForShaft[value].Play();
-        if (value == 5)
+        startSoundsForShaft[soundIndex].Play();
+        if (soundIndex == 5)
         {
             GameCamera.Instance.GetComponent<Camera>().enabled = true;
             introCamera.SetActive(false);
